@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class ANIMAL_DungeonLoadAvatar : MonoBehaviour {
+
+	public string _fileName;
+
+	void OnDisable(){
+		GetComponent<SpriteRenderer>().sprite = null;
+
+	}
+
+	// Use this for initialization
+	void Start () {
+		GetComponent<SpriteRenderer>().sprite = (Sprite)Resources.Load<Sprite>(_fileName);
+
+	}
+
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

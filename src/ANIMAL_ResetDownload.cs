@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class ANIMAL_ResetDownload : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+
+    }
+}

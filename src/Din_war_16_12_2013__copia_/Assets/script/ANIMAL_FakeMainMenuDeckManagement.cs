@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using System.Collections;
+
+using System;
+
+public class ANIMAL_FakeMainMenuDeckManagement : MonoBehaviour {
+
+	public string _toScene;
+	
+	// Use this for initialization
+	void Start () {
+		
+		StartCoroutine (__loading());
+	}
+	
+	IEnumerator __loading(){
+		
+	    Resources.UnloadUnusedAssets ();
+		yield return new WaitForSeconds (0.1f);
+		 GC.Collect();
+		yield return new WaitForSeconds (0.1f);
+
+		if (string.IsNullOrEmpty(_toScene)){
+			SceneManager.LoadScene ("MainMenuDeckManagement");
+		}
+		else{
+			SceneManager.LoadScene (_toScene);
+		}		
+	}
+}

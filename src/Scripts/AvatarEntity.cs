@@ -1,0 +1,7 @@
+using UnityEngine;
+using ANIMAL_ServerProtocol;
+
+public class AvatarEntity{
+    private AVATAR _data;
+    private string _cards;
+}
