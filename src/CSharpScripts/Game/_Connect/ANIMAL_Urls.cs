@@ -4,27 +4,30 @@ public class ANIMAL_Urls : MonoBehaviour
 {
     #region Remote Server LIVE
 
-    public static string kServerPath = "http://203.0.113.10/animal/scripts/";
+    // base of every server URL; the setting ANIMAL_SERVER points it at another server
+    public static string kServer = string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("ANIMAL_SERVER")) ? "http://203.0.113.10" : System.Environment.GetEnvironmentVariable("ANIMAL_SERVER").TrimEnd('/');
+
+    public static string kServerPath = kServer + "/animal/scripts/";
 
     public static string kFacebookGroup = "https://www.facebook.com/groups/0000000000000000/";
 
     public static string kFacebookPage = "https://www.facebook.com/pages/Example-Page/0000000000000000";
 
-    public static string kServerPing = "http://203.0.113.10/animal/scripts/test_connection.php";
+    public static string kServerPing = kServer + "/animal/scripts/test_connection.php";
 
     public static string kSitoUfficiale = "http://www.gameworld.example/";
     public static string kFAQ = "http://www.gameworld.example/";
     public static string kMoreGames = "http://www.moregames.example/";
 
     public static string kMirolio = "http://www.studio.example";
-    public static string kGameProperties = "http://203.0.113.10/animalgame/~files/~developer/~shared/ANIMAL_Config.txt";
+    public static string kGameProperties = kServer + "/animalgame/~files/~developer/~shared/ANIMAL_Config.txt";
 
     public static string kText = kServerPath + "text.php";
 
-    public static string kCardsPath = "http://203.0.113.10/animalgame/cards/";
-    public static string kCardsPathUpdate = "http://203.0.113.10/animalgame/cards/update";
+    public static string kCardsPath = kServer + "/animalgame/cards/";
+    public static string kCardsPathUpdate = kServer + "/animalgame/cards/update";
 
-    public static string kAdministratorMessagePath = "http://203.0.113.10/animalgame/";
+    public static string kAdministratorMessagePath = kServer + "/animalgame/";
 
     public static string kNewCard = "http://www.gamehome.example";
 
@@ -73,7 +76,7 @@ public class ANIMAL_Urls : MonoBehaviour
     public static string kAvatarAlertChangedVersion = kServerPath + "alert_version_changed.php";
 
 
-    public static string kDungeonFileConfig = "http://203.0.113.10/animalgame/~files/~developer/~shared/";
+    public static string kDungeonFileConfig = kServer + "/animalgame/~files/~developer/~shared/";
 
     //*-*-* SERVER STUFF
 
@@ -112,15 +115,15 @@ public class ANIMAL_Urls : MonoBehaviour
     public static string kBazarDeck = kServerPath + "deck_bazar.php";
     public static string kGetNewCards = kServerPath + "get_new_cards.php";
     public static string kResetNewCards = kServerPath + "reset_new_cards.php";
-    public static string kUrlBazardGfx = "http://203.0.113.10/animalgame/cards/~bazar/";
+    public static string kUrlBazardGfx = kServer + "/animalgame/cards/~bazar/";
 
     //>>>> Notify balloon
 
-    public static string kNotificaUrlNewCard = "http://203.0.113.10/animalgame/notifynewcards.txt";
-    public static string kNotificaUrlNews = "http://203.0.113.10/animalgame/notifynews.txt";
+    public static string kNotificaUrlNewCard = kServer + "/animalgame/notifynewcards.txt";
+    public static string kNotificaUrlNews = kServer + "/animalgame/notifynews.txt";
 
     //>>>> Notify news popup
-    public static string kNewsUrl = "http://203.0.113.10/animalgame/news.xml";
+    public static string kNewsUrl = kServer + "/animalgame/news.xml";
 
     #endregion
 }
