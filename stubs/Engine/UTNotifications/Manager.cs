@@ -1,0 +1,48 @@
+// Stands in for the UTNotifications asset: the manager records what is scheduled and cancelled instead of posting notifications.
+using System.Collections.Generic;
+
+namespace UTNotifications
+{
+	public class ReceivedNotification { }
+
+	public class ScheduledNotification
+	{
+		public int triggerInSeconds;
+		public string title;
+		public string text;
+		public int id;
+	}
+
+	public class Manager
+	{
+		public delegate void OnNotificationClickedHandler(ReceivedNotification notification);
+		public delegate void OnNotificationsReceivedHandler(IList<ReceivedNotification> receivedNotifications);
+
+		public event OnNotificationClickedHandler OnNotificationClicked;
+		public event OnNotificationsReceivedHandler OnNotificationsReceived;
+
+		static Manager _instance;
+		public static Manager Instance { get { if (_instance == null) _instance = new Manager(); return _instance; } }
+
+		// For tests: what is scheduled now, and every notification a cancel removed.
+		public readonly List<ScheduledNotification> Scheduled = new List<ScheduledNotification>();
+		public readonly List<ScheduledNotification> Cancelled = new List<ScheduledNotification>();
+
+		public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false)
+		{
+			return true;
+		}
+
+		public void ScheduleNotification(int triggerInSeconds, string title, string text, int id, IDictionary<string, string> userData = null, string notificationProfile = null, int badgeNumber = -1)
+		{
+			Scheduled.RemoveAll(n => n.id == id);
+			Scheduled.Add(new ScheduledNotification { triggerInSeconds = triggerInSeconds, title = title, text = text, id = id });
+		}
+
+		public void CancelAllNotifications()
+		{
+			Cancelled.AddRange(Scheduled);
+			Scheduled.Clear();
+		}
+	}
+}
