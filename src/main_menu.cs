@@ -12,9 +12,9 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
 	{
 		if (this._prefabsBlackCardsCounter.GetComponent<ANIMAL_CardBlackProgressBar>().IsFull)
 			return;
-		if (ANIMAL_GameData.Instance.Player.TheAreIncompatibleCard && !this._thereAreIncompatibleCard)
+		if (ANIMAL_GameData.Instance.Player.TheAreIncompatibleCard && !ANIMAL_MainMenuController._thereAreIncompatibleCard)
 		{
-			this._thereAreIncompatibleCard = true;
+			ANIMAL_MainMenuController._thereAreIncompatibleCard = true;
 			ANIMAL_FormMessageBox instance = this.ShowMessageBox(Util_Texts.getText(20014), Util_Texts.getText(20019), 5, new ANIMAL_FormMessageBox.DelegateButtonOK(this.HandleMessageBox_TheAreIncompatibleCard), null, false);
 			return;
 		}

@@ -26,6 +26,9 @@ public class ANIMAL_Deck
 	public ANIMAL_CardProperties this[int index]
 	{ get { return (ANIMAL_CardProperties)_cards[index]; } }
 	
+	public ANIMAL_CardProperties Get(int index)
+	{ return this[index]; }
+	
 	public int CardCreated
 	{ get { return _cardCreated; } }
 	
@@ -325,7 +328,7 @@ public class ANIMAL_Deck
 			string b												= u.ReadString();
 			CreateDeck (b);
 			
-			u.Close(deflate:false);
+			u.Close(toPlayerPrefs:false);
 		}
 	}
 
@@ -337,7 +340,7 @@ public class ANIMAL_Deck
 		if (u != null)
 		{
 			string b												= u.ReadString();
-			u.Close(deflate:false);
+			u.Close(toPlayerPrefs:false);
 			
 			CreateDeck (b);
 		}

@@ -19,7 +19,7 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
                         priority);
     }
 
-    private void ShowMessageBox(string caption, string text, int priority = 0, ANIMAL_FormMessageBox.DelegateButtonOK functionOK = null, GameObject prefabs = null, bool exitButton = false)
+    private ANIMAL_FormMessageBox ShowMessageBox(string caption, string text, int priority = 0, ANIMAL_FormMessageBox.DelegateButtonOK functionOK = null, GameObject prefabs = null, bool exitButton = false)
     {
         Disable();
 
@@ -58,6 +58,7 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
 
         _messageBox.GetComponent<ANIMAL_FormMessageBox>().OnCHIUDI += HandleMessageBox_OnOK;
         _messageBox.SetActive(true);
+        return _messageBox.GetComponent<ANIMAL_FormMessageBox>();
     }
 
     private void ShowMessageQuestion(string caption, string text, int priority = 0)
