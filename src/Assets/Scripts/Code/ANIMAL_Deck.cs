@@ -25,6 +25,9 @@ public class ANIMAL_Deck
 	
 	public ANIMAL_CardProperties this[int index]
 	{ get { return (ANIMAL_CardProperties)_cards[index]; } }
+
+	public ANIMAL_CardProperties Get(int index)
+	{ return this[index]; }
 	
 	public int CardCreated
 	{ get { return _cardCreated; } }

@@ -72,6 +72,7 @@ public class ANIMAL_CardProperties {
 		kBlack_Veleno,
 		kBlack_Zombie,
 		kCustom,
+		kLast = kSpecial_Power_5_Prehistoric,
 	}
 
 	public int _ID;
