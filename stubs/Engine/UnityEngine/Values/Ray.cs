@@ -1,0 +1,15 @@
+// Stands in for UnityEngine.Ray.
+namespace UnityEngine
+{
+	public struct Ray
+	{
+		public Vector3 origin;
+		public Vector3 direction;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			this.origin = origin;
+			this.direction = direction.normalized;
+		}
+	}
+}
