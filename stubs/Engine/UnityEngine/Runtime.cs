@@ -61,7 +61,10 @@ namespace UnityEngine
 			if (m == null) return false;
 			try
 			{
-				object r = m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg });
+				ParameterInfo[] ps = m.GetParameters();
+				if (ps.Length == 1 && arg is string text && !ps[0].ParameterType.IsAssignableFrom(typeof(string)))
+					arg = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, text) : Convert.ChangeType(text, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+				object r = m.Invoke(c, ps.Length == 0 ? null : new[] { arg });
 				if (r is IEnumerator e && c is MonoBehaviour mb && (name == "Start" || m.ReturnType == typeof(IEnumerator))) mb.StartCoroutine(e);
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
