@@ -32,7 +32,7 @@ public static class Go
 		if (_runner == null)
 		{
 			var go = new GameObject("GoKit");
-			Object.DontDestroyOnLoad(go);
+			UnityEngine.Object.DontDestroyOnLoad(go);
 			_runner = go.AddComponent<Runner>();
 		}
 		var tween = new GoTween();
