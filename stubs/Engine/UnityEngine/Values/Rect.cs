@@ -19,3 +19,8 @@ namespace UnityEngine
 		public float xMax { get { return x + width; } }
 	}
 }
+
+namespace UnityEngine
+{
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+}
