@@ -1,5 +1,5 @@
 using UnityEngine;
-using ANIMAL_ServerProtocol;
+using static ANIMAL_ServerProtocol;
 
 public class AvatarEntity{
     private AVATAR _data;

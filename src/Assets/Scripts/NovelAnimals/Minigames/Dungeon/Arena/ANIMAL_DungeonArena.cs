@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using ANIMAL_ServerProtocol;
+using static ANIMAL_ServerProtocol;
 
 public class ANIMAL_DungeonArena : MonoBehaviour
 {
@@ -408,7 +408,7 @@ public class ANIMAL_DungeonArena : MonoBehaviour
                 for (int i = 0; i < ANIMAL_GameData.Instance.Player.Deck.Count; ++i)
                 {
                     ANIMAL_CardProperties card = ANIMAL_GameData.Instance.Player.Deck[i];
-                    if (card != null && card.Type < ANIMAL_ServerProtocol.ANIMAL_CATEGORY.kAnimal)
+                    if (card != null && card.Type < ANIMAL_CardProperties.AAcard_Type.kSpecial_Power_1_Land)
                         avatarPower.Add(card.Power);
                     avatarExp.Add(card.Exp);
                 }
