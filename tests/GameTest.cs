@@ -1,0 +1,53 @@
+// Each test starts from a fresh scene, ANIMAL_DATA folder and game server; the game's statics live on, so tests run one at a time.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+	static readonly int Port = FreePort();
+	protected readonly GameServer.Server Server = new GameServer.Server();
+	protected readonly List<string> Log = new List<string>();
+	readonly string _data = Path.Combine(Path.GetTempPath(), "animal-test-" + Guid.NewGuid().ToString("N"));
+
+	static GameTest()
+	{
+		Environment.SetEnvironmentVariable("ANIMAL_SERVER", "http://127.0.0.1:" + Port);
+		Host.Scenes.Register();
+	}
+	static int FreePort()
+	{
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
+	protected GameTest()
+	{
+		Environment.SetEnvironmentVariable("ANIMAL_DATA", _data);
+		Runtime.Reset();
+		Server.Start(Port);
+		Application.logMessageReceived += Logged;
+	}
+	void Logged(string text, string stack, LogType type) { Log.Add(type + ": " + text); }
+
+	public void Dispose()
+	{
+		Application.logMessageReceived -= Logged;
+		Runtime.Reset();
+		Server.Stop();
+		if (Directory.Exists(_data)) Directory.Delete(_data, true);
+	}
+
+	protected static void Wait(float seconds) { Host.Shell.Frames((int)Math.Ceiling(seconds / UnityEngine.Time.Step)); }
+	protected static T Find<T>() where T : Component { return Runtime.AllObjects().SelectMany(g => g.GetComponents<T>()).FirstOrDefault(); }
+}
