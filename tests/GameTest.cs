@@ -13,9 +13,9 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	static readonly int Port = FreePort();
-	protected readonly GameServer.Server Server = new GameServer.Server();
+	protected GameServer.Server Server = new GameServer.Server();
 	protected readonly List<string> Log = new List<string>();
-	readonly string _data = Path.Combine(Path.GetTempPath(), "animal-test-" + Guid.NewGuid().ToString("N"));
+	protected readonly string _data = Path.Combine(Path.GetTempPath(), "animal-test-" + Guid.NewGuid().ToString("N"));
 
 	static GameTest()
 	{
@@ -46,6 +46,14 @@ public abstract class GameTest : IDisposable
 		Runtime.Reset();
 		Server.Stop();
 		if (Directory.Exists(_data)) Directory.Delete(_data, true);
+	}
+
+	// A new server with fresh state, on the same address.
+	protected void Restart()
+	{
+		Server.Stop();
+		Server = new GameServer.Server();
+		Server.Start(Port);
 	}
 
 	protected static void Wait(float seconds) { Host.Shell.Frames((int)Math.Ceiling(seconds / UnityEngine.Time.Step)); }

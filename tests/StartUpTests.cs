@@ -1,0 +1,88 @@
+// Start-up: the scenes in order, and what the always-kept objects read from the server.
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StartUpTests : GameTest
+{
+	// The server answers from a copy of the data files with one file changed, so a value can only have come from it.
+	void Serve(string file, string from, string to)
+	{
+		string dir = Path.Combine(_data, "resources");
+		Directory.CreateDirectory(dir);
+		foreach (string f in Directory.GetFiles(Server.ResourcesPath)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+		string path = Path.Combine(dir, file);
+		File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+		System.Environment.SetEnvironmentVariable("ANIMAL_RESOURCES", dir);
+		Restart();
+		System.Environment.SetEnvironmentVariable("ANIMAL_RESOURCES", null);
+	}
+
+	[Fact]
+	public void StartUpGoesFromLogosToTheLoadingOfTheMainMenu()
+	{
+		Host.Scenes.Start();
+		Assert.Equal("Logos", Runtime.ActiveScene);
+		Wait(4.5f);
+		Assert.Equal("FakeMainMenu", Runtime.ActiveScene);
+		Wait(0.5f);
+		Assert.Equal("MainMenu", Runtime.ActiveScene);
+		Assert.NotNull(Find<ANIMAL_GameLoading>());
+		Assert.NotNull(Find<ANIMAL_MainMenuController>());
+		Assert.True(ANIMAL_ServerControl.Instance != null, "the server control made by the game manager lives on");
+		Assert.True(ANIMAL_ServerPingWWW.IsConnect);
+	}
+
+	[Fact]
+	public void TheConfigIsReadFromTheServer()
+	{
+		Serve("ANIMAL_Config.txt", "MAX_CARD_LEVEL=99", "MAX_CARD_LEVEL=77");
+		Host.Scenes.Start();
+		Wait(0.5f);
+		Assert.True(ANIMAL_GameProperties.Instance.IsLoaded);
+		Assert.Equal(77, ANIMAL_GameProperties.Instance._MAX_CARD_LEVEL);
+		Assert.Equal(0.15f, ANIMAL_GameProperties.Instance._BAZAR_SELL_ADULT, 3);
+	}
+
+	[Fact]
+	public void TextsArriveFromTheServer()
+	{
+		Serve("texts_en.txt", "x@20000;Loading", "x@20000;Caricamento dal server");
+		Host.Scenes.Start();
+		Wait(0.5f);
+		Assert.True(Util_Texts.isParsed);
+		Assert.Equal("Caricamento dal server", Util_Texts.getText(20000));
+		Assert.Equal("No text n.99999", Util_Texts.getText(99999));
+	}
+
+	[Fact]
+	public void TheAdministratorMessageIsRead()
+	{
+		Host.Scenes.Start();
+		Wait(0.5f);
+		Assert.Equal("Welcome to Animal Action!", ANIMAL_AdministratorMessage.getInstance().Message);
+		Assert.False(ANIMAL_AdministratorMessage.getInstance().BlockGame);
+	}
+
+	[Fact]
+	public void AnAdministratorMessageMarkedTrueBlocksTheGame()
+	{
+		Serve("administratorMessage.txt", "Welcome to Animal Action!@false", "Closed for maintenance@true");
+		Host.Scenes.Start();
+		Wait(0.5f);
+		Assert.Equal("Closed for maintenance", ANIMAL_AdministratorMessage.getInstance().Message);
+		Assert.True(ANIMAL_AdministratorMessage.getInstance().BlockGame);
+	}
+
+	[Fact]
+	public void WithoutTheServerTheTextsComeFromTheLocalFile()
+	{
+		Server.Stop();
+		Host.Scenes.Start();
+		Wait(0.5f);
+		Assert.Equal("Loading", Util_Texts.getText(20000));
+		Wait(2.5f);
+		Assert.False(ANIMAL_ServerPingWWW.IsConnect);
+	}
+}
