@@ -29,9 +29,6 @@ public class ANIMAL_Deck
 	public ANIMAL_CardProperties Get(int index)
 	{ return this[index]; }
 	
-	public ANIMAL_CardProperties Get(int index)
-	{ return this[index]; }
-	
 	public int CardCreated
 	{ get { return _cardCreated; } }
 	

@@ -64,7 +64,6 @@ public class ANIMAL_CardProperties {
 		kSpecial_Power_5_Flying,
 		kSpecial_Power_5_Insects,
 		kSpecial_Power_5_Prehistoric,
-		kLast = kSpecial_Power_5_Prehistoric,
 		kBlack_Caos,
 		kBlack_Bear = kBlack_Caos,
 		kBlack_Double,
