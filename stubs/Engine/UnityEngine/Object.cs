@@ -35,6 +35,8 @@ namespace UnityEngine
 			if (!Alive(obj)) return;
 			Runtime.Delay(obj, t);
 		}
+		public static void DestroyObject(Object obj) { Destroy(obj, 0); }
+		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
 		{

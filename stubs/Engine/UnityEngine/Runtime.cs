@@ -197,6 +197,7 @@ namespace UnityEngine
 				if (d.Value <= Time.time) { _toDestroy.Remove(d); DestroyNow(d.Key); }
 			if (_pendingScene != null) LoadNow();
 			Input.EndFrame();
+			Physics.EndFrame();
 		}
 		static bool Live(MonoBehaviour mb) { return !mb._destroyed && mb.enabled && mb.gameObject.activeInHierarchy; }
 		static IEnumerable<MonoBehaviour> AllBehaviours()

@@ -19,8 +19,3 @@ namespace UnityEngine
 		public float xMax { get { return x + width; } }
 	}
 }
-
-namespace UnityEngine
-{
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-}
