@@ -84,9 +84,6 @@ namespace Host
 				case tk2dUIProgressBar p: return "progress " + p.Value.ToString("0.##", CultureInfo.InvariantCulture);
 				case tk2dUIToggleButton b: return "toggle " + (b.IsOn ? "on" : "off");
 				case UnityEngine.UI.Text t: return t.enabled ? "\"" + t.text + "\"" : null;
-				case UnityEngine.UI.InputField f: return "input \"" + f.text + "\"";
-				case UnityEngine.UI.Toggle t: return "toggle " + (t.isOn ? "on" : "off");
-				case UnityEngine.UI.Slider s: return "progress " + s.value.ToString("0.##", CultureInfo.InvariantCulture);
 			}
 			return null;
 		}
@@ -113,10 +110,9 @@ namespace Host
 		static void Click(GameObject go)
 		{
 			Input.Tap(ScreenPoint(go));
-			Physics.HitForThisFrame = go.GetComponent<Collider>();
+			Physics.HitForThisFrame = go;
 			foreach (tk2dUIItem item in go.GetComponents<tk2dUIItem>()) item.SimulateClick();
 			foreach (UnityEngine.UI.Button b in go.GetComponents<UnityEngine.UI.Button>()) if (b.interactable) b.onClick.Invoke();
-			foreach (UnityEngine.UI.Toggle t in go.GetComponents<UnityEngine.UI.Toggle>()) t.isOn = !t.isOn;
 			go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
@@ -125,7 +121,7 @@ namespace Host
 		static void Drag(GameObject from, GameObject to)
 		{
 			Input.Pointer(ScreenPoint(from), TouchPhase.Began);
-			Physics.HitForThisFrame = from.GetComponent<Collider>();
+			Physics.HitForThisFrame = from;
 			foreach (tk2dUIItem item in from.GetComponents<tk2dUIItem>()) item.SimulateDown();
 			from.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			Frames(1);
@@ -133,16 +129,19 @@ namespace Host
 			from.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
 			Frames(1);
 			Input.Pointer(ScreenPoint(to), TouchPhase.Ended);
-			Physics.HitForThisFrame = to.GetComponent<Collider>();
-			foreach (tk2dUIItem item in from.GetComponents<tk2dUIItem>()) item.SimulateRelease();
+			Physics.HitForThisFrame = to;
+			foreach (tk2dUIItem item in from.GetComponents<tk2dUIItem>())
+			{
+				if (from != to) item.SimulateExit();
+				item.SimulateRelease();
+			}
 			from.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
 			Frames(1);
 		}
 
 		static void Type(GameObject go, string text)
 		{
-			foreach (tk2dUITextInput i in go.GetComponents<tk2dUITextInput>()) i.Text = text;
-			foreach (UnityEngine.UI.InputField f in go.GetComponents<UnityEngine.UI.InputField>()) f.text = text;
+			foreach (tk2dUITextInput i in go.GetComponents<tk2dUITextInput>()) i.SimulateType(text);
 		}
 
 		static void Send(GameObject go, string method, string arg)

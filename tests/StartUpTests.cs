@@ -24,7 +24,7 @@ public class StartUpTests : GameTest
 	{
 		Host.Scenes.Start();
 		Assert.Equal("Logos", Runtime.ActiveScene);
-		Wait(4.5f);
+		Wait(4.15f);
 		Assert.Equal("FakeMainMenu", Runtime.ActiveScene);
 		Wait(0.5f);
 		Assert.Equal("MainMenu", Runtime.ActiveScene);
