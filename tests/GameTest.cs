@@ -15,6 +15,7 @@ public abstract class GameTest : IDisposable
 	static readonly int Port = FreePort();
 	protected GameServer.Server Server = new GameServer.Server();
 	protected readonly List<string> Log = new List<string>();
+	protected readonly List<string> ScenesLoaded = new List<string>();
 	protected readonly string _data = Path.Combine(Path.GetTempPath(), "animal-test-" + Guid.NewGuid().ToString("N"));
 
 	static GameTest()
@@ -37,12 +38,14 @@ public abstract class GameTest : IDisposable
 		Runtime.Reset();
 		Server.Start(Port);
 		Application.logMessageReceived += Logged;
+		Runtime.SceneBuilt += ScenesLoaded.Add;
 	}
 	void Logged(string text, string stack, LogType type) { Log.Add(type + ": " + text); }
 
 	public void Dispose()
 	{
 		Application.logMessageReceived -= Logged;
+		Runtime.SceneBuilt -= ScenesLoaded.Add;
 		Runtime.Reset();
 		Server.Stop();
 		if (Directory.Exists(_data)) Directory.Delete(_data, true);

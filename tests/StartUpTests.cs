@@ -23,11 +23,8 @@ public class StartUpTests : GameTest
 	public void StartUpGoesFromLogosToTheLoadingOfTheMainMenu()
 	{
 		Host.Scenes.Start();
-		Assert.Equal("Logos", Runtime.ActiveScene);
-		Wait(4.15f);
-		Assert.Equal("FakeMainMenu", Runtime.ActiveScene);
-		Wait(0.5f);
-		Assert.Equal("MainMenu", Runtime.ActiveScene);
+		Wait(5);
+		Assert.Equal(new[] { "Logos", "FakeMainMenu", "MainMenu" }, ScenesLoaded);
 		Assert.NotNull(Find<ANIMAL_GameLoading>());
 		Assert.NotNull(Find<ANIMAL_MainMenuController>());
 		Assert.True(ANIMAL_ServerControl.Instance != null, "the server control made by the game manager lives on");
@@ -84,5 +81,27 @@ public class StartUpTests : GameTest
 		Assert.Equal("Loading", Util_Texts.getText(20000));
 		Wait(2.5f);
 		Assert.False(ANIMAL_ServerPingWWW.IsConnect);
+	}
+}
+
+public class StartUpBranchTests : GameTest
+{
+	[Fact]
+	public void InItalianTheIntroVideoPlaysBeforeTheMainMenu()
+	{
+		Host.Scenes.Start();
+		Find<ANIMAL_ITALIAN>()._isItalian = true;
+		Wait(13);
+		Assert.Equal(new[] { "Logos", "Intro.IT", "FakeMainMenu.IT", "MainMenu" }, ScenesLoaded);
+		Assert.Equal(1, PlayerPrefs.GetInt("_canskip"));
+	}
+
+	[Fact]
+	public void TheChartboostLoaderGoesOnWhenTheInterstitialCloses()
+	{
+		Host.Scenes.Start();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("FakeMainMenuChartboost");
+		Wait(0.5f);
+		Assert.Equal(new[] { "Logos", "FakeMainMenuChartboost", "MainMenu" }, ScenesLoaded);
 	}
 }
