@@ -279,12 +279,12 @@ namespace UnityEngine
 		{
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsInitOnly && !f.IsNotSerialized && (all || f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+					if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (all || f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
 						yield return f;
 		}
 		static bool Serializable(Type t)
 		{
-			return t.IsClass && !t.IsAbstract && (t.IsSerializable || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t)) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+			return t.IsClass && !t.IsAbstract && ((t.Attributes & TypeAttributes.Serializable) != 0 || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t)) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
 				&& t.Namespace != "System" && !(t.Namespace ?? "").StartsWith("System.") && t.GetConstructor(Type.EmptyTypes) != null;
 		}
 
