@@ -105,3 +105,20 @@ public class StartUpBranchTests : GameTest
 		Assert.Equal(new[] { "Logos", "FakeMainMenuChartboost", "MainMenu" }, ScenesLoaded);
 	}
 }
+
+public class NotificationTests : GameTest
+{
+	[Fact]
+	public void PausingSchedulesTheReminderTextsAndResumingCancelsThem()
+	{
+		Host.Scenes.Start();
+		Wait(0.5f);
+		Runtime.ApplicationPause(true);
+		var scheduled = UTNotifications.Manager.Instance.Scheduled;
+		Assert.Equal(new[] { 86400, 259200 }, scheduled.Select(n => n.triggerInSeconds));
+		Assert.Equal(new[] { Util_Texts.getText(40100), Util_Texts.getText(40101) }, scheduled.Select(n => n.text));
+		Assert.DoesNotContain("No text", scheduled[0].text);
+		Runtime.ApplicationPause(false);
+		Assert.Empty(UTNotifications.Manager.Instance.Scheduled);
+	}
+}
