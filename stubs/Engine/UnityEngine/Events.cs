@@ -7,14 +7,11 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	[Serializable]
 	public abstract class UnityEventBase
 	{
 		protected List<Delegate> _listeners = new List<Delegate>();
-		public int GetPersistentEventCount() { return _listeners.Count; }
-		public void RemoveAllListeners() { _listeners.Clear(); }
 		protected void Fire(params object[] args)
 		{
 			foreach (Delegate d in _listeners.ToArray())
@@ -30,7 +27,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { _listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
 		public void Invoke() { Fire(); }
 	}
 
@@ -38,15 +34,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
 		public void Invoke(T0 arg0) { Fire(arg0); }
-	}
-
-	[Serializable]
-	public abstract class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { _listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { _listeners.Remove(call); }
-		public void Invoke(T0 arg0, T1 arg1) { Fire(arg0, arg1); }
 	}
 }

@@ -36,7 +36,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public string tag { get { return _tag; } set { _tag = value; } }
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public bool activeSelf { get { return _activeSelf; } }
 		public bool activeInHierarchy
 		{
@@ -59,11 +58,6 @@ namespace UnityEngine
 			bool isActive = activeInHierarchy;
 			if (wasActive && !isActive) Runtime.Deactivated(this);
 			else if (!wasActive && isActive) Runtime.Activated(this);
-		}
-		public void SetActiveRecursively(bool value)
-		{
-			foreach (Transform c in transform) c.gameObject.SetActiveRecursively(value);
-			SetActive(value);
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -123,11 +117,9 @@ namespace UnityEngine
 			}
 			return Runtime.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
+		public static GameObject FindWithTag(string tag)
 		{
-			return Runtime.AllObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+			return Runtime.AllObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
 		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
@@ -146,16 +138,5 @@ namespace UnityEngine
 			Runtime.Message(this, methodName, value);
 			foreach (Transform c in transform.Children()) c.gameObject.BroadcastMessage(methodName, value, options);
 		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = transform; t != null; t = t.parent) Runtime.Message(t.gameObject, methodName, value);
-		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			return new GameObject(type.ToString());
-		}
 	}
-
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

@@ -7,11 +7,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static class Input
@@ -21,27 +18,22 @@ namespace UnityEngine
 		static bool _down, _up, _held;
 		static Vector3 _mouse;
 
-		public static bool multiTouchEnabled { get; set; }
 		public static int touchCount { get { return _touches.Count; } }
 		public static Touch[] touches { get { return _touches.ToArray(); } }
 		public static Touch GetTouch(int index) { return _touches[index]; }
 		public static Vector3 mousePosition { get { return _mouse; } }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static bool anyKeyDown { get { return _keysDown.Count > 0 || _down; } }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && _down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && _up; }
 		public static bool GetMouseButton(int button) { return button == 0 && (_held || _down || _up); }
 		public static bool GetKeyDown(KeyCode key) { return _keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return _keysDown.Contains(key); }
 		public static bool GetKey(KeyCode key) { return _keysDown.Contains(key); }
 
 		// For the host: what this frame reports.
 		public static void Pointer(Vector3 screen, TouchPhase phase)
 		{
-			Vector2 delta = (Vector2)(screen - _mouse);
 			_mouse = screen;
 			_touches.Clear();
-			_touches.Add(new Touch { position = screen, deltaPosition = delta, phase = phase, tapCount = 1 });
+			_touches.Add(new Touch { position = screen, phase = phase });
 			_down |= phase == TouchPhase.Began;
 			_up |= phase == TouchPhase.Ended;
 			_held = phase == TouchPhase.Began || phase == TouchPhase.Moved || phase == TouchPhase.Stationary;

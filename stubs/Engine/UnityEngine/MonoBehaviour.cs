@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
 		internal readonly List<Invocation> _invokes = new List<Invocation>();
 
-		public bool useGUILayout { get; set; }
 		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -38,7 +37,6 @@ namespace UnityEngine
 			if (co != null) co._methodName = methodName;
 			return co;
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in _coroutines.ToArray()) if (c._root == routine) c.Stop(); }
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopCoroutine(string methodName) { foreach (Coroutine c in _coroutines.ToArray()) if (c._methodName == methodName) c.Stop(); }
@@ -48,8 +46,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { _invokes.Add(new Invocation { Method = methodName, At = Time.time + time, Repeat = repeatRate }); }
 		public void CancelInvoke() { _invokes.Clear(); }
 		public void CancelInvoke(string methodName) { _invokes.RemoveAll(i => i.Method == methodName); }
-		public bool IsInvoking() { return _invokes.Count > 0; }
-		public bool IsInvoking(string methodName) { return _invokes.Exists(i => i.Method == methodName); }
 
 		internal class Invocation { public string Method; public float At; public float Repeat; }
 
@@ -95,9 +91,7 @@ namespace UnityEngine
 			if (endOfFrame) return false;
 			if (w == null) return true;
 			if (w is WaitForSeconds s) return Time.time >= s._until;
-			if (w is WaitForSecondsRealtime r) return Time.realtimeSinceStartup >= r._until;
 			if (w is Coroutine c) return c._done;
-			if (w is CustomYieldInstruction y) return !y.keepWaiting;
 			if (w is AsyncOperation a) return a.isDone;
 			return true;
 		}
@@ -124,9 +118,8 @@ namespace UnityEngine
 					continue;
 				}
 				object y = top.Current;
-				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { _stack.Push(nested); continue; }
+				if (y is IEnumerator nested) { _stack.Push(nested); continue; }
 				if (y is WaitForSeconds s) s._until = Time.time + s._seconds;
-				if (y is WaitForSecondsRealtime r) r._until = Time.realtimeSinceStartup + r._seconds;
 				_waiting = y;
 				return;
 			}
@@ -142,36 +135,8 @@ namespace UnityEngine
 		internal float _until;
 		public WaitForSeconds(float seconds) { _seconds = seconds; }
 	}
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		internal readonly float _seconds;
-		internal float _until;
-		public WaitForSecondsRealtime(float time) { _seconds = time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
-	}
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> _p;
-		public WaitUntil(Func<bool> predicate) { _p = predicate; }
-		public override bool keepWaiting { get { return !_p(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> _p;
-		public WaitWhile(Func<bool> predicate) { _p = predicate; }
-		public override bool keepWaiting { get { return _p(); } }
-	}
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; } = true;
-		public float progress { get { return isDone ? 1 : 0; } }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 }

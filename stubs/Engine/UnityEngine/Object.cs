@@ -13,7 +13,6 @@ namespace UnityEngine
 		string _name = "";
 
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return _id; }
 
 		static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o._destroyed; }
@@ -37,16 +36,16 @@ namespace UnityEngine
 		}
 		public static void DestroyObject(Object obj) { Destroy(obj, 0); }
 		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			if (!Alive(obj)) return;
-			Runtime.DestroyNow(obj);
-		}
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go != null) go.transform.root.gameObject._keep = true;
+		}
+
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			return Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>())
+				.Where(c => !(c is Behaviour b && !b.enabled)).ToArray();
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Runtime.Clone(original, null, null, null); }
@@ -56,25 +55,7 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) { return Runtime.Clone(original, null, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Runtime.Clone(original, position, rotation, null); }
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			var list = new List<Object>();
-			foreach (GameObject go in Runtime.AllObjects())
-			{
-				if (!go.activeInHierarchy) continue;
-				if (type.IsAssignableFrom(typeof(GameObject))) list.Add(go);
-				foreach (Component c in go._components)
-					if (type.IsInstanceOfType(c) && !(c is Behaviour b && !b.enabled)) list.Add(c);
-			}
-			return list.ToArray();
-		}
 	}
-
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 
 	public class Component : Object
 	{

@@ -221,13 +221,10 @@ namespace UnityEngine
 			_pendingScene = null;
 			foreach (GameObject r in Roots.ToList()) if (!r._keep) DestroyNow(r);
 			ActiveScene = name;
-			Time.LevelLoaded();
 			Debug.Log("Scene loaded: " + name);
 			if (Scenes.TryGetValue(name, out Action build)) build();
 			else Debug.LogError("Scene '" + name + "' couldn't be loaded because it is not in the host's scene table");
-			foreach (GameObject r in Roots.ToList()) Message(r, "OnLevelWasLoaded", 0);
 			SceneBuilt?.Invoke(name);
-			SceneManagement.SceneManager.Loaded(name);
 		}
 		public static void ApplicationPause(bool pause) { foreach (MonoBehaviour mb in Behaviours()) Call(mb, "OnApplicationPause", pause); }
 		public static void ApplicationQuit()

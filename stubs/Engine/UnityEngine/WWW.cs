@@ -25,9 +25,6 @@ namespace UnityEngine
 		public string error { get; private set; }
 		public bool isDone { get { return true; } }
 		public float progress { get { return 1; } }
-		public float uploadProgress { get { return 1; } }
-		public int bytesDownloaded { get { return _bytes.Length; } }
-		public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
 		public byte[] bytes { get { return _bytes; } }
 		public string text { get { return Decode(_bytes); } }
 		public Texture2D texture
@@ -53,7 +50,6 @@ namespace UnityEngine
 				using (HttpResponseMessage response = _client.Send(request))
 				{
 					_bytes = response.Content.ReadAsByteArrayAsync().Result;
-					foreach (var h in response.Headers.Concat(response.Content.Headers)) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
 					if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
 			}
@@ -68,9 +64,6 @@ namespace UnityEngine
 			string s = Encoding.UTF8.GetString(bytes);
 			return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 		}
-		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(_bytes); }
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 		public void Dispose() { }
 	}
 }
