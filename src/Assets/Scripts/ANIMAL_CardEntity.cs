@@ -925,27 +925,24 @@ public class ANIMAL_CardEntity : MonoBehaviour
 
 	public void ShowDestroyButton()
 	{
-		_enableDestroyButton = true;
-
-		_objectSkin = transform.FindChild("skin").gameObject;
-		if (_objectSkin.transform.FindChild("destroy") != null)
-		{
-			_buttonDestroy = _objectSkin.transform.FindChild("destroy").gameObject;
-			if (_buttonDestroy)
-				_buttonDestroy.SetActive(true);
-		}
+		__destroyButton(true);
 	}
 
 	public void HideDestroyButton()
 	{
-		_enableDestroyButton = false;
+		__destroyButton(false);
+	}
+
+	private void __destroyButton(bool show)
+	{
+		_enableDestroyButton = show;
 
 		_objectSkin = transform.FindChild("skin").gameObject;
 		if (_objectSkin.transform.FindChild("destroy") != null)
 		{
 			_buttonDestroy = _objectSkin.transform.FindChild("destroy").gameObject;
 			if (_buttonDestroy)
-				_buttonDestroy.SetActive(false);
+				_buttonDestroy.SetActive(show);
 		}
 	}
 
