@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +10,7 @@ using Xunit;
 
 public abstract class GameTest : IDisposable
 {
-	static readonly int Port = FreePort();
+	static readonly int Port = GameServer.Server.FreePort();
 	protected GameServer.Server Server = new GameServer.Server();
 	protected readonly List<string> Log = new List<string>();
 	protected readonly List<string> ScenesLoaded = new List<string>();
@@ -22,14 +20,6 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("ANIMAL_SERVER", "http://127.0.0.1:" + Port);
 		Host.Scenes.Register();
-	}
-	static int FreePort()
-	{
-		var l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
 	}
 
 	protected GameTest()

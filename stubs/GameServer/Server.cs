@@ -89,7 +89,7 @@ namespace GameServer
 			_listener = null;
 		}
 
-		static int FreePort()
+		public static int FreePort()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();
