@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Host
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public static void Register()
 		{
@@ -23,7 +23,21 @@ namespace Host
 			Runtime.Scenes["FakeGameCerbero"] = () => Build("FakeGameCerbero", null, Add<ANIMAL_FakeGameCerbero>);
 			Runtime.Scenes["FakeShop"] = () => Build("FakeShop", null, Add<ANIMAL_FakeShop>);
 			Runtime.Scenes["MainMenu"] = MainMenu;
+			RegisterDeck();
+			RegisterGame();
+			RegisterBazar();
+			RegisterDungeon();
+			RegisterTestScenes();
 		}
+		// Each area's scenes, in a file of its own beside this one (Scenes.Deck.cs, Scenes.Game.cs, ...).
+		static partial void RegisterDeck();
+		static partial void RegisterGame();
+		static partial void RegisterBazar();
+		static partial void RegisterDungeon();
+		static partial void RegisterTestScenes();
+		// The main menu's prefabs: the hall and its forms (Scenes.MainMenu.cs), the lists and profile (Scenes.MainMenuLists.cs).
+		static partial void MainMenuHall(ANIMAL_MainMenuController c);
+		static partial void MainMenuLists(ANIMAL_MainMenuController c);
 
 		// The program's start: the first scene.
 		public static void Start()
@@ -115,7 +129,7 @@ namespace Host
 		// The main menu, behind the loading curtain that opens when the scene is ready.
 		static void MainMenu()
 		{
-			GameObject menu = Build("MainMenu", null, Add<ANIMAL_MainMenuController>);
+			GameObject menu = Build("MainMenu", null, go => Add<ANIMAL_MainMenuController>(go, c => { MainMenuHall(c); MainMenuLists(c); }));
 			Build("Loading", null, go =>
 			{
 				Add<ANIMAL_GameLoading>(go, l => l._finishedEvent.AddListener(menu.GetComponent<ANIMAL_MainMenuController>().OnLoadingOpened));

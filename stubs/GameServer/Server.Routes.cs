@@ -12,7 +12,7 @@ namespace GameServer
 
 		Dictionary<string, Func<Request, Reply>> Routes()
 		{
-			return new Dictionary<string, Func<Request, Reply>>
+			var routes = new Dictionary<string, Func<Request, Reply>>
 			{
 				// start-up
 				{ kScripts + "test_connection.php", r => "OK" },
@@ -23,7 +23,21 @@ namespace GameServer
 				{ kFiles + "systemMessage.xml", r => Resource("systemMessage.xml") },
 				{ kFiles + "systemMessage_e.xml", r => Resource("systemMessage.xml") },
 			};
+			AccountRoutes(routes);
+			CardRoutes(routes);
+			MatchRoutes(routes);
+			ListRoutes(routes);
+			BazarRoutes(routes);
+			FileRoutes(routes);
+			return routes;
 		}
+		// Each area's endpoints, in a file of its own beside this one (Server.Accounts.cs, Server.Cards.cs, ...).
+		partial void AccountRoutes(Dictionary<string, Func<Request, Reply>> routes);
+		partial void CardRoutes(Dictionary<string, Func<Request, Reply>> routes);
+		partial void MatchRoutes(Dictionary<string, Func<Request, Reply>> routes);
+		partial void ListRoutes(Dictionary<string, Func<Request, Reply>> routes);
+		partial void BazarRoutes(Dictionary<string, Func<Request, Reply>> routes);
+		partial void FileRoutes(Dictionary<string, Func<Request, Reply>> routes);
 
 		// text.php: language = it|en|ar -> the texts file (no Arabic texts: English)
 		Reply Text(Request r)
