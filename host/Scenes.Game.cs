@@ -1,0 +1,125 @@
+// The battle scenes: Game (loaded by FakeGame) and GameCerbero (loaded by FakeGameCerbero), each an ANIMAL_GameArcade
+// with its card prefabs, locators, popups and HUD, and the scene events that code does not raise.
+using System;
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		static partial void RegisterGame()
+		{
+			Runtime.Scenes["Game"] = () => Game(false);
+			Runtime.Scenes["GameCerbero"] = () => Game(true);
+		}
+
+		static void Game(bool cerbero)
+		{
+			Build("Main Camera", null, go => { go.tag = "MainCamera"; Add<Camera>(go); Add<ANIMAL_VibrationCamera>(go); });
+			Build("Facebook", null, Add<ANIMAL_Facebook>);
+			Build("GameBlackBackground", null, go => { go.tag = "GameBlackBackground"; Add<tk2dSprite>(go); Add<ANIMAL_GameBlackBackground>(go); });
+			GameObject coins = null;
+			Build("GameUI", null, go =>
+			{
+				Add<ANIMAL_GameUI>(go);
+				coins = Build("Coins", go.transform, c => { Add<ANIMAL_Gui>(c); Add<Util_iTweenMoveY>(c, t => t.enabled = false); });
+			});
+			ANIMAL_GameArcade arcade = null;
+			Build("Game", null, go => arcade = Add<ANIMAL_GameArcade>(go, a =>
+			{
+				a._testWinSpecialCard = false;
+				Card(a._defaultGameCard, typeof(ANIMAL_CardEntity), typeof(ANIMAL_CardLoadAsync));
+				Card(a._defaultGameSpecialCard, typeof(ANIMAL_CardSpecialEntity), typeof(ANIMAL_CardSpecialLoadAsync));
+				Card(a._defaultGameBlackCard, typeof(ANIMAL_CardBlackEntity), typeof(ANIMAL_CardBlackLoadAsync));
+				if (cerbero)
+				{
+					GameObject c = Runtime.Placeholder("GameCardCerbero", go.transform, typeof(GameObject));
+					Card(c, typeof(ANIMAL_CardEntity), typeof(ANIMAL_CardLoadAsync)).GetComponent<ANIMAL_CardEntity>()._isCerbero = true;
+					a._defaultGameCardCerbero.Add(c);
+				}
+				a._playerLocators = Locators("PlayerLocators", go.transform, -1);
+				a._opponentLocators = Locators("OpponentLocators", go.transform, 1);
+				a._actionsLocators = new GameObject("ActionsLocators");
+				a._actionsLocators.transform.parent = go.transform;
+				Locator("LocBeginActionPlayer", a._actionsLocators.transform, 0, -1);
+				Locator("LocBeginActionOpponent", a._actionsLocators.transform, 0, 1);
+				Runtime.Placeholder("PopupEsperienza", go.transform, typeof(GameObject));
+				a._animalsBeat.SetActive(true);
+				Add<ANIMAL_BeatManager>(a._animalsBeat, b =>
+				{
+					foreach (GameObject beat in new[] { b._localAnimal, b._remoteAnimal }) { beat.SetActive(true); Add<SpriteRenderer>(beat); Add<ANIMAL_Beat>(beat); }
+					b._lines.SetActive(true);
+					Add<SpriteRenderer>(b._lines);
+					Add<ANIMAL_BeatFX>(b._lines);
+				});
+				Add<ANIMAL_GameResult>(a._prefabsResult);
+				Add<ANIMAL_FormMessageBox>(a._prefabsMessageBox);
+				Runtime.Placeholder("skin", a._prefabTutorial.transform, typeof(Transform));
+				Add<ANIMAL_Tutorial>(a._prefabTutorial);
+				Add<ANIMAL_GameWinSpecialCard>(a._prefabsWinSpecialCard, w => Card(w._prefabsTemplateCard, typeof(ANIMAL_CardSpecialEntity), typeof(ANIMAL_CardSpecialLoadAsync)));
+				Event(a._prefabsWinSpecialCardCerbero, 5, go, "Handle_SpecialCardCerberoDone");
+				Add<tk2dSprite>(a._prefabsBlackCardSpot);
+				Add<ParticleSystem>(a._particleBlackCardNotEffect);
+				Add<ANIMAL_AutoDestroyParticle>(a._particleBlackCardNotEffect);
+				a._prefabsGuiCoins = coins;
+				Add<ANIMAL_AddCoinsPopup>(a._prefabsAddCoinsPopup, p => p._finishedEvent.AddListener(a.CrystalEarned));
+				Event(a._loadingToMainMenu, 1, go, "HandleLoadingToMainMenu_Finished");
+				a._cardsName = Data("_cardsName");
+				GameObject buttons = Runtime.Placeholder("Buttons", a._prefabsButtonsShareAndContinue.transform, typeof(Transform));
+				Add<ANIMAL_GameShareAndContinue>(buttons);
+				Button(buttons.transform, "Share", go, "CallShare");
+				Button(buttons.transform, "Continue", go, "CallContinue");
+			}));
+			Build("Loading", null, go => Add<ANIMAL_GameLoading>(go, l => l._finishedEvent.AddListener(arcade.EndLoading)));
+		}
+
+		// A card prefab: the card's scripts, child 0 "CardLoading" and the "skin" that its loader fills (its buttons have a label).
+		static GameObject Card(GameObject card, Type entity, Type loader)
+		{
+			Runtime.Placeholder("CardLoading", card.transform, typeof(GameObject));
+			GameObject skin = Runtime.Placeholder("skin", card.transform, typeof(Transform));
+			skin.AddComponent<MeshRenderer>();
+			skin.AddComponent<tk2dSprite>();
+			Component l = skin.AddComponent(loader);
+			foreach (string button in new[] { "_pref_destroy", "_pref_info" })
+				if (loader.GetField(button)?.GetValue(l) is GameObject b) Runtime.Placeholder("label", b.transform, typeof(MeshRenderer));
+			ANIMAL_CardEntity e = (ANIMAL_CardEntity)card.AddComponent(entity);
+			e._spritesAnimal = CardArt(5);
+			e._backgrounds = CardArt(6);
+			card.AddComponent<ANIMAL_CardWrapperEntity>();
+			card.AddComponent<ANIMAL_CardAnimations>();
+			card.AddComponent<ANIMAL_CardVibration>().enabled = false;
+			return card;
+		}
+
+		// The card prefab's art, a blank sprite for each animal (field 5) or background (field 6) file named in the card catalogues.
+		static Sprite[] CardArt(int field)
+		{
+			return (Data("_cards").text + "\n" + Data("_cardsOffline").text).Split('\n').Select(l => l.Trim().Split('@')).Where(f => f.Length > field && f[0] == "")
+				.Select(f => f[field]).Distinct().Select(n => { Sprite s = Sprite.Create(new Texture2D(), new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f)); s.name = n; return s; }).ToArray();
+		}
+
+		// Nine card places in a row (five fighters, then the special and black cards) on one side of the table.
+		static GameObject Locators(string name, Transform parent, float side)
+		{
+			GameObject locators = new GameObject(name);
+			locators.transform.parent = parent;
+			for (int i = 1; i <= 9; i++)
+				Locator("Loc" + i, locators.transform, i <= 5 ? (i - 3) * 3f : (i - 7.5f) * 3f, side * (i <= 5 ? 3f : 6f));
+			return locators;
+		}
+		static void Locator(string name, Transform parent, float x, float y)
+		{
+			GameObject loc = new GameObject(name);
+			loc.transform.parent = parent;
+			loc.transform.position = new Vector3(x, y, 0);
+		}
+
+		// A tk2d button whose click sends a message to the target.
+		static void Button(Transform parent, string name, GameObject target, string method)
+		{
+			Build(name, parent, go => Add<tk2dUIItem>(go, b => { b.sendMessageTarget = target; b.SendMessageOnClickMethodName = method; }));
+		}
+	}
+}
