@@ -13,8 +13,8 @@ public class tk2dUIItem : MonoBehaviour
 	[field: NonSerialized] public event Action<tk2dUIItem> OnClickUIItem;
 	[field: NonSerialized] public event Action<tk2dUIItem> OnReleaseUIItem;
 
-	// The scene's message wiring: each named method is sent to the target with this item as argument.
-	public GameObject sendMessageTarget { get; set; }
+	// The scene's message wiring: each named method is sent to the target with this item as argument (a field, so that a prefab's clone keeps it; not filled with a placeholder).
+	[HideInInspector] public GameObject sendMessageTarget;
 	public string SendMessageOnDownMethodName = "";
 	public string SendMessageOnUpMethodName = "";
 	public string SendMessageOnClickMethodName = "";
