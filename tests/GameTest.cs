@@ -51,4 +51,23 @@ public abstract class GameTest : IDisposable
 
 	protected static void Wait(float seconds) { Host.Shell.Frames((int)Math.Ceiling(seconds / UnityEngine.Time.Step)); }
 	protected static T Find<T>() where T : Component { return Runtime.AllObjects().SelectMany(g => g.GetComponents<T>()).FirstOrDefault(); }
+	// Game time runs until the condition holds (at most the given seconds); whether it holds.
+	protected static bool WaitFor(Func<bool> condition, float seconds)
+	{
+		for (int i = 0; i < seconds / UnityEngine.Time.Step && !condition(); i++) Host.Shell.Frames(1);
+		return condition();
+	}
+	// Typed commands, as a player types them (click, type, send, key, wait...); returns what they print.
+	protected static string Cmd(params string[] lines)
+	{
+		var output = new StringWriter();
+		var shell = new Host.Shell(output);
+		foreach (string line in lines) shell.Run(line);
+		return output.ToString();
+	}
+	// An active object by its path (or the end of it), null when there is none.
+	protected static GameObject Active(string path)
+	{
+		try { return Host.Shell.Find(path, true); } catch (Host.HostException) { return null; }
+	}
 }
