@@ -65,6 +65,36 @@ public abstract class GameTest : IDisposable
 		foreach (string line in lines) shell.Run(line);
 		return output.ToString();
 	}
+	// Shared helper (issue 6): starts the program and, as a player does, registers a new user through the start dialog and
+	// the register form, logs in (remember me on, if asked) and waits until the hall is filled: the hall avatars from the
+	// server, the deck loaded, the black-card bar; the daily reward (shown once per run) is closed and so is the Facebook
+	// question that ends the new-challenge check, so the hall's buttons are on. Tutorials are tapped through.
+	protected void ReachHall(string name = "tester", string password = "secret1", bool rememberMe = false)
+	{
+		ANIMAL_GameData.FromOS = true;	// as the program starts (an earlier test's run in this process cleared it)
+		Host.Scenes.Start();
+		Assert.True(Through(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10), "the administrator message");
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
+		Assert.True(Through(() => Active("_prefabsMainMenu(Clone)/Register") != null, 10), "the start dialog");
+		Cmd("click _prefabsMainMenu(Clone)/Register", "type _prefabsDialogRegister/_username " + name, "type _prefabsDialogRegister/_password " + password,
+			"type _prefabsDialogRegister/_rispostaSegreta answer", "click _buttonRegiter");
+		Assert.True(Through(() => Active("_prefabsDialogLogin(Clone)/ButtonLogin") != null, 10), "the login dialog after registering");
+		Cmd("type _prefabsDialogLogin(Clone)/_username " + name, "type _prefabsDialogLogin(Clone)/_password " + password);
+		if (rememberMe) Cmd("click _prefabsDialogLogin(Clone)/_ricordami");
+		Cmd("click ButtonLogin");
+		Assert.True(Through(() => Active("_prefabsDialogMessageBoxFacebook(Clone)") != null, 20), "the hall filled");
+		Cmd("send _prefabsDialogMessageBoxFacebook(Clone) NO", "wait 1");
+	}
+	// Game time runs, tutorials are tapped through and the daily reward is closed, until the condition holds.
+	protected static bool Through(Func<bool> condition, float seconds)
+	{
+		return WaitFor(() =>
+		{
+			if (Active("Skin/Hand") != null) Cmd("click Skin/Hand", "wait 0.1");
+			if (Active("_prefabsDaily(Clone)/Panel/OK") != null) Cmd("click _prefabsDaily(Clone)/Panel/OK");
+			return condition();
+		}, seconds);
+	}
 	// An active object by its path (or the end of it), null when there is none.
 	protected static GameObject Active(string path)
 	{
