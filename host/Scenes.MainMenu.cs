@@ -12,10 +12,13 @@ namespace Host
 			GameObject scene = c.gameObject;
 			Build("Controller", null, Add<Util_Controller>);
 			Build("VirtualKeyboard", null, VirtualKeyboard);
+			Build("Facebook", null, Add<ANIMAL_Facebook>);
 
 			// message boxes (tagged, so that the hall's buttons stay off while one is open) and the wait overlay
-			foreach (GameObject box in new[] { c._prefabsDialogMessageBox, c._prefabsDialogMessageQuestion, c._prefabsDialogMessageBoxExit, c._prefabsDialogMessageBoxBig })
-				MessageBox(box);
+			foreach (GameObject box in new[] { c._prefabsDialogMessageBox, c._prefabsDialogMessageBoxBig })
+				MessageBox(box, false);
+			foreach (GameObject box in new[] { c._prefabsDialogMessageQuestion, c._prefabsDialogMessageBoxExit })
+				MessageBox(box, true);
 			c._prefabsAttendere.tag = "MessageBox";
 
 			// tutorials: child 0 is the balloon, holding the text and the hand
@@ -57,6 +60,97 @@ namespace Host
 			});
 			Add<ANIMAL_FormRecoverPassword>(c._prefabsRecoverPassword);
 			Button(c._prefabsRecoverPassword, "ButtonOK", c._prefabsRecoverPassword, "ButtonOnOK");
+
+			Hall(c);
+		}
+
+		// The hall: the button bar, the avatars' places, the avatar and its profile, the black-card bar, the daily reward,
+		// the new-challenge check, the wifi icon, the version alert, and the loadings to the other scenes.
+		static void Hall(ANIMAL_MainMenuController c)
+		{
+			GameObject bar = c._buttons;
+			bar.SetActive(true);
+			foreach (string b in new[] { "Deck", "CreateGame", "AcceptChallenge", "VS", "Shop", "Profile", "Training", "Reload", "More", "NewCard", "Leaderboard", "Favorites", "BlackCounter" })
+				Label(Button(bar, b, bar, "CallButton" + b), -1, b);
+			c._buttonLogout.transform.SetParent(bar.transform);
+			Label(Wire(c._buttonLogout, bar, "CallButtonLogout"), 20026);
+
+			c._avatarsLocators.SetActive(true);
+			for (int i = 0; i < 12; i++)
+				Child(c._avatarsLocators, "Locator" + i).transform.localPosition = new Vector3(i % 2 == 0 ? -1 - i : 1 + i, 0, 0);
+
+			// a hall avatar: the character, its name (with a shadow), balloon, online status and crown; tapped through its 2D collider
+			GameObject avatar = c._prefabsAvatar;
+			avatar.AddComponent<BoxCollider2D>();
+			GameObject baloon = Child(avatar, "baloon");
+			Add<ANIMAL_AvatarBaloon>(baloon);	// child 1, its _name, shows what the avatar says
+			baloon.SetActive(false);
+			GameObject status = Child(avatar, "status");
+			foreach (string s in new[] { "offline", "online", "version" })
+				Child(status, s);
+			Add<ANIMAL_AvatarCheckOnline>(status);
+			Child(avatar, "crown");
+			Add<ANIMAL_Avatar>(avatar, a =>
+			{
+				a._avatarSkin.name = "avatar";
+				Add<ANIMAL_AvatarCharacterSetup>(a._avatarSkin);
+				Child(a._name.gameObject, "Shadow").AddComponent<tk2dTextMesh>();
+				Add<ANIMAL_AvatarSkins>(avatar, s => s._skins.Add(a._avatarSkin));
+			});
+
+			// another player's profile: its avatar, the favourite star, challenge and exit
+			GameObject profile = c._prefabsInfoCharacter;
+			Add<ANIMAL_FavoriteStar>(Child(profile, "favourite"));
+			Add<ANIMAL_AvatarEnemyProfile>(profile, p =>
+			{
+				p._prefabsDialogMessageBox = c._prefabsDialogMessageBox;
+				p._buttons.Add(Button(profile, "Challenge", profile, "Handle_OnSfida"));
+				p._buttons.Add(Button(profile, "Exit", profile, "Handle_OnExit"));
+			});
+
+			// the black-card bar: its label, icons, flames and particles are looked up by name
+			GameObject black = c._prefabsBlackCardsCounter;
+			black.AddComponent<tk2dUIProgressBar>();
+			Child(black, "Label").AddComponent<tk2dTextMesh>();
+			foreach (string n in new[] { "Icon01", "Icon02", "Icon03", "Icon04" })
+				Child(black, n);
+			foreach (string n in new[] { "FlameLeft", "FlameRight", "Particle System0", "Particle System0.25", "Particle System0.5", "Particle System0.75", "Particle System1" })
+				Child(black, n).AddComponent<ParticleSystem>();
+			Add<ANIMAL_CardBlackProgressBar>(black);
+
+			// the daily reward: child 0 is the panel with five stones (0 = today's reward, 1 = a day already taken) and a close button
+			GameObject daily = c._prefabsDaily;
+			GameObject panel = Child(daily, "Panel");
+			panel.SetActive(false);
+			Add<ANIMAL_RewardFidelity>(daily, r =>
+			{
+				r._rocks = new GameObject[5];
+				for (int i = 0; i < 5; i++)
+				{
+					r._rocks[i] = Child(panel, "Day" + (i + 1));
+					Child(r._rocks[i], "Reward").SetActive(false);
+					Child(r._rocks[i], "Taken").SetActive(false);
+				}
+				r._progressBar.transform.SetParent(panel.transform);
+				Button(panel, "OK", daily, "DeatroyAll");
+			});
+
+			Add<ANIMAL_CheckNewChallenge>(c._newChallengeController);
+			Add<ANIMAL_MenuUpdateWifi>(Child(c.gameObject, "Wifi"));
+			Add<ANIMAL_MessageAlertChangedVersion>(c._prefabsDialogMessageAlertChangedVersion);
+			Button(c._prefabsDialogMessageAlertChangedVersion, "OK", c._prefabsDialogMessageAlertChangedVersion, "Exit");
+
+			// the loading curtains: shown, they open after a second and their end loads the scene
+			Loading(c._loadingToDeck, c.OnLoadDeck);
+			Loading(c._loadingToGame, c.OnLoadGame);
+			Loading(c._loadingToShop, c.OnLoadShop);
+			Loading(c._loadingToDeckGame, c.OnLoadDeckGame);
+			Loading(c._loadingToDungeon, c.OnLoadDungeon);
+		}
+		static void Loading(GameObject go, UnityEngine.Events.UnityAction loaded)
+		{
+			Add<ANIMAL_GameLoading>(go, l => l._finishedEvent.AddListener(loaded));
+			Event(go, 1, go, "Hide");
 		}
 
 		// A child object of a scene object (active, as the children of a prefab are).
@@ -87,7 +181,8 @@ namespace Host
 			if (code >= 0) Add<Util_Label>(label, l => l._textCode = code);
 		}
 
-		static void MessageBox(GameObject box)
+		// A message box: OK, or (a question) OK and NO; the close and link buttons are off until code shows them.
+		static void MessageBox(GameObject box, bool question)
 		{
 			box.tag = "MessageBox";
 			Child(box, "Background");
@@ -98,6 +193,12 @@ namespace Host
 				Wire(b._buttonLink.gameObject, box, "OpenLink");
 				Wire(b._buttonEsci, box, "CHIUDI");
 				Wire(b._buttonChiudi, box, "CHIUDI");
+				b._buttonText.text = "OK";
+				b._buttonNoText.text = "NO";
+				foreach (Component off in new Component[] { b._buttonNo, b._buttonNoText })
+					off.gameObject.SetActive(question);
+				foreach (Component off in new Component[] { b._buttonLink, b._buttonLinkText, b._buttonEsciGfx, b._buttonEsciText })
+					off.gameObject.SetActive(false);
 			});
 		}
 

@@ -8,6 +8,7 @@ public class MainMenuTests : GameTest
 	[Fact]
 	public void StartUpShowsTheAdministratorMessageThenTheFirstTutorialThenTheStartDialog()
 	{
+		ANIMAL_GameData.FromOS = true;
 		Host.Scenes.Start();
 		Assert.True(WaitFor(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10));
 		Assert.Equal("Welcome to Animal Action!", Active("_prefabsDialogMessageBox(Clone)").GetComponent<ANIMAL_FormMessageBox>()._text.text);
@@ -18,5 +19,20 @@ public class MainMenuTests : GameTest
 		Assert.True(WaitFor(() => { Cmd("click Skin", "wait 0.1"); return tutorial == null; }, 5));
 		Assert.Equal(1, PlayerPrefs.GetInt("_tutorial1"));
 		Assert.NotNull(Active("_prefabsMainMenu(Clone)/Login"));
+	}
+}
+
+public class HallTests : GameTest
+{
+	[Fact]
+	public void ANewUserRegistersLogsInAndSeesTheHallFilledFromTheServer()
+	{
+		ReachHall("newuser");
+		Assert.Equal("newuser", ANIMAL_GameData.Instance.Player.GetName());
+		ANIMAL_Avatar[] hall = Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>();
+		Assert.Contains(hall, a => a.Data._name == "Luigi");
+		Assert.Equal(12, ANIMAL_GameData.Instance.Player.Deck.Count);
+		Assert.Equal("0/100", Active("_prefabsBlackCardsCounter/Label").GetComponent<tk2dTextMesh>().text);
+		Assert.True(Find<ANIMAL_MainMenuButtons>().Enable);
 	}
 }
