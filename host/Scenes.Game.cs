@@ -54,8 +54,10 @@ namespace Host
 					Add<ANIMAL_BeatFX>(b._lines);
 				});
 				Add<ANIMAL_GameResult>(a._prefabsResult);
-				Add<ANIMAL_FormMessageBox>(a._prefabsMessageBox);
-				Runtime.Placeholder("skin", a._prefabTutorial.transform, typeof(Transform));
+				MessageBox(a._prefabsMessageBox, false);
+				GameObject skin = Child(a._prefabTutorial, "Skin");
+				Child(skin, "Text").AddComponent<tk2dTextMesh>();
+				Child(skin, "Hand").AddComponent<MeshRenderer>();
 				Add<ANIMAL_Tutorial>(a._prefabTutorial);
 				Add<ANIMAL_GameWinSpecialCard>(a._prefabsWinSpecialCard, w => Card(w._prefabsTemplateCard, typeof(ANIMAL_CardSpecialEntity), typeof(ANIMAL_CardSpecialLoadAsync)));
 				Event(a._prefabsWinSpecialCardCerbero, 5, go, "Handle_SpecialCardCerberoDone");
@@ -66,10 +68,10 @@ namespace Host
 				Add<ANIMAL_AddCoinsPopup>(a._prefabsAddCoinsPopup, p => p._finishedEvent.AddListener(a.CrystalEarned));
 				Event(a._loadingToMainMenu, 1, go, "HandleLoadingToMainMenu_Finished");
 				a._cardsName = Data("_cardsName");
-				GameObject buttons = Runtime.Placeholder("Buttons", a._prefabsButtonsShareAndContinue.transform, typeof(Transform));
+				GameObject buttons = Child(a._prefabsButtonsShareAndContinue, "Buttons");
 				Add<ANIMAL_GameShareAndContinue>(buttons);
-				Button(buttons.transform, "Share", go, "CallShare");
-				Button(buttons.transform, "Continue", go, "CallContinue");
+				Button(buttons, "Share", go, "CallShare");
+				Button(buttons, "Continue", go, "CallContinue");
 			}));
 			Build("Loading", null, go => Add<ANIMAL_GameLoading>(go, l => l._finishedEvent.AddListener(arcade.EndLoading)));
 		}
@@ -114,12 +116,6 @@ namespace Host
 			GameObject loc = new GameObject(name);
 			loc.transform.parent = parent;
 			loc.transform.position = new Vector3(x, y, 0);
-		}
-
-		// A tk2d button whose click sends a message to the target.
-		static void Button(Transform parent, string name, GameObject target, string method)
-		{
-			Build(name, parent, go => Add<tk2dUIItem>(go, b => { b.sendMessageTarget = target; b.SendMessageOnClickMethodName = method; }));
 		}
 	}
 }

@@ -19,40 +19,18 @@ public class GameTests : GameTest
 		Wait(0.5f);
 	}
 
-	static bool Tutorial { get { return Runtime.AllObjects().Any(g => g.activeInHierarchy && g.GetComponents<ANIMAL_Tutorial>().Length > 0); } }
-
-	// Taps through the tutorial's texts: one tap shows a whole text, the next goes on.
-	void TapThroughTutorial()
-	{
-		var shell = new Host.Shell(System.IO.TextWriter.Null);
-		for (int i = 0; i < 300 && !Tutorial; i++) Wait(0.2f);
-		for (int i = 0; i < 10 && Tutorial; i++)
-		{
-			shell.Run("click Main Camera");
-			Wait(0.2f);
-		}
-	}
-
-	// The result screen of the match, once it shows.
-	ANIMAL_GameResult Result()
-	{
-		for (int i = 0; i < 600 && Find<ANIMAL_GameResult>()?.gameObject.activeInHierarchy != true; i++) Wait(0.2f);
-		return Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<ANIMAL_GameResult>()).First();
-	}
-
 	[Fact]
 	public void APracticeMatchPlaysFiveRoundsAndGoesBackToTheMainMenu()
 	{
 		Practice("0@1@2@3@4");
 		Assert.Equal("Game", Runtime.ActiveScene);
-		TapThroughTutorial();
-		ANIMAL_GameResult result = Result();
+		Assert.True(Through(() => Active("_prefabsResult(Clone)") != null, 60), "the result screen");
+		ANIMAL_GameResult result = Active("_prefabsResult(Clone)").GetComponent<ANIMAL_GameResult>();
 		int local = ANIMAL_GameData.Instance.PointsLocal, remote = ANIMAL_GameData.Instance.PointsRemote;
 		Assert.InRange(local + remote, 5, 10);
 		Assert.Equal(local + " - " + remote, result._textPoints.text);
 		Assert.Equal(local.ToString(), Find<ANIMAL_GameUI>()._pointsLocal.text);
-		TapThroughTutorial();
-		Wait(10);
+		Assert.True(Through(() => Runtime.ActiveScene == "MainMenu", 30), "back to the main menu");
 		Assert.Equal(new[] { "Game", "FakeMainMenuChartboost", "MainMenu" }, ScenesLoaded.Skip(2));
 	}
 }
