@@ -332,7 +332,7 @@ namespace UnityEngine
 		{
 			var go = new GameObject(source.name, false)
 			{
-				SceneMade = source.SceneMade, tag = source.tag, layer = source.layer, _activeSelf = source._activeSelf, _depth = source._depth
+				SceneMade = source.SceneMade, tag = source.tag, layer = source.layer, _activeSelf = source._activeSelf, _depth = source._depth, _template = source._template
 			};
 			map[source] = go;
 			map[source.transform] = go.transform;
