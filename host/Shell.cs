@@ -57,11 +57,14 @@ namespace Host
 		{
 			return go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
 		}
-		// An object by its path from a root, or by the end of its path.
+		// An object by its path from a root, or by the end of its path; PATH#N: the Nth of the objects with that path.
 		public static GameObject Find(string path, bool active)
 		{
 			var all = Runtime.AllObjects().Where(g => !active || g.activeInHierarchy).ToList();
-			GameObject go = all.FirstOrDefault(g => Path(g) == path) ?? all.FirstOrDefault(g => Path(g).EndsWith("/" + path));
+			int n, hash = path.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash); else n = 0;
+			GameObject go = n > 0 ? all.Where(g => Path(g) == path || Path(g).EndsWith("/" + path)).ElementAtOrDefault(n - 1)
+				: all.FirstOrDefault(g => Path(g) == path) ?? all.FirstOrDefault(g => Path(g).EndsWith("/" + path));
 			if (go == null) throw new HostException("no " + (active ? "active " : "") + "object " + path);
 			return go;
 		}
@@ -127,7 +130,10 @@ namespace Host
 			Frames(1);
 			Input.Pointer(ScreenPoint(to), TouchPhase.Moved);
 			from.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
-			Frames(1);
+			// On a scrollable area's content the drag scrolls it, or picks up what it began on; the pick follows the touch a frame later.
+			tk2dUIScrollableArea area = from.GetComponentInParent<tk2dUIScrollableArea>();
+			if (area != null) area.SimulateDrag(from.transform.position, to.transform.position);
+			Frames(area != null ? 2 : 1);
 			Input.Pointer(ScreenPoint(to), TouchPhase.Ended);
 			Physics.HitForThisFrame = to;
 			foreach (tk2dUIItem item in from.GetComponents<tk2dUIItem>())
