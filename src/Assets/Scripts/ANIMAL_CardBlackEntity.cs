@@ -110,7 +110,7 @@ public class ANIMAL_CardBlackEntity : ANIMAL_CardEntity
 
             tk2dSprite s = _objectAnimal.GetComponent<tk2dSprite>();
 
-            switch (_properties._type)
+            switch (properties._type)
             {
                 case ANIMAL_CardProperties.AAcard_Type.kBlack_Caos:
                     s.SetSprite("cardblack_caos");

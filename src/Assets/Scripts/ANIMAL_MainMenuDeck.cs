@@ -311,7 +311,7 @@ public class ANIMAL_MainMenuDeck : MonoBehaviour
     
 	private void HandleTutorial_OnTutorialFinished_TutorialRennaAndBlackCards()
 	{
-		_tutorial.GetComponent<ANIMAL_Tutorial>().OnTutorialFinished += HandleTutorial_OnTutorialFinished_TutorialRennaAndBlackCards;
+		_tutorial.GetComponent<ANIMAL_Tutorial>().OnTutorialFinished -= HandleTutorial_OnTutorialFinished_TutorialRennaAndBlackCards;
 
 		DestroyObject(_tutorial);
 		_tutorial = null;

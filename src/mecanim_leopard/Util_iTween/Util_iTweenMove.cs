@@ -100,6 +100,7 @@ public class Util_iTweenMove : MonoBehaviour {
 
 				if(_counter > ts)
 				{
+					_counter = 0.0f;
 					_currentNodeIndex++;
 					t = 1.0f;
 					if(_currentNodeIndex < _nodes.Count)

@@ -106,6 +106,7 @@ public class Util_iTweenMoveX : MonoBehaviour {
 
 				if(_counter > ts)
 				{
+					_counter = 0.0f;
 					_currentNodeIndex++;
 					t = 1.0f;
 

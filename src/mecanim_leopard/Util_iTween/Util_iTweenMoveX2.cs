@@ -104,6 +104,7 @@ public class Util_iTweenMoveX2 : MonoBehaviour {
 				
 				if(_counter > ts)
 				{
+					_counter = 0.0f;
 					_currentNodeIndex++;
 					t = 1.0f;
 					

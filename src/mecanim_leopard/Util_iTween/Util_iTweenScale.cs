@@ -52,9 +52,9 @@ public class Util_iTweenScale : MonoBehaviour {
 
 		if(_children)
 		{
-			for(int i=0; i<transform.childCount; i++)
+			for(int i=0; i<o.transform.childCount; i++)
 			{
-				SetScale(transform.GetChild(i).gameObject, scale);
+				SetScale(o.transform.GetChild(i).gameObject, scale);
 			}
 		}
 	}
@@ -150,6 +150,7 @@ public class Util_iTweenScale : MonoBehaviour {
 			{
 				_nodes = new List<Node>(_nodesCloned);
 				_currentNodeIndex = 0;
+				_currentNode = _nodes[0];
 				yield return new WaitForSeconds(1.0f);
 				continue;
 			}

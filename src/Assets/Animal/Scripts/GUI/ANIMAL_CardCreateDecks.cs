@@ -747,7 +747,7 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
                 {
                     return 1;
                 }
-                return 0;
+                return -1;
             });
         }
 	    else
@@ -827,7 +827,7 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 						{
 							return 1;
 						}
-						return 0;
+						return -1;
 					});
 				}
 				else
@@ -2668,9 +2668,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 			card._properties = null;
 			card._button.SetActive(false);
 			GameObject.Destroy(card._card);
+			_cardsToDelete.Remove(card._card.GetComponent<ANIMAL_CardEntity>().Properties);
+			card._card = null;
 			DumpCardsSelected();
 			SaveCardsIdSelected();
-			_cardsToDelete.Remove(card._card.GetComponent<ANIMAL_CardEntity>().Properties);
 		}
 		
 	}
@@ -2900,6 +2901,7 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			ANIMAL_Gui.Instance.AddCoins(_monayToAdd
 			                             );
+			ANIMAL_GameData.Instance.Player.Deck.RemoveCardFromDeck(_cardToDestroy.ID);
 			var card = _cardToDestroy;
 			StartCoroutine(__destroyCard(card));
 		}
@@ -2933,8 +2935,6 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		}
 		else
 		{
-			ANIMAL_GameData.Instance.Player.Deck.RemoveCardFromDeck(_cardToDestroy.ID);
-			
 			Debug.Log(www.text);
 			
 			try 
@@ -3180,6 +3180,7 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		GameObject.Destroy(_messageBox);
 		_messageBox = null;
 
+		ANIMAL_GameData.Instance.Player.Deck.RemoveCardFromDeck(_cardToDestroy.ID);
 		var card = _cardToDestroy;
 		StartCoroutine(__destroyCard(card));
 		
