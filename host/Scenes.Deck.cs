@@ -14,16 +14,16 @@ namespace Host
 			Runtime.Scenes["MainMenuDeckManagement"] = () => Deck(true);
 		}
 
-		// A tk2d button: a tap sends the method to the target.
-		public static tk2dUIItem Button(GameObject go, GameObject target, string method)
+		// A child at a place in its parent.
+		static GameObject ChildAt(GameObject parent, string name, Vector3 at)
 		{
-			return Add<tk2dUIItem>(go, b => { b.sendMessageTarget = target; b.SendMessageOnClickMethodName = method; });
-		}
-		static GameObject Child(GameObject parent, string name, Vector3 at)
-		{
-			GameObject go = Runtime.Placeholder(name, parent.transform, typeof(Transform));
+			GameObject go = Child(parent, name);
 			go.transform.localPosition = at;
 			return go;
+		}
+		static tk2dUIItem Button(GameObject go, GameObject target, string method)
+		{
+			return Wire(go, target, method).GetComponent<tk2dUIItem>();
 		}
 
 		// A card's skin prefab: the sprite its collider is touched on, the loader of its parts, the parts its card finds.
@@ -31,11 +31,11 @@ namespace Host
 		{
 			Add<tk2dSprite>(skin);
 			Add<BoxCollider2D>(skin);
-			Child(skin, "New", Vector3.zero).SetActive(false);
+			Child(skin, "New").SetActive(false);
 			foreach (string part in new[] { "animal", "background" })
-				Add<SpriteRenderer>(Child(skin, part, Vector3.zero));
-			Child(skin, "ShadowLocatorZoomOut", new Vector3(0.1f, -0.1f, 0));
-			Child(skin, "ShadowLocatorZoomIn", new Vector3(0.05f, -0.05f, 0));
+				Add<SpriteRenderer>(Child(skin, part));
+			ChildAt(skin, "ShadowLocatorZoomOut", new Vector3(0.1f, -0.1f, 0));
+			ChildAt(skin, "ShadowLocatorZoomIn", new Vector3(0.05f, -0.05f, 0));
 			Add<T>(skin, load =>
 			{
 				foreach (var f in typeof(T).GetFields().Where(f => f.Name.StartsWith("_pref_")))
@@ -45,7 +45,7 @@ namespace Host
 					if (name == "destroy" || name == "info" || name == "feeding")
 					{
 						Add<tk2dUIItem>(part);
-						Add<MeshRenderer>(Child(part, "icon", Vector3.zero));
+						Add<MeshRenderer>(Child(part, "icon"));
 					}
 				}
 			});
@@ -55,42 +55,33 @@ namespace Host
 		// A card prefab: child 0 "CardLoading" shown while the skin loads, the card script, the skin made when it is enabled.
 		public static T CardPrefab<T, TLoad>(GameObject card) where T : ANIMAL_CardEntity where TLoad : MonoBehaviour
 		{
-			Child(card, "CardLoading", Vector3.zero);
+			Child(card, "CardLoading");
 			T entity = card.AddComponent<T>();
 			Add<ANIMAL_CardCreateSkin>(card, s => CardSkin<TLoad>(s._prefabsSkin));
 			return entity;
 		}
 
-		// A tutorial prefab: its skin with the text and the hand; a tap goes on.
+		// A tutorial prefab: child 0 is the balloon with the text and the hand; a tap goes on.
 		static void Tutorial(GameObject go)
 		{
 			go.tag = "Tutorial";
-			GameObject skin = Child(go, "skin", Vector3.zero);
-			Add<tk2dTextMesh>(Child(skin, "Text", Vector3.zero));
-			Add<MeshRenderer>(Child(skin, "Hand", Vector3.zero));
+			GameObject skin = Child(go, "Skin");
+			Add<tk2dTextMesh>(Child(skin, "Text"));
+			Add<MeshRenderer>(Child(skin, "Hand"));
 			Add<ANIMAL_Tutorial>(go);
-		}
-		// Message box prefabs: OK (and NO) buttons to their methods.
-		static void MessageBox(GameObject go)
-		{
-			Add<ANIMAL_FormMessageBox>(go, m =>
-			{
-				Button(m._button.gameObject, go, "OK");
-				Button(m._buttonNo.gameObject, go, "NO");
-			});
 		}
 		static void SellMessageBox(GameObject go)
 		{
 			Add<ANIMAL_FormSellMessageBox>(go, m =>
 			{
 				MessageBox(m._prefabsMessageBox);
-				Button(m._buttonYes.gameObject, go, "OK");
-				Button(m._buttonNo.gameObject, go, "NO");
+				Wire(m._buttonYes.gameObject, go, "OK");
+				Wire(m._buttonNo.gameObject, go, "NO");
 			});
 			Add<ANIMAL_FormDoubleMessageBox>(go, m =>
 			{
-				Button(m._buttonYes.gameObject, go, "OK");
-				Button(m._buttonNo.gameObject, go, "NO");
+				Wire(m._buttonYes.gameObject, go, "OK");
+				Wire(m._buttonNo.gameObject, go, "NO");
 			});
 		}
 
@@ -105,7 +96,7 @@ namespace Host
 			GameObject loading = Build("Loading", null, Add<ANIMAL_GameLoading>);
 			GameObject deck = Build("Deck", null, go => Add<ANIMAL_DeckController>(go, d =>
 			{
-				GameObject filters = Child(go, "Filters", new Vector3(-6, 0, 0));
+				GameObject filters = ChildAt(go, "Filters", new Vector3(-6, 0, 0));
 				d._deckManagement = management;
 				d._offlineCards = Data("_cardsOffline");
 				d._camera = camera.GetComponent<Camera>();
@@ -126,8 +117,8 @@ namespace Host
 				{
 					bool animal = i < 5;
 					int n = animal ? i + 1 : i - 4;
-					GameObject slot = Child(go, (animal ? "Animal" : "Special") + n, new Vector3(animal ? -4 + 2 * i : -4 + 2 * (i - 5), animal ? 3 : 1, 0));
-					GameObject remove = Child(slot, "remove", Vector3.zero);
+					GameObject slot = ChildAt(go, (animal ? "Animal" : "Special") + n, new Vector3(animal ? -4 + 2 * i : -4 + 2 * (i - 5), animal ? 3 : 1, 0));
+					GameObject remove = Child(slot, "remove");
 					Button(remove, go, (animal ? "RemoveCardAnimal" : "RemoveCardSpecial") + n);
 					remove.SetActive(false);
 					var item = new ANIMAL_DeckController.ItemForGame { _tag = (n - 1).ToString(), _locator = slot, _button = remove };
@@ -150,9 +141,9 @@ namespace Host
 					UnityEngine.Object.Destroy(blank.gameObject);
 				}
 				m._controller = m._deckController = deck.GetComponent<ANIMAL_DeckController>();
-				m._buttons.Add(Button(Child(go, "Back", new Vector3(-7, 4, 0)), go, "OnPressBackButton"));
+				m._buttons.Add(Button(ChildAt(go, "Back", new Vector3(-7, 4, 0)), go, "OnPressBackButton"));
 				if (!management)
-					m._buttons.Add(Button(Child(go, "Play", new Vector3(7, 4, 0)), go, "OnPressToGameButton"));
+					m._buttons.Add(Button(ChildAt(go, "Play", new Vector3(7, 4, 0)), go, "OnPressToGameButton"));
 				Event(m._loadingClosing, 1, go, "OnToMainMenu");
 				Event(m._loadingClosingToDungeon, 1, go, "OnToDungeon");
 				Event(m._loadingClosingToDungeonMenu, 1, go, "OnToDungeonMenu");
@@ -163,7 +154,7 @@ namespace Host
 				Tutorial(m._prefabsTutorialRight);
 				m._prefabsPartitaCreata.tag = "MessageBoxPartitaCreata";
 				Add<ANIMAL_MessagePartitaCreata>(m._prefabsPartitaCreata);
-				Button(Child(m._prefabsPartitaCreata, "OK", Vector3.zero), m._prefabsPartitaCreata, "OnPressedOn");
+				Button(m._prefabsPartitaCreata, "OK", m._prefabsPartitaCreata, "OnPressedOn");
 			}));
 		}
 	}
