@@ -94,6 +94,8 @@ namespace Host
 			Build("Controller", null, Add<Util_Controller>);
 			Build("Gui", null, Add<ANIMAL_Gui>);
 			GameObject loading = Build("Loading", null, Add<ANIMAL_GameLoading>);
+			if (management)
+				Build("Alimentation", null, go => { Add<ANIMAL_PlayerTimerToAlimentationMangiare>(go); Add<ANIMAL_PlayerTimerToAlimentationBere>(go); });
 			GameObject deck = Build("Deck", null, go => Add<ANIMAL_DeckController>(go, d =>
 			{
 				GameObject filters = ChildAt(go, "Filters", new Vector3(-6, 0, 0));

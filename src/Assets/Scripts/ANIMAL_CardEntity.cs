@@ -966,10 +966,31 @@ public class ANIMAL_CardEntity : MonoBehaviour
 			OnDestroyCard(_properties);
 	}
 
+	// dare da mangiare e da bere: spende pane e acqua del giocatore (i timer di alimentazione pieni), la carta prende
+	// esperienza e resta ferma FEEDING_TIMER_TO_ENABLE_CARD secondi; al massimo FEEDING_COUNT volte
 	private void CallFeeding()
 	{
 		if (OnFeedinInAction != null)
 			OnFeedinInAction();
+
+		ANIMAL_GameProperties gp = ANIMAL_GameProperties.Instance;
+		if (ANIMAL_PlayerTimerToAlimentationMangiare._rapTimerToAlimentation < 1f || ANIMAL_PlayerTimerToAlimentationBere._rapTimerToAlimentation < 1f)
+			return;
+		if (_properties._feeding_count_bread >= gp._FEEDING_COUNT || ANIMAL_Feeding.Instance.GetBread(_properties.ID) >= 0f)
+			return;
+
+		ANIMAL_PlayerTimerToAlimentationMangiare.ResetTimers();
+		ANIMAL_PlayerTimerToAlimentationBere.ResetTimers();
+		ANIMAL_Feeding.Instance.AddBread(_properties.ID);
+		ANIMAL_Feeding.Instance.AddWater(_properties.ID);
+		_properties._feeding_count_bread++;
+		_properties._feeding_count_water++;
+		_properties.AddExperience(gp._FEEDING_GAIN_BREAD + gp._FEEDING_GAIN_WATER, true);
+		_currentAttack = _properties.Attack;
+		_currentDefence = _properties.Defence;
+		__updateLabels();
+		__updateProgressBar();
+		ANIMAL_ServerControl.Instance.Deck_SaveCard(_properties.ToString());
 	}
 
 	#endregion
