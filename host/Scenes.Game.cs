@@ -29,13 +29,13 @@ namespace Host
 			Build("Game", null, go => arcade = Add<ANIMAL_GameArcade>(go, a =>
 			{
 				a._testWinSpecialCard = false;
-				Card(a._defaultGameCard, typeof(ANIMAL_CardEntity), typeof(ANIMAL_CardLoadAsync));
-				Card(a._defaultGameSpecialCard, typeof(ANIMAL_CardSpecialEntity), typeof(ANIMAL_CardSpecialLoadAsync));
-				Card(a._defaultGameBlackCard, typeof(ANIMAL_CardBlackEntity), typeof(ANIMAL_CardBlackLoadAsync));
+				GameCard<ANIMAL_CardEntity, ANIMAL_CardLoadAsync>(a._defaultGameCard);
+				GameCard<ANIMAL_CardSpecialEntity, ANIMAL_CardSpecialLoadAsync>(a._defaultGameSpecialCard);
+				GameCard<ANIMAL_CardBlackEntity, ANIMAL_CardBlackLoadAsync>(a._defaultGameBlackCard);
 				if (cerbero)
 				{
 					GameObject c = Runtime.Placeholder("GameCardCerbero", go.transform, typeof(GameObject));
-					Card(c, typeof(ANIMAL_CardEntity), typeof(ANIMAL_CardLoadAsync)).GetComponent<ANIMAL_CardEntity>()._isCerbero = true;
+					GameCard<ANIMAL_CardEntity, ANIMAL_CardLoadAsync>(c)._isCerbero = true;
 					a._defaultGameCardCerbero.Add(c);
 				}
 				a._playerLocators = Locators("PlayerLocators", go.transform, -1);
@@ -55,11 +55,8 @@ namespace Host
 				});
 				Add<ANIMAL_GameResult>(a._prefabsResult);
 				MessageBox(a._prefabsMessageBox, false);
-				GameObject skin = Child(a._prefabTutorial, "Skin");
-				Child(skin, "Text").AddComponent<tk2dTextMesh>();
-				Child(skin, "Hand").AddComponent<MeshRenderer>();
-				Add<ANIMAL_Tutorial>(a._prefabTutorial);
-				Add<ANIMAL_GameWinSpecialCard>(a._prefabsWinSpecialCard, w => Card(w._prefabsTemplateCard, typeof(ANIMAL_CardSpecialEntity), typeof(ANIMAL_CardSpecialLoadAsync)));
+				Tutorial(a._prefabTutorial);
+				Add<ANIMAL_GameWinSpecialCard>(a._prefabsWinSpecialCard, w => GameCard<ANIMAL_CardSpecialEntity, ANIMAL_CardSpecialLoadAsync>(w._prefabsTemplateCard));
 				Event(a._prefabsWinSpecialCardCerbero, 5, go, "Handle_SpecialCardCerberoDone");
 				Add<tk2dSprite>(a._prefabsBlackCardSpot);
 				Add<ParticleSystem>(a._particleBlackCardNotEffect);
@@ -76,23 +73,17 @@ namespace Host
 			Build("Loading", null, go => Add<ANIMAL_GameLoading>(go, l => l._finishedEvent.AddListener(arcade.EndLoading)));
 		}
 
-		// A card prefab: the card's scripts, child 0 "CardLoading" and the "skin" that its loader fills (its buttons have a label).
-		static GameObject Card(GameObject card, Type entity, Type loader)
+		// A card of the battle: the card prefab (its skin measured by its renderer) with the battle's scripts and the animals' art.
+		static T GameCard<T, TLoad>(GameObject card) where T : ANIMAL_CardEntity where TLoad : MonoBehaviour
 		{
-			Runtime.Placeholder("CardLoading", card.transform, typeof(GameObject));
-			GameObject skin = Runtime.Placeholder("skin", card.transform, typeof(Transform));
-			skin.AddComponent<MeshRenderer>();
-			skin.AddComponent<tk2dSprite>();
-			Component l = skin.AddComponent(loader);
-			foreach (string button in new[] { "_pref_destroy", "_pref_info" })
-				if (loader.GetField(button)?.GetValue(l) is GameObject b) Runtime.Placeholder("label", b.transform, typeof(MeshRenderer));
-			ANIMAL_CardEntity e = (ANIMAL_CardEntity)card.AddComponent(entity);
-			e._spritesAnimal = CardArt(5);
-			e._backgrounds = CardArt(6);
+			T entity = CardPrefab<T, TLoad>(card);
+			card.GetComponent<ANIMAL_CardCreateSkin>()._prefabsSkin.AddComponent<MeshRenderer>();
+			entity._spritesAnimal = CardArt(5);
+			entity._backgrounds = CardArt(6);
 			card.AddComponent<ANIMAL_CardWrapperEntity>();
 			card.AddComponent<ANIMAL_CardAnimations>();
 			card.AddComponent<ANIMAL_CardVibration>().enabled = false;
-			return card;
+			return entity;
 		}
 
 		// The card prefab's art, a blank sprite for each animal (field 5) or background (field 6) file named in the card catalogues.
