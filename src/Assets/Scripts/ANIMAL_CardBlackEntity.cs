@@ -564,7 +564,7 @@ public class ANIMAL_CardBlackEntity : ANIMAL_CardEntity
 		{		
 			t += Time.deltaTime * _fxSpeed;
 			
-			if (t > 1) 
+			if (t >= 1) 
 			{
 				t = 1;
 

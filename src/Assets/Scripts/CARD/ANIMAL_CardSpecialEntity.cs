@@ -514,7 +514,7 @@ public class ANIMAL_CardSpecialEntity : ANIMAL_CardEntity
         {
             t += Time.deltaTime * this._fxSpeed;
 
-            if (t > 1f)
+            if (t >= 1f)
             {
                 t = 1f;
 
