@@ -6,17 +6,57 @@ using Xunit;
 public class GameTests : GameTest
 {
 	// As the deck screen does for a practice match: the chosen offline cards, the match made, then FakeGame.
-	void Practice(string cards)
+	// A test may give the offline cards to choose from, and the one offline card the opponent's five are drawn from.
+	void Practice(string cards, string[] offline = null, string opponent = null)
 	{
 		Host.Scenes.Start();
 		Wait(0.5f);
 		ANIMAL_GameData.OFFLINE = true;
+		ANIMAL_ServerCommands commands = ANIMAL_ServerControl.Instance.GetComponent<ANIMAL_ServerCommands>();
+		if (offline != null) commands._cardsOffline = new TextAsset(string.Join("\n", offline));
 		ANIMAL_GameData.Instance.MatchCardsId = cards;
 		ANIMAL_ServerControl.Instance.Game_CreateMatch("-1", "-1", "-2", cards);
 		Wait(0.1f);
+		if (opponent != null) commands._cardsOffline = new TextAsset(opponent);
 		ANIMAL_GameData.Instance.MatchId = -1;
 		UnityEngine.SceneManagement.SceneManager.LoadScene("FakeGame");
 		Wait(0.5f);
+	}
+
+	// A card string: id, type code, attack and defence (its power), no experience.
+	static string Card(int id, string type, int power, string gender = "m")
+	{
+		return "@" + id + "@" + gender + "@1001@" + type + "@lion@savana@" + power + "@" + power + "@0@1.0@1.0@1.0@0@0@0@0@0@1";
+	}
+	// Each fighter's round, win or draw (kSuccessed) or loss (kFailed), once the match is over.
+	ANIMAL_CardEntity.Result[] Rounds()
+	{
+		Assert.True(Through(() => Active("_prefabsResult(Clone)") != null, 90), "the result screen");
+		return Find<ANIMAL_GameArcade>().transform.Find("CARDS/PLAYER").Cast<Transform>().Take(5).Select(t => t.GetComponent<ANIMAL_CardEntity>().result).ToArray();
+	}
+	const ANIMAL_CardEntity.Result W = ANIMAL_CardEntity.Result.kSuccessed, L = ANIMAL_CardEntity.Result.kFailed;
+
+	// Five fighters of distinct types (no helpers of their own) against five of the same type (power 10), whose
+	// neighbours help: the next one always, the previous one if it won, each taking 5 from the local card.
+	[Fact]
+	public void RoundsGoToTheStrongerCardAfterTheHelpersAndTheMostPointsWin()
+	{
+		Practice("0@1@2@3@4", new[] { Card(1, "l", 30), Card(2, "a", 15), Card(3, "w", 30), Card(4, "f", 1), Card(5, "i", 16) }, Card(9, "p", 10));
+		Assert.Equal(new[] { W, W, W, L, W }, Rounds());
+		Assert.Equal(4, ANIMAL_GameData.Instance.PointsLocal);	// three rounds won, one drawn (15 - 5 = 10): a point each
+		Assert.Equal(2, ANIMAL_GameData.Instance.PointsRemote);
+		Assert.Equal("4 - 2", Active("_prefabsResult(Clone)").GetComponent<ANIMAL_GameResult>()._textPoints.text);
+	}
+
+	// Forza gives the strongest card the black card's power; a water special gives its power to the water card.
+	[Fact]
+	public void ABlackForzaAndASpecialCardTurnLostRoundsIntoWins()
+	{
+		Practice("0@1@2@3@4@5@6", new[] { Card(1, "l", 9), Card(2, "a", 1), Card(3, "w", 8), Card(4, "f", 1), Card(5, "i", 8),
+			Card(6, "w2", 20, "s"), Card(7, "bkfz", 20, "b") }, Card(9, "p", 10));
+		Assert.Equal(new[] { W, L, W, L, L }, Rounds());
+		Assert.Equal(2, ANIMAL_GameData.Instance.PointsLocal);
+		Assert.Equal(3, ANIMAL_GameData.Instance.PointsRemote);
 	}
 
 	[Fact]
