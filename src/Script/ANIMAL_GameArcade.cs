@@ -315,7 +315,7 @@ public class ANIMAL_GameArcade : MonoBehaviour {
                         count = UnityEngine.Random.Range(0, 4 - count);
                         for (int ii = 0; ii < count; ii++)
                         {
-                            int r = UnityEngine.Random.Range(0, cartaNere.Count - 1);
+                            int r = UnityEngine.Random.Range(0, cartaNere.Count);
                             _opponentPropertiesCards.Add(cartaNere[r]);
                         }
                     }
@@ -384,7 +384,7 @@ public class ANIMAL_GameArcade : MonoBehaviour {
                             count = UnityEngine.Random.Range(0, 4 - count);
                             for (int ii = 0; ii < count; ii++)
                             {
-                                int r = UnityEngine.Random.Range(0, cartaNere.Count - 1);
+                                int r = UnityEngine.Random.Range(0, cartaNere.Count);
                                 _opponentPropertiesCards.Add(cartaNere[r]);
                             }
                         }
@@ -577,7 +577,7 @@ public class ANIMAL_GameArcade : MonoBehaviour {
         }
         else
         {
-            DebugConsole.LogError("+ Error create opponent cards!");
+            DebugConsole.LogError("+ Error create player cards!");
             _state = State.kErrorPlayerCards;
         }
     }
@@ -714,8 +714,8 @@ public class ANIMAL_GameArcade : MonoBehaviour {
             }
             else
             {
-                cardEntity.SetPriority((_playerPropertiesCards.Count - index) * 10);
-                cardEntity.OriginalPriority = (_playerPropertiesCards.Count - index) * 10;
+                cardEntity.SetPriority((_opponentPropertiesCards.Count - index) * 10);
+                cardEntity.OriginalPriority = (_opponentPropertiesCards.Count - index) * 10;
                 cardEntity.OriginalScale = cardEntity.transform.localScale;
             }
 
@@ -1801,7 +1801,7 @@ public class ANIMAL_GameArcade : MonoBehaviour {
     void CallShare()
     {
         string[] array = _cardsName.text.Split(new char[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
-        int index = UnityEngine.Random.Range(0, array.Length - 1);
+        int index = UnityEngine.Random.Range(0, array.Length);
 
         string file = array[index];
         file = file.Substring(1);
@@ -1964,6 +1964,9 @@ public class ANIMAL_GameArcade : MonoBehaviour {
 
         _opponentCards[0] = g1;
         _opponentCards[2] = g;
+        ANIMAL_CardProperties p0 = _opponentPropertiesCards[0];
+        _opponentPropertiesCards[0] = _opponentPropertiesCards[2];
+        _opponentPropertiesCards[2] = p0;
 
         StartCoroutine(__switchCards(g, g1));
 
@@ -1976,6 +1979,9 @@ public class ANIMAL_GameArcade : MonoBehaviour {
 
         _opponentCards[1] = g1;
         _opponentCards[4] = g;
+        ANIMAL_CardProperties p1 = _opponentPropertiesCards[1];
+        _opponentPropertiesCards[1] = _opponentPropertiesCards[4];
+        _opponentPropertiesCards[4] = p1;
 
         StartCoroutine(__switchCards(g, g1));
 
@@ -2009,6 +2015,9 @@ public class ANIMAL_GameArcade : MonoBehaviour {
 
         _playerCards[0] = g1;
         _playerCards[2] = g;
+        ANIMAL_CardProperties p0 = _playerPropertiesCards[0];
+        _playerPropertiesCards[0] = _playerPropertiesCards[2];
+        _playerPropertiesCards[2] = p0;
 
         StartCoroutine(__switchCards(g, g1));
 
@@ -2021,6 +2030,9 @@ public class ANIMAL_GameArcade : MonoBehaviour {
 
         _playerCards[1] = g1;
         _playerCards[4] = g;
+        ANIMAL_CardProperties p1 = _playerPropertiesCards[1];
+        _playerPropertiesCards[1] = _playerPropertiesCards[4];
+        _playerPropertiesCards[4] = p1;
 
         StartCoroutine(__switchCards(g, g1));
 
@@ -2117,7 +2129,7 @@ public class ANIMAL_GameArcade : MonoBehaviour {
             _currentBlackCard.GetComponent<ANIMAL_CardBlackEntity>().StartCardEffectToGameCard(g, g.GetComponent<ANIMAL_CardEntity>().GetPositionPower());
 
             string file = g.GetComponent<ANIMAL_CardEntity>().Properties._fileAnimal;
-            if (_currentCardRemote.GetComponent<ANIMAL_CardEntity>()._isCerbero || file == "renna")
+            if (g.GetComponent<ANIMAL_CardEntity>()._isCerbero || file == "renna")
             {
                 GameObject p = Instantiate(_particleBlackCardNotEffect);
                 p.transform.position = g.transform.position;
@@ -3465,7 +3477,7 @@ public class ANIMAL_GameArcade : MonoBehaviour {
                     break;
                 }
 
-                if (_currentCardLocal.GetComponent<ANIMAL_CardEntity>().IsAction)
+                if (_currentCardRemote.GetComponent<ANIMAL_CardEntity>().IsAction)
                 {
                     break;
                 }
@@ -3851,6 +3863,7 @@ public class ANIMAL_GameArcade : MonoBehaviour {
                     Util_AudioManager.Play("OttieniPunto");
 
                     ANIMAL_GameUI.Instance.AddDrawPoints();
+                    GameObject.FindWithTag("GameBlackBackground").GetComponent<ANIMAL_GameBlackBackground>().Hide();
                     
 					_state = State.kActionCardReturnToPack;
 					_waiting = 0.5f;

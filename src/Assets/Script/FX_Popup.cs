@@ -88,7 +88,7 @@ public class FX_Popup : MonoBehaviour {
             float alpha = ( _life / _totalLife );
 
             Color tc = _textMesh.color;
-            tc.a = _life;
+            tc.a = alpha;
             _textMesh.color = tc;
 
             _textMeshShadow.color = new Color( 0.0f, 0.0f, 0.0f, alpha * 0.25f );
