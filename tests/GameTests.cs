@@ -59,6 +59,25 @@ public class GameTests : GameTest
 		Assert.Equal(3, ANIMAL_GameData.Instance.PointsRemote);
 	}
 
+	// Every fifth match, a win by four points or more is offered for sharing when the player is signed in to Facebook.
+	[Fact]
+	public void AWideWinIsSharedOnFacebookThenTheGameGoesBackToTheMainMenu()
+	{
+		Practice("0@1@2@3@4", new[] { Card(1, "l", 50), Card(2, "a", 50), Card(3, "w", 50), Card(4, "f", 50), Card(5, "i", 50) }, Card(9, "p", 10));
+		PlayerPrefs.SetInt("__facebook_count", 5);
+		Facebook.Unity.FB.LogInWithPublishPermissions();
+		try
+		{
+			Assert.True(Through(() => Active("Buttons/Share") != null, 120), "the share and continue buttons");
+			Assert.Equal(5, ANIMAL_GameData.Instance.PointsLocal);
+			Cmd("click Buttons/Share");
+			Assert.False(Active("Buttons/Share").GetComponent<tk2dUIItem>().enabled);
+			Assert.True(WaitFor(() => Runtime.ActiveScene == "MainMenu", 10), "back to the main menu once shared");
+			Assert.Equal(0, PlayerPrefs.GetInt("__facebook_count"));
+		}
+		finally { Facebook.Unity.FB.LogOut(); }
+	}
+
 	[Fact]
 	public void APracticeMatchPlaysFiveRoundsAndGoesBackToTheMainMenu()
 	{
