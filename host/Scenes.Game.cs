@@ -56,7 +56,16 @@ namespace Host
 				Add<ANIMAL_GameResult>(a._prefabsResult);
 				MessageBox(a._prefabsMessageBox, false);
 				Tutorial(a._prefabTutorial);
-				Add<ANIMAL_GameWinSpecialCard>(a._prefabsWinSpecialCard, w => GameCard<ANIMAL_CardSpecialEntity, ANIMAL_CardSpecialLoadAsync>(w._prefabsTemplateCard));
+				Add<ANIMAL_GameWinSpecialCard>(a._prefabsWinSpecialCard, w =>
+				{
+					// the won card: an authored special card, its skin already holding its parts (no loader)
+					Child(w._prefabsTemplateCard, "CardLoading");
+					GameObject skin = Child(w._prefabsTemplateCard, "skin");
+					skin.AddComponent<tk2dSprite>();
+					foreach (string button in new[] { "info", "destroy" })
+						Child(Child(skin, button), "icon").AddComponent<MeshRenderer>();
+					Add<ANIMAL_CardSpecialEntity>(w._prefabsTemplateCard);
+				});
 				Event(a._prefabsWinSpecialCardCerbero, 5, go, "Handle_SpecialCardCerberoDone");
 				Add<tk2dSprite>(a._prefabsBlackCardSpot);
 				Add<ParticleSystem>(a._particleBlackCardNotEffect);

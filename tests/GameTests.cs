@@ -109,7 +109,7 @@ public class GameTests : GameTest
 	}
 
 	[Fact]
-	public void AnOnlineMatchPlaysToItsEndIsSavedAndClosedOnTheServerAndGoesBackToTheHall()
+	public void AnOnlineMatchWonIsSavedAndClosedOnTheServerPaysCoinsExperienceAndASpecialCardAndGoesBackToTheHall()
 	{
 		ReachHall("alice");
 		ANIMAL_GameData data = ANIMAL_GameData.Instance;
@@ -121,7 +121,16 @@ public class GameTests : GameTest
 		data.IdPlayerRemote = luigi;
 		UnityEngine.SceneManagement.SceneManager.LoadScene("FakeMainMenuDeck");
 		Assert.True(Through(() => Active("Menu/Play") != null, 10), "the deck screen");
-		int[] fighters = data.Player.Deck.Cards().Where(c => (int)c._type < 7).Take(5).Select(c => c.ID).ToArray();
+		ANIMAL_CardProperties[] chosen = data.Player.Deck.Cards().Where(c => (int)c._type < 7).Take(5).ToArray();
+		foreach (ANIMAL_CardProperties c in chosen)	// trained far beyond Luigi's cards: a sure win
+		{
+			c._attack = c._defence = 90;
+			ANIMAL_ServerControl.Instance.Deck_SaveCard(c.ToString());
+		}
+		Wait(0.5f);
+		int[] fighters = chosen.Select(c => c.ID).ToArray();
+		int deckSize = data.Player.Deck.Count;
+		PlayerPrefs.SetInt("_special", 10);	// the eleventh match won brings a special card
 		var exp = fighters.ToDictionary(id => id, id => Exp(me, id));
 		data.MatchCardsId = string.Concat(fighters.Select(id => "@" + id));
 		string match = null;
@@ -136,14 +145,17 @@ public class GameTests : GameTest
 		int coins = ANIMAL_BazarUserMonay._coins;
 		Assert.True(Through(() => Active("_prefabsResult(Clone)") != null, 90), "the result screen");
 		int local = data.PointsLocal, remote = data.PointsRemote;
-		Assert.Equal(local + " - " + remote, Active("_prefabsResult(Clone)").GetComponent<ANIMAL_GameResult>()._textPoints.text);
+		Assert.Equal("5 - 0", Active("_prefabsResult(Clone)").GetComponent<ANIMAL_GameResult>()._textPoints.text);
 		Assert.Equal("Luigi", data.PlayerRemoteName);
+		Assert.True(Through(() => Active("_prefabsWinSpecialCard(Clone)") != null, 60), "the special card won");
+		Assert.True(WaitFor(() => data.Player.Deck.Count == deckSize + 1, 5), "the special card joins the deck");
 		Assert.True(Through(() => Active("_avatarsLocators") != null, 90), "back to the hall");
 		string closed = Post(ANIMAL_Urls.kMatchFilter, "user_id", me.ToString(), "filter", "-2", "count", "10");
 		Assert.Contains("match_id=\"" + match + "\"", closed);
 		Assert.Contains("player1_score=\"" + local + "\" ", closed);
 		Assert.Contains("player2_score=\"" + remote + "\"", closed);
-		Assert.True(ANIMAL_BazarUserMonay._coins > coins, "coins credited");
+		Assert.Equal(coins + 20, ANIMAL_BazarUserMonay._coins);	// COINS_WIN_VS_PLAYER
+		Assert.Equal(0, PlayerPrefs.GetInt("_special"));
 		Assert.Equal(ANIMAL_BazarUserMonay._coins.ToString(), Post(ANIMAL_Urls.kCoinsGet, "user_id", me.ToString()).Trim());
 		Assert.All(fighters, id => Assert.True(Exp(me, id) > exp[id], "experience saved for card " + id));
 	}
