@@ -38,7 +38,7 @@ public class ANIMAL_MainMenuCredits : MonoBehaviour
         Color color;
         float scale;
         string text = Util_Texts.getText(_codeCredits, out color, out scale);
-        if (text.Contains("- NO TEXT FOUND -"))
+        if (text.Contains("No text n."))
             return false;
         
         GameObject t = (GameObject)GameObject.Instantiate(_templateTextCredits);
@@ -94,7 +94,7 @@ public class ANIMAL_MainMenuCredits : MonoBehaviour
                     if (OnFinished != null)
                         OnFinished();
 
-                    _enable = true;
+                    _enable = false;
 					for (int i = 0; i < _objects.Count; i++) 
 					{
 						Destroy(_objects[i]);
@@ -103,12 +103,12 @@ public class ANIMAL_MainMenuCredits : MonoBehaviour
 				}
 			}
 
-			if (Input.GetMouseButtonUp(0))
+			if (_enable && Input.GetMouseButtonUp(0))
 			{
                 if (OnFinished != null)
                     OnFinished();
                 
-                _enable = true;
+                _enable = false;
 				for (int i = 0; i < _objects.Count; i++) 
 				{
 					Destroy(_objects[i]);
