@@ -150,7 +150,7 @@ public class ANIMAL_FilterButton : MonoBehaviour {
 		}
 		
 		
-		if (_buttonFilterAvatarSearch == sender){
+		if (_buttonFilterAvatarSearch.gameObject == sender.gameObject){
 			if (OnFilterButtonSearch!=null)
 				OnFilterButtonSearch();
 
