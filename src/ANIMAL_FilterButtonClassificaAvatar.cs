@@ -36,6 +36,7 @@ public class ANIMAL_FilterButtonClassificaAvatar : MonoBehaviour
             _data._online   = value._online;
             _data._gold     = value._gold;
             _data._version  = value._version;
+            _data._isBot    = value._isBot;
             
             _user.text = _data._name;
             _info.text = value._challenge_win.ToString();

@@ -53,7 +53,7 @@ public class ANIMAL_FilterButtonMatchClosed : MonoBehaviour
             {
                 _result.text = Util_Texts.getText(20007); //draw
 
-                _result.color = new Color(200, 200, 200);
+                _result.color = new Color(200 / 255f, 200 / 255f, 200 / 255f);
             }
 
             else
@@ -62,12 +62,12 @@ public class ANIMAL_FilterButtonMatchClosed : MonoBehaviour
                 if (s1 > s2)
                 {
                     _result.text = Util_Texts.getText(20008); //win
-                    _result.color = new Color(255, 255, 0);
+                    _result.color = new Color(1, 1, 0);
                 }
                 else
                 {
                     _result.text = Util_Texts.getText(20009); //lose
-                    _result.color = new Color(255, 0, 0);
+                    _result.color = new Color(1, 0, 0);
                 }
             }
 
@@ -77,13 +77,13 @@ public class ANIMAL_FilterButtonMatchClosed : MonoBehaviour
                 if (s1 > s2)
                 {
                     _result.text = Util_Texts.getText(20009); //lose
-                    _result.color = new Color(255, 0, 0);
+                    _result.color = new Color(1, 0, 0);
                 }
                 
                 else
                 {
                     _result.text = Util_Texts.getText(20008); //win
-                    _result.color = new Color(255, 255, 0);
+                    _result.color = new Color(1, 1, 0);
                 }
             }
 

@@ -511,8 +511,9 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
 	private IEnumerator __deleteAccount()
 	{
 		string url = ANIMAL_Urls.kDeleteAccount;
+		int id = ANIMAL_GameData.Instance.Player.GetID();
 		WWWForm form = new WWWForm();
-		form.AddField("user_id", ANIMAL_GameData.Instance.Player.GetID().ToString());
+		form.AddField("user_id", id.ToString());
 		WWW www = new WWW(url, form);
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error))
@@ -525,7 +526,7 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
 			Debug.Log(www.text);
 		}
 		
-		Util_File.UseTag(ANIMAL_GameData.Instance.Player.GetID().ToString());
+		Util_File.UseTag(id.ToString());
 		List<string> files = Util_File.DumpFiles();
 		foreach (string s in files)
 		{
@@ -537,8 +538,8 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
 
 	private void HandleMessageQuestion_EraseConfirmOnOK()
 	{
-		this._messageBox.GetComponent<ANIMAL_FormMessageBox>().OnOK -= new ANIMAL_FormMessageBox.DelegateButtonOK(this.HandleMessageQuestion_EraseOnOK);
-		this._messageBox.GetComponent<ANIMAL_FormMessageBox>().OnNO -= new ANIMAL_FormMessageBox.DelegateButtonNO(this.HandleMessageQuestion_EraseOnNO);
+		this._messageBox.GetComponent<ANIMAL_FormMessageBox>().OnOK -= new ANIMAL_FormMessageBox.DelegateButtonOK(this.HandleMessageQuestion_EraseConfirmOnOK);
+		this._messageBox.GetComponent<ANIMAL_FormMessageBox>().OnNO -= new ANIMAL_FormMessageBox.DelegateButtonNO(this.HandleMessageQuestion_EraseConfirmOnNO);
 		UnityEngine.Object.Destroy(this._messageBox);
 		this._messageBox = null;
 		Debug.LogWarning("*** Cancellare ACCOUNT " + ANIMAL_GameData.Instance.Player.GetID().ToString());
@@ -549,8 +550,8 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
 
 	private void HandleMessageQuestion_EraseConfirmOnNO()
 	{
-		this._messageBox.GetComponent<ANIMAL_FormMessageBox>().OnOK -= new ANIMAL_FormMessageBox.DelegateButtonOK(this.HandleMessageQuestion_EraseOnOK);
-		this._messageBox.GetComponent<ANIMAL_FormMessageBox>().OnNO -= new ANIMAL_FormMessageBox.DelegateButtonNO(this.HandleMessageQuestion_EraseOnNO);
+		this._messageBox.GetComponent<ANIMAL_FormMessageBox>().OnOK -= new ANIMAL_FormMessageBox.DelegateButtonOK(this.HandleMessageQuestion_EraseConfirmOnOK);
+		this._messageBox.GetComponent<ANIMAL_FormMessageBox>().OnNO -= new ANIMAL_FormMessageBox.DelegateButtonNO(this.HandleMessageQuestion_EraseConfirmOnNO);
 		UnityEngine.Object.Destroy(this._messageBox);
 		this._messageBox = null;
 		this.Enable();

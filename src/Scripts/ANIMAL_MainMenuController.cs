@@ -174,7 +174,7 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
     {
         if(_messageBox != null)
         {
-            _messageBox.GetComponent<ANIMAL_FormMessageBox>().OnOK -= HandleServer_MessagePlayerHaveChallengeOK;
+            _messageBox.GetComponent<ANIMAL_FormMessageBox>().OnOK -= HandleMessageBox_CheckVersion;
             Destroy(_messageBox);
             _messageBox = null;
         }

@@ -123,7 +123,7 @@ public class ANIMAL_Classifica : MonoBehaviour {
 	
 	public void Enable()
 	{
-		_attendere.GetComponent<Renderer>().enabled = true;
+		_attendere.GetComponent<Renderer>().enabled = false;
 		_info.GetComponent<Renderer>().enabled = true;
 		_buttonExit.enabled = true;
 		_enable = true;

@@ -163,7 +163,7 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
         if (_avatars.Count == 0)
             return;
         
-        int index = Random.Range(0, _avatars.Count-1);
+        int index = Random.Range(0, _avatars.Count);
         GameObject avatar = _avatars[index];
         
         if (avatar != null)

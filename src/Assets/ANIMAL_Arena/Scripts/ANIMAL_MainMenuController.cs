@@ -453,10 +453,10 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
         avatarObject.SetActive(false);
         avatarObject.GetComponent<ANIMAL_Avatar>().SetData(data);
 
-        Transform _locator = _avatarsLocators.transform.GetChild(UnityEngine.Random.Range(0, _avatarsLocators.transform.childCount - 1));
+        Transform _locator = _avatarsLocators.transform.GetChild(UnityEngine.Random.Range(0, _avatarsLocators.transform.childCount));
         while (_locator.childCount != 0)
         {
-            _locator = _avatarsLocators.transform.GetChild(UnityEngine.Random.Range(0, _avatarsLocators.transform.childCount - 1));
+            _locator = _avatarsLocators.transform.GetChild(UnityEngine.Random.Range(0, _avatarsLocators.transform.childCount));
             yield return new WaitForEndOfFrame();
         }
 

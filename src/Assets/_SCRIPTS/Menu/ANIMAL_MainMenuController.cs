@@ -647,14 +647,14 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
     #region FACEBOOK
     private void EnableFacebookButtonON()
     {
-        _buttonFacebookLogout.SetActive(false);
-        _buttonFacebookLogin.SetActive(true);
+        _buttonFacebookLogout.SetActive(true);
+        _buttonFacebookLogin.SetActive(false);
     }
 
     private void EnableFacebookButtonOFF()
     {
-        _buttonFacebookLogout.SetActive(true);
-        _buttonFacebookLogin.SetActive(false);
+        _buttonFacebookLogout.SetActive(false);
+        _buttonFacebookLogin.SetActive(true);
     }
 
     private void HandleFacebook_OnError()

@@ -32,6 +32,7 @@ public class ANIMAL_FilterButtonChallengeAvatar : MonoBehaviour {
 			_data._online = value._online;
 			_data._gold = value._gold;
 			_data._version = value._version;
+			_data._isBot = value._isBot;
 			
 			_user.text = _data._name;
 			_info.text = "V" + value._challenge_win.ToString() + " - P" + value._challenge_draw.ToString() + " - S" + value._challenge_lose.ToString() + " - G" + ( value._challenge_win + value._challenge_lose + value._challenge_draw).ToString();
