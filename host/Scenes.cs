@@ -103,6 +103,7 @@ namespace Host
 			}));
 			Build("BadWords", null, go => Add<ANIMAL_BadWords>(go, b => b._badwordsText = Data("badwords")));
 			Build("Feeding", null, Add<ANIMAL_Feeding>);
+			Build("Facebook", null, go => { Add<ANIMAL_Facebook>(go); Add<Util_DontDestroyGameObject>(go); });
 			Build("Logos", null, go =>
 			{
 				Add<ANIMAL_Logos>(go, l =>
