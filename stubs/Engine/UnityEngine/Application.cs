@@ -25,7 +25,7 @@ namespace UnityEngine
 		}
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static bool Quitting { get; private set; }
+		public static bool Quitting { get; internal set; }
 
 		public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }

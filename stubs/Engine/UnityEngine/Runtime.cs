@@ -241,6 +241,7 @@ namespace UnityEngine
 			_toDestroy.Clear();
 			_pendingScene = null;
 			ActiveScene = "";
+			Application.Quitting = false;
 			Frames = 0;
 			Time.Reset();
 			PlayerPrefs.Reload();
