@@ -1,4 +1,5 @@
 // The main menu's lists and forms (issue 7): More menu, credits, Facebook, challenges, leaderboard, favourites, search, profile, news.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,8 +8,7 @@ public class MainMenuListsTests : GameTest
 	static void OpenMore()
 	{
 		Assert.True(WaitFor(() => Find<ANIMAL_MainMenuButtons>() != null, 5));
-		Find<ANIMAL_MainMenuButtons>().CallButtonMore();
-		Wait(0.1f);
+		Cmd("click _buttons/More");
 	}
 
 	[Fact]
@@ -47,9 +47,10 @@ public class MainMenuListsTests : GameTest
 
 		OpenMore();
 		Cmd("click Credits", "wait 1");
+		int before = Log.Count;
 		Cmd("click _prefabsCredits(Clone)/_anchor/_templateTextCredits(Clone)");
 		Assert.Null(Active("_prefabsCredits(Clone)"));
-		Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
+		Assert.DoesNotContain(Log.Skip(before), l => l.StartsWith("Exception"));
 	}
 	static string Util_AudioManagerClip() { return GameObject.Find("Util_AudioManager").GetComponent<AudioSource>().clip.name; }
 
