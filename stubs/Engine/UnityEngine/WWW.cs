@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.WWW and WWWForm: a real HTTP request (POST with form fields, else GET), done when constructed.
+// Stand-in for UnityEngine.WWW and WWWForm: a real HTTP request (POST with form fields, else GET), made when constructed;
+// it reports done from the next frame on (as yield return www resumes then), so a script that polls isDone sees it arrive later too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,8 +24,9 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1; } }
+		readonly int _frame = Runtime.Frames;
+		public bool isDone { get { return Runtime.Frames > _frame; } }
+		public float progress { get { return isDone ? 1 : 0; } }
 		public byte[] bytes { get { return _bytes; } }
 		public string text { get { return Decode(_bytes); } }
 		public Texture2D texture
