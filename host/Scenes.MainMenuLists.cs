@@ -36,6 +36,7 @@ namespace Host
 			Profile(c._prefabsAvatarProfile, c._prefabsDialogMessageBox);
 			Add<ANIMAL_News>(c._prefabsNews, n => Button(n.gameObject, "Exit", n.gameObject, "OnExit"));
 			Add<ANIMAL_Notifica>(c._newsObject, n => n._buttonNotice = c._buttonNotice);
+			Wire(c._buttons.transform.Find("Favorites").gameObject, c._buttons, "CallButtonFavorite");	// the bar's method has no 's'
 			Wire(c._buttonNotice, c._buttons, "CallButtonNotice");
 			Wire(c._buttonFacebookLogin, c.gameObject, "CallFacebookLogin");
 			Wire(c._buttonFacebookLogout, c.gameObject, "CallFacebookLogout");
