@@ -83,3 +83,100 @@ public class MainMenuListsTests : GameTest
 		Assert.NotNull(Active("Facebook/_facebookOff"));
 	}
 }
+
+public class MainMenuListsHallTests : GameTest
+{
+	// A request to the game server as another client makes it; the reply's text.
+	static string Post(string script, params string[] fields)
+	{
+		WWWForm form = new WWWForm();
+		for (int i = 0; i < fields.Length; i += 2) form.AddField(fields[i], fields[i + 1]);
+		return new WWW(ANIMAL_Urls.kServerPath + script, form).text;
+	}
+	// Another player registers (and stays offline); his id.
+	static int Player(string name)
+	{
+		Post("register.php", "username", name, "password", "secret1", "secret_question", "1", "secret_answer", "x", "version", "1.5");
+		string found = Post("avatar_search.php", "username", name, "version", "1.5");
+		return int.Parse(System.Xml.Linq.XDocument.Parse(found).Descendants("player").First().Attribute("player_id").Value);
+	}
+	// A new match of the first player against the second, with two cards of the first's deck; its id.
+	static string Challenge(int from, int to)
+	{
+		string reply = Post("match.php", "params", "-1;" + from + ";" + to + ";" + TwoCards(from));
+		return System.Xml.Linq.XDocument.Parse(reply).Descendants("match").First().Attribute("id").Value;
+	}
+	static string TwoCards(int player)
+	{
+		var cards = System.Xml.Linq.XDocument.Parse(Post("deck.php", "user_id", player.ToString(), "version", "1.5")).Descendants("card").Take(2);
+		return string.Concat(cards.Select(c => "@" + c.Attribute("id").Value));
+	}
+	static int Me { get { return ANIMAL_GameData.Instance.Player.GetID(); } }
+	static string Shown(string path) { return Active(path).GetComponent<tk2dTextMesh>().text; }
+	const string Rows = "_prefabsChallenge(Clone)/_content/container/";
+
+	[Fact]
+	public void TheChallengesListShowsEachFilter()
+	{
+		ReachHall();
+		int rob = Player("rob"), cleo = Player("cleo");
+		Challenge(rob, Me);
+		Challenge(Me, cleo);
+		Challenge(Me, 1);	// Luigi, a bot: he accepts at once
+		string closed = Challenge(Me, 3);
+		Post("match_result.php", "match_id", closed, "user_id1", Me.ToString(), "points1", "30", "points2", "20");
+		Post("match_close.php", "match_id", closed, "user_id", Me.ToString());
+
+		Cmd("click _buttons/VS", "click _buttonFilterInAttesa", "wait 0.5");
+		Assert.Equal("rob", Shown(Rows + "_prefabsChallengeRecordPartiteAccetta(Clone)/Skin/User1"));
+		Assert.Equal("cleo", Shown("_prefabsChallengeRecordPartiteInAttesa(Clone)/Skin/User2"));
+		Cmd("click _buttonFilterInCorso", "wait 0.5");
+		Assert.Equal("Luigi", Shown(Rows + "_prefabsChallengeRecordPartiteInCorso(Clone)/Skin/User2"));
+		Assert.Null(Active("_prefabsChallengeRecordPartiteAccetta(Clone)"));
+		Cmd("click _buttonFilterCompletate", "wait 0.5");
+		Assert.Equal("Marco", Shown("_prefabsChallengeRecordPartiteChiuso(Clone)/Skin/User2"));
+		Assert.Equal(Util_Texts.getText(20008), Shown("_prefabsChallengeRecordPartiteChiuso(Clone)/Skin/Result"));
+		Assert.Equal(new Color(1, 1, 0), Active("_prefabsChallengeRecordPartiteChiuso(Clone)/Skin/Result").GetComponent<tk2dTextMesh>().color);
+
+		Cmd("click _buttonFilterAvatars", "wait 0.5");
+		Assert.Equal(4, Active("_prefabsChallenge(Clone)/_content/container").GetComponentsInChildren<ANIMAL_FilterButtonChallengeAvatar>().Length);	// the bots, online
+		Cmd("click _buttonFilterAvatarsAll", "wait 0.5");
+		Assert.Equal(6, Active("_prefabsChallenge(Clone)/_content/container").GetComponentsInChildren<ANIMAL_FilterButtonChallengeAvatar>().Length);
+		Cmd("click _buttonFilterAvatarsOffline", "wait 0.5");
+		Assert.Equal(new[] { "cleo", "rob" }, Active("_prefabsChallenge(Clone)/_content/container").GetComponentsInChildren<ANIMAL_FilterButtonChallengeAvatar>()
+			.Select(r => r.transform.Find("Skin/Name").GetComponent<tk2dTextMesh>().text).OrderBy(n => n));
+	}
+
+	[Fact]
+	public void AWaitingMatchIsRemovedAfterTheQuestion()
+	{
+		ReachHall();
+		int rob = Player("rob");
+		Challenge(rob, Me);
+		Cmd("click _buttons/VS", "click _buttonFilterInAttesa", "wait 0.5", "click _prefabsChallengeRecordPartiteAccetta(Clone)/Skin/Remove");
+		Assert.Equal(Util_Texts.getText(20033) + "\nrob VS tester?", Shown("_prefabsDialogMessageQuestion(Clone)/_text"));
+		Cmd("click _prefabsDialogMessageQuestion(Clone)/_button", "wait 0.5");
+		Assert.Null(Active("_prefabsChallengeRecordPartiteAccetta(Clone)"));
+		Assert.Equal(Util_Texts.getText(20004), Shown("_prefabsChallenge(Clone)/_info"));
+		Assert.True(Active("_buttonFilterInAttesa").GetComponent<tk2dUIToggleButton>().IsOn);
+		Assert.Contains("<matches></matches>", Post("match_filter.php", "user_id", rob.ToString(), "filter", "0", "count", "50"));
+	}
+
+	// Play a match in progress, accept a challenge, ask for a rematch: each row's button loads its scene with the match.
+	[Theory]
+	[InlineData("_buttonFilterInCorso", "_prefabsChallengeRecordPartiteInCorso(Clone)", "FakeGame", false)]
+	[InlineData("_buttonFilterInAttesa", "_prefabsChallengeRecordPartiteAccetta(Clone)", "FakeMainMenuDeck", false)]
+	[InlineData("_buttonFilterCompletate", "_prefabsChallengeRecordPartiteChiuso(Clone)", "FakeMainMenuDeck", true)]
+	public void ARowsButtonLoadsItsScene(string filter, string row, string scene, bool rematch)
+	{
+		ReachHall();
+		int rob = Player("rob");
+		string match = Challenge(rob, Me);
+		if (filter != "_buttonFilterInAttesa") Post("match.php", "params", match + ";" + TwoCards(Me));	// accepted
+		if (rematch) Post("match_close.php", "match_id", match, "user_id", Me.ToString());
+		Cmd("click _buttons/VS", "click " + filter, "wait 0.5", "click " + row + "/Skin/Button");
+		Assert.True(WaitFor(() => ScenesLoaded.Contains(scene), 5));
+		Assert.Equal(rob, ANIMAL_GameData.Instance.IdPlayerRemote);
+		Assert.Equal(rematch ? -1 : int.Parse(match), ANIMAL_GameData.Instance.MatchId);
+	}
+}
