@@ -179,4 +179,54 @@ public class MainMenuListsHallTests : GameTest
 		Assert.Equal(rob, ANIMAL_GameData.Instance.IdPlayerRemote);
 		Assert.Equal(rematch ? -1 : int.Parse(match), ANIMAL_GameData.Instance.MatchId);
 	}
+
+	[Fact]
+	public void TheLeaderboardShowsTheTopHundredAndTheOwnRowWhenRankedPastThem()
+	{
+		for (int i = 0; i < 100; i++) Post("register.php", "username", "p" + i, "password", "secret1", "secret_question", "1", "secret_answer", "x", "version", "1.5");
+		ReachHall();
+		Cmd("click _buttons/Leaderboard", "wait 0.5");
+		ANIMAL_FilterButtonClassificaAvatar[] rows = Active("_prefabsClassifica(Clone)/_content/container").GetComponentsInChildren<ANIMAL_FilterButtonClassificaAvatar>();
+		Assert.Equal(101, rows.Length);
+		Assert.Equal("Giulia", rows[0].Data._name);	// the most wins
+		Assert.Equal("1. ", rows[0].transform.Find("Skin/Position").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal("tester", rows[100].Data._name);
+		Assert.Equal(Color.yellow, rows[100].transform.Find("Skin/Name").GetComponent<tk2dTextMesh>().color);
+		Assert.False(rows[100].transform.Find("Skin/Button").gameObject.activeSelf);
+		Assert.Equal(Util_Texts.getText(20132) + " 105", Shown("_prefabsClassifica(Clone)/_rank"));
+		Cmd("click _prefabsClassifica(Clone)/_buttonExit");
+		Assert.Null(Active("_prefabsClassifica(Clone)"));
+		Assert.True(Find<ANIMAL_MainMenuButtons>().Enable);
+	}
+
+	[Fact]
+	public void AFavouriteIsAddedWithTheStarAndRemovedAfterTheQuestion()
+	{
+		ReachHall();
+		Cmd("click _buttons/VS", "click _buttonFilterAvatars", "wait 0.5");
+		Assert.Equal("Giulia", Shown("_prefabsChallengeAvatars(Clone)/Skin/Name"));
+		Cmd("click _prefabsChallengeAvatars(Clone)/favourite/_starOff", "wait 0.5", "click _prefabsChallenge(Clone)/_buttonExit", "wait 1");
+		Cmd("click _buttons/Favorites");
+		Assert.True(Through(() => Active("_buttonFilterPreferiti") != null, 5));
+		Cmd("click _buttonFilterPreferiti", "wait 0.5");
+		Assert.Equal("Giulia", Shown("_prefabsFavoriteForm(Clone)/_content/container/_prefabsChallengeAvatars(Clone)/Skin/Name"));
+		Assert.Null(Active("_prefabsChallengeAvatars(Clone)/favourite/_starOff"));
+		Cmd("click _prefabsChallengeAvatars(Clone)/favourite/_starOn", "click _prefabsDialogMessageQuestion(Clone)/_button", "wait 0.5");
+		Assert.NotNull(Active("_prefabsChallengeAvatars(Clone)/favourite/_starOff"));
+		Cmd("click _buttonFilterCerca", "click _buttonFilterPreferiti", "wait 0.5");
+		Assert.Equal(Util_Texts.getText(20004), Shown("_prefabsFavoriteForm(Clone)/_info"));
+	}
+
+	[Fact]
+	public void APlayerIsSearchedByName()
+	{
+		ReachHall();
+		Cmd("click _buttons/VS", "click _buttonFilterAvatars", "wait 0.5", "click _buttonFilterAvatarSearch");
+		Cmd("type _prefabsSearch(Clone)/_text anna", "click _prefabsSearch(Clone)/Search", "wait 0.5");
+		Assert.Single(Active("_prefabsChallenge(Clone)/_content/container").GetComponentsInChildren<ANIMAL_FilterButtonChallengeAvatar>());
+		Assert.Equal("Anna", Shown("_prefabsChallengeAvatars(Clone)/Skin/Name"));
+		Cmd("click _buttonFilterAvatarSearch", "type _prefabsSearch(Clone)/_text nobody", "click _prefabsSearch(Clone)/Search", "wait 0.5");
+		Assert.Null(Active("_prefabsChallengeAvatars(Clone)"));
+		Assert.Equal(Util_Texts.getText(20004), Shown("_prefabsChallenge(Clone)/_info"));
+	}
 }
