@@ -229,4 +229,62 @@ public class MainMenuListsHallTests : GameTest
 		Assert.Null(Active("_prefabsChallengeAvatars(Clone)"));
 		Assert.Equal(Util_Texts.getText(20004), Shown("_prefabsChallenge(Clone)/_info"));
 	}
+
+	// Log out from the hall, then log in again through the start dialog's login form.
+	static void LogOutAndIn(string name, string password)
+	{
+		Cmd("click _buttons/_buttonLogout", "click _prefabsDialogMessageBox(Clone)/_button", "click _prefabsMainMenu(Clone)/Login", "wait 0.5");
+		Cmd("type _prefabsDialogLogin(Clone)/_username " + name, "type _prefabsDialogLogin(Clone)/_password " + password, "click ButtonLogin", "wait 2");
+	}
+
+	[Fact]
+	public void TheAvatarEditorSavesToTheServerAndTheChangeIsSeenAfterANewLogin()
+	{
+		ReachHall();
+		Cmd("click _buttons/Profile");
+		Assert.Equal("tester", Shown("_prefabsAvatarProfile(Clone)/_name"));
+		Assert.Equal(Me.ToString(), Shown("_prefabsAvatarProfile(Clone)/ID"));
+		foreach (string b in new[] { "Capelli", "Volto", "Corpo", "Gambe", "Extra", "Colore", "Femmina", "Save" })
+			Cmd("click _prefabsAvatarProfile(Clone)/" + b);
+		Cmd("wait 0.5", "click _prefabsAvatarProfile(Clone)/Exit", "wait 1");
+		Assert.Null(Active("_prefabsAvatarProfile(Clone)"));
+
+		LogOutAndIn("tester", "secret1");
+		Assert.True(Through(() => ANIMAL_GameData.Instance.Player.Properties != null && ANIMAL_GameData.Instance.Player.Properties._avatar._grender == 2, 10));
+		Cmd("click _buttons/Profile", "wait 0.2");
+		ANIMAL_AvatarCharacterSetup avatar = Active("_prefabsAvatarProfile(Clone)").GetComponent<ANIMAL_AvatarProfile>()._avatar;
+		Assert.Equal(new[] { "capelli2", "volto2", "corpo2", "gambe2", "extra2", "character2", "braccio2" },
+			new[] { avatar._capelli, avatar._volto, avatar._corpo, avatar._gambe, avatar._extra, avatar._character, avatar._braccio }.Select(x => x.SpriteName));
+		Assert.Same(avatar.collectionFemale, avatar._capelli.Collection);
+	}
+
+	[Fact]
+	public void TheAccountIsDeletedAfterTwoConfirmationsAndLoggingInAgainFails()
+	{
+		ReachHall();
+		string id = Me.ToString();
+		Util_File.UseTag(id);	// a file the dungeon keeps for the player
+		Util_File file = Util_File.OpenWrite("_dungeonarena.bin");
+		file.Write(1);
+		file.Close(true);
+		Util_File.UseTag("");
+		Cmd("click _buttons/Profile", "click _prefabsAvatarProfile(Clone)/Erase");
+		Assert.Equal(Util_Texts.getText(20025), Shown("_prefabsDialogMessageQuestion(Clone)/_text"));
+		Cmd("click _prefabsDialogMessageQuestion(Clone)/_button");
+		Assert.Equal(Util_Texts.getText(20023), Shown("_prefabsDialogMessageQuestion(Clone)/_text"));
+		Cmd("click _prefabsDialogMessageQuestion(Clone)/_button", "wait 0.5");
+		Assert.Equal(Util_Texts.getText(20027), Shown("_prefabsDialogMessageBox(Clone)/_text"));
+		Assert.Null(AccountId("tester"));
+		Util_File.UseTag(id);
+		Assert.False(Util_File.Exists("_dungeonarena.bin", true), "the deleted player's files are wiped");
+		Util_File.UseTag("");
+
+		LogOutAndIn("tester", "secret1");
+		Assert.Null(ANIMAL_GameData.Instance.Player.Properties);
+		Assert.Equal(Util_Texts.getText(20017), Shown("_prefabsDialogMessageBox(Clone)/_caption"));
+	}
+	static string AccountId(string name)
+	{
+		return System.Xml.Linq.XDocument.Parse(Post("avatar_search.php", "username", name, "version", "1.5")).Descendants("player").FirstOrDefault()?.Attribute("player_id").Value;
+	}
 }
