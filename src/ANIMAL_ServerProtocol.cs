@@ -1123,7 +1123,7 @@ public class ANIMAL_ServerProtocol
 					}
 					else
 					{
-						return null;
+						return result;
 					}
 				}
 				return result;
@@ -1174,7 +1174,7 @@ public class ANIMAL_ServerProtocol
 					}
 					else
 					{
-						return null;
+						return result;
 					}
 				}
 				return result;
@@ -1225,7 +1225,7 @@ public class ANIMAL_ServerProtocol
 					}
 					else
 					{
-						return null;
+						return result;
 					}
 				}
 				return result;
@@ -1276,7 +1276,7 @@ public class ANIMAL_ServerProtocol
 					}
 					else
 					{
-						return null;
+						return result;
 					}
 				}
 				return result;
@@ -1327,7 +1327,7 @@ public class ANIMAL_ServerProtocol
 					}
 				}
 			}
-			return null;
+			return result;
 		}
 		
 		DebugConsole.LogError ("Error close match");

@@ -379,7 +379,6 @@ public class ANIMAL_ServerCommands : MonoBehaviour
 		{
 			DebugConsole.LogError( www.error );
 			ANIMAL_ServerCallback.CallCreateMatchError( www.error );
-			ANIMAL_ServerCallback.CallCreateMatchStartGame("-2");
 		}
 		else
 		{
@@ -469,7 +468,7 @@ public class ANIMAL_ServerCommands : MonoBehaviour
 		if ( !string.IsNullOrEmpty(www.error) )
 		{
 			DebugConsole.LogError( www.error );
-			ANIMAL_ServerCallback.CallLoginError( www.error );
+			ANIMAL_ServerCallback.CallGetInfoBattleError( www.error );
 		}
 		else
 		{
@@ -540,7 +539,7 @@ public class ANIMAL_ServerCommands : MonoBehaviour
 			ANIMAL_ServerProtocol.RESULT result = ANIMAL_ServerProtocol.Parse_CommandGameGetCards( www.text );
 			if ( result._gameCards==null)
 			{
-				ANIMAL_ServerCallback.CallGameBattleDownloadedLocalCardsError(result._xml._error);			
+				ANIMAL_ServerCallback.CallGameBattleDownloadedLocalCardsError(ANIMAL_ServerProtocol.ReturnStringError(result._error._id));			
 			}
 			else if ( result._xml!=null )
 			{
@@ -681,7 +680,7 @@ public class ANIMAL_ServerCommands : MonoBehaviour
 			ANIMAL_ServerProtocol.RESULT result = ANIMAL_ServerProtocol.Parse_CommandGameGetCards( www.text );
 			if ( result._gameCards==null)
 			{
-				ANIMAL_ServerCallback.CallGameBattleDownloadedRemoteCardsError(result._xml._error);			
+				ANIMAL_ServerCallback.CallGameBattleDownloadedRemoteCardsError(ANIMAL_ServerProtocol.ReturnStringError(result._error._id));			
 			}
 			else if ( result._xml!=null )
 			{
@@ -729,7 +728,7 @@ public class ANIMAL_ServerCommands : MonoBehaviour
 			ANIMAL_ServerProtocol.RESULT result = ANIMAL_ServerProtocol.Parse_CommandGameSaveResult( www.text );
 			if ( result._gameResult==null)
 			{
-				ANIMAL_ServerCallback.CallSaveResultMatchError(result._xml._error);			
+				ANIMAL_ServerCallback.CallSaveResultMatchError(ANIMAL_ServerProtocol.ReturnStringError(result._error._id));			
 			}
 			else if ( result._error._id < 0 )
 			{
@@ -770,7 +769,7 @@ public class ANIMAL_ServerCommands : MonoBehaviour
 			ANIMAL_ServerProtocol.RESULT result = ANIMAL_ServerProtocol.Parse_CommandGameSpecialCard( www.text );
 			if ( result._specialCard==null)
 			{
-				ANIMAL_ServerCallback.CallGameGetSpecialCardError(result._xml._error);			
+				ANIMAL_ServerCallback.CallGameGetSpecialCardError(ANIMAL_ServerProtocol.ReturnStringError(result._error._id));			
 			}
 			else if ( result._error._id < 0 )
 			{
@@ -811,7 +810,7 @@ public class ANIMAL_ServerCommands : MonoBehaviour
 			ANIMAL_ServerProtocol.RESULT result = ANIMAL_ServerProtocol.Parse_CommandGameBlackCard( www.text );
 			if ( result._blackCard==null)
 			{
-				ANIMAL_ServerCallback.CallGameGetBlackCardError(result._xml._error);			
+				ANIMAL_ServerCallback.CallGameGetBlackCardError(ANIMAL_ServerProtocol.ReturnStringError(result._error._id));			
 			}
 			else if ( result._error._id < 0 )
 			{
@@ -860,7 +859,7 @@ public class ANIMAL_ServerCommands : MonoBehaviour
 			ANIMAL_ServerProtocol.RESULT result = ANIMAL_ServerProtocol.Parse_CommandGameAnimalCard( www.text );
 			if ( result._animalCard==null)
 			{
-				ANIMAL_ServerCallback.CallGameGetAnimalCardError(result._xml._error);			
+				ANIMAL_ServerCallback.CallGameGetAnimalCardError(ANIMAL_ServerProtocol.ReturnStringError(result._error._id));			
 			}
 			else if ( result._error._id < 0 )
 			{
@@ -901,7 +900,7 @@ public class ANIMAL_ServerCommands : MonoBehaviour
 			ANIMAL_ServerProtocol.RESULT result = ANIMAL_ServerProtocol.Parse_CommandGameCloseMatch( www.text );
 			if ( result._closeMatch==null)
 			{
-				ANIMAL_ServerCallback.CallCloseMatchError(result._xml._error);			
+				ANIMAL_ServerCallback.CallCloseMatchError(ANIMAL_ServerProtocol.ReturnStringError(result._error._id));			
 			}
 			else if ( result._error._id < 0 )
 			{
