@@ -142,4 +142,19 @@ public class ServerTests : GameTest
 		Wait(0.3f);
 		Assert.Equal(new[] { "info error", "match error" }, Heard.Skip(2).Select(h => h.Split(':')[0]));
 	}
+
+	[Fact]
+	public void ACardSaveThatFailedIsResentForThePlayerItWasFor()
+	{
+		Join("mario");
+		Server.Stop();
+		Control.Deck_SaveCard(1, "@100001@m@1001@l@lion@savana@10@8@9@1.0@1.0@1.0@5@5@0@0@0");	// the bot Luigi's card, as a battle saves it
+		Wait(0.3f);
+		Server.Start(Server.Port);
+		ANIMAL_SafeSaveCards.Restore();	// back on line
+		Wait(0.3f);
+		FiveCards();
+		Assert.Contains("saved", Heard);
+		Assert.Null(Data.Player.Deck.GetCardByID(100001));
+	}
 }

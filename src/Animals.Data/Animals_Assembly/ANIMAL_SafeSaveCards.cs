@@ -5,7 +5,7 @@ public class ANIMAL_SafeSaveCards
 {
     public static void Restore()
     {
-        List<string> cards = new List<string>();
+        List<string[]> cards = new List<string[]>();
         int count = PlayerPrefs.GetInt("ANIMAL_future_save_count");
         if (count > 0)
         {
@@ -16,7 +16,7 @@ public class ANIMAL_SafeSaveCards
 
                 char[] splitterServerArgs = { ';' };
                 string[] args = cardArgs.Split(splitterServerArgs, System.StringSplitOptions.RemoveEmptyEntries);
-                cards.Add(args[1]);
+                cards.Add(args);
 
                 PlayerPrefs.DeleteKey(key);
             }
@@ -24,9 +24,9 @@ public class ANIMAL_SafeSaveCards
         PlayerPrefs.SetInt("ANIMAL_future_save_count", 0);
         PlayerPrefs.Save();
 
-        foreach (string c in cards)
+        foreach (string[] c in cards)
         {
-            ANIMAL_ServerControl.Instance.Deck_SaveCard(c);
+            ANIMAL_ServerControl.Instance.Deck_SaveCard(int.Parse(c[0]), c[1]);
         }
     }
 
