@@ -76,8 +76,8 @@ public class ANIMAL_FormLogin : MonoBehaviour {
 
 	void OnEnable () {
 		if (_rememberMe>0) {
-			_textUser = PlayerPrefs.GetString(_identifierPlayerPrefs+"_user");
-			_textPassword = PlayerPrefs.GetString(_identifierPlayerPrefs+"_pass");
+			_textUser = PlayerPrefs.GetString("_user");
+			_textPassword = PlayerPrefs.GetString("_pass");
 			
 			if (_textUser.Length > 0) {
 				_username.Text = _textUser;
