@@ -71,19 +71,36 @@ public abstract class GameTest : IDisposable
 	// question that ends the new-challenge check, so the hall's buttons are on. Tutorials are tapped through.
 	protected void ReachHall(string name = "tester", string password = "secret1", bool rememberMe = false)
 	{
+		StartDialog();
+		Cmd("click _prefabsMainMenu(Clone)/Register", "type _prefabsDialogRegister/_username " + name, "type _prefabsDialogRegister/_password " + password,
+			"type _prefabsDialogRegister/_rispostaSegreta answer", "click _buttonRegiter");
+		Assert.True(Through(() => Active("_prefabsDialogLogin(Clone)/ButtonLogin") != null, 10), "the login dialog after registering");
+		LogIn(name, password, rememberMe);
+	}
+	// The program's start up to the start dialog (log in, register, exit), the administrator message closed.
+	protected static void StartDialog()
+	{
 		ANIMAL_GameData.FromOS = true;	// as the program starts (an earlier test's run in this process cleared it)
 		Host.Scenes.Start();
 		Assert.True(Through(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10), "the administrator message");
 		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
 		Assert.True(Through(() => Active("_prefabsMainMenu(Clone)/Register") != null, 10), "the start dialog");
-		Cmd("click _prefabsMainMenu(Clone)/Register", "type _prefabsDialogRegister/_username " + name, "type _prefabsDialogRegister/_password " + password,
-			"type _prefabsDialogRegister/_rispostaSegreta answer", "click _buttonRegiter");
-		Assert.True(Through(() => Active("_prefabsDialogLogin(Clone)/ButtonLogin") != null, 10), "the login dialog after registering");
+	}
+	// In the login dialog: logs in and waits until the hall is filled (see ReachHall).
+	protected static void LogIn(string name, string password, bool rememberMe = false)
+	{
 		Cmd("type _prefabsDialogLogin(Clone)/_username " + name, "type _prefabsDialogLogin(Clone)/_password " + password);
 		if (rememberMe) Cmd("click _prefabsDialogLogin(Clone)/_ricordami");
 		Cmd("click ButtonLogin");
-		Assert.True(Through(() => Active("_prefabsDialogMessageBoxFacebook(Clone)") != null, 20), "the hall filled");
-		Cmd("send _prefabsDialogMessageBoxFacebook(Clone) NO", "wait 1");
+		HallFilled();
+	}
+	protected static void HallFilled()
+	{
+		Assert.True(Through(() => Active("_avatarsLocators/Locator0") != null && Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>().Length > 0
+			&& Active("_prefabsAttendere(Clone)") == null, 20), "the hall filled");
+		if (Through(() => Active("_prefabsDialogMessageBoxFacebook(Clone)") != null, 2))
+			Cmd("send _prefabsDialogMessageBoxFacebook(Clone) NO");
+		Cmd("wait 1");
 	}
 	// Game time runs, tutorials are tapped through and the daily reward is closed, until the condition holds.
 	protected static bool Through(Func<bool> condition, float seconds)
