@@ -35,4 +35,57 @@ public class HallTests : GameTest
 		Assert.Equal("0/100", Active("_prefabsBlackCardsCounter/Label").GetComponent<tk2dTextMesh>().text);
 		Assert.True(Find<ANIMAL_MainMenuButtons>().Enable);
 	}
+
+	[Fact]
+	public void RememberMeLogsInAtTheNextStart()
+	{
+		ReachHall("keeper", rememberMe: true);
+		Runtime.ApplicationQuit();
+		Runtime.Reset();
+		StartDialogOrHall();
+		Assert.Equal("keeper", ANIMAL_GameData.Instance.Player.GetName());
+		Assert.Null(Active("_prefabsDialogLogin(Clone)"));
+	}
+	void StartDialogOrHall()
+	{
+		ANIMAL_GameData.FromOS = true;
+		Host.Scenes.Start();
+		Assert.True(Through(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10));
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
+		HallFilled();
+	}
+
+	[Fact]
+	public void LogOutThenLogInWithAnEmptyThenAWrongThenTheRightPassword()
+	{
+		ReachHall("walker");
+		Cmd("click _buttons/_buttonLogout");
+		Assert.Equal(Util_Texts.getText(20027), Box());
+		Assert.Equal("", PlayerPrefs.GetString("_user"));
+		Assert.Empty(Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click _prefabsMainMenu(Clone)/Login", "wait 0.5");
+		Cmd("type _prefabsDialogLogin(Clone)/_username walker", "click ButtonLogin");
+		Assert.Equal(Util_Texts.getText(11), Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "type _prefabsDialogLogin(Clone)/_password wrong", "click ButtonLogin", "wait 0.5");
+		Assert.Equal(Util_Texts.getText(51), Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
+		LogIn("walker", "secret1");
+		Assert.Equal("walker", ANIMAL_GameData.Instance.Player.GetName());
+	}
+	static string Box() { return Active("_prefabsDialogMessageBox(Clone)").GetComponent<ANIMAL_FormMessageBox>()._text.text; }
+
+	[Fact]
+	public void RegisteringRefusesAnEmptyFieldABadWordAndATakenName()
+	{
+		StartDialog();
+		Cmd("click _prefabsMainMenu(Clone)/Register", "click _buttonRegiter");
+		Assert.Equal("Completare tutti i campi!", Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "type _prefabsDialogRegister/_username supidiot", "type _prefabsDialogRegister/_password secret1",
+			"type _prefabsDialogRegister/_rispostaSegreta rex", "click _buttonRegiter");
+		Assert.Equal("Parole non consentite dentro username!", Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "type _prefabsDialogRegister/_username Luigi", "click _buttonRegiter", "wait 0.5");
+		Assert.Equal(Util_Texts.getText(48), Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "type _prefabsDialogRegister/_username Mario", "click _buttonRegiter");
+		Assert.True(Through(() => Active("_prefabsDialogLogin(Clone)/ButtonLogin") != null, 10));
+	}
 }
