@@ -72,10 +72,15 @@ public abstract class GameTest : IDisposable
 	protected void ReachHall(string name = "tester", string password = "secret1", bool rememberMe = false)
 	{
 		StartDialog();
+		Register(name, password);
+		LogIn(name, password, rememberMe);
+	}
+	// From the start dialog: registers a new user (secret answer "answer") and waits for the login dialog.
+	protected static void Register(string name, string password)
+	{
 		Cmd("click _prefabsMainMenu(Clone)/Register", "type _prefabsDialogRegister/_username " + name, "type _prefabsDialogRegister/_password " + password,
 			"type _prefabsDialogRegister/_rispostaSegreta answer", "click _buttonRegiter");
 		Assert.True(Through(() => Active("_prefabsDialogLogin(Clone)/ButtonLogin") != null, 10), "the login dialog after registering");
-		LogIn(name, password, rememberMe);
 	}
 	// The program's start up to the start dialog (log in, register, exit), the administrator message closed.
 	protected static void StartDialog()

@@ -88,4 +88,17 @@ public class HallTests : GameTest
 		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "type _prefabsDialogRegister/_username Mario", "click _buttonRegiter");
 		Assert.True(Through(() => Active("_prefabsDialogLogin(Clone)/ButtonLogin") != null, 10));
 	}
+
+	[Fact]
+	public void ARecoveredPasswordIsShownOnlyForTheRightSecretAnswer()
+	{
+		StartDialog();
+		Register("forgetful", "secret1");
+		Cmd("type _prefabsDialogLogin(Clone)/_username forgetful", "click ButtonRecoverPassword", "wait 0.5");
+		Assert.Equal(ANIMAL_FormRegister._sercretQuestion[0], Active("_prefabsRecoverPassword(Clone)/_domanda").GetComponent<tk2dTextMesh>().text);
+		Cmd("type _prefabsRecoverPassword(Clone)/_risposta wrong", "click _prefabsRecoverPassword(Clone)/ButtonOK");
+		Assert.Equal(Util_Texts.getText(20020), Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click ButtonRecoverPassword", "wait 0.5", "type _prefabsRecoverPassword(Clone)/_risposta ANSWER", "click _prefabsRecoverPassword(Clone)/ButtonOK");
+		Assert.Equal("secret1", Box());
+	}
 }
