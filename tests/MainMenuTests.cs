@@ -101,4 +101,32 @@ public class HallTests : GameTest
 		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click ButtonRecoverPassword", "wait 0.5", "type _prefabsRecoverPassword(Clone)/_risposta ANSWER", "click _prefabsRecoverPassword(Clone)/ButtonOK");
 		Assert.Equal("secret1", Box());
 	}
+
+	[Fact]
+	public void ChallengingAHallAvatarChecksItsVersionThenLoadsTheDeckScene()
+	{
+		StartDialog();
+		Register("older", "secret1");
+		Cmd("click ButtonRegister");
+		Find<ANIMAL_GameVersion>()._version = 2.0f;	// this player's game is newer than the one "older" registered with
+		Register("newer", "secret1");
+		LogIn("newer", "secret1");
+		TapAvatar("older");
+		Assert.Equal("older", Active("_prefabsInfoCharacter(Clone)/_name").GetComponent<tk2dTextMesh>().text);
+		Cmd("click _prefabsInfoCharacter(Clone)/Challenge");
+		Assert.Equal(Util_Texts.getText(20016), Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click _prefabsInfoCharacter(Clone)/Exit", "wait 1");
+		TapAvatar("Luigi");	// a bot: any version
+		Cmd("click _prefabsInfoCharacter(Clone)/Challenge");
+		Assert.True(WaitFor(() => ScenesLoaded.Contains("FakeMainMenuDeck"), 5));
+		Assert.Equal(-1, ANIMAL_GameData.Instance.MatchId);
+		Assert.Equal(1, ANIMAL_GameData.Instance.IdPlayerRemote);
+	}
+	// A tap on a hall avatar: the first touch marks it, the second presses it; its profile loads.
+	static void TapAvatar(string name)
+	{
+		ANIMAL_Avatar avatar = Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>().First(a => a.Data._name == name);
+		string path = Host.Shell.Path(avatar.gameObject);
+		Cmd("click " + path, "click " + path, "wait 0.5");
+	}
 }
