@@ -129,4 +129,17 @@ public class HallTests : GameTest
 		string path = Host.Shell.Path(avatar.gameObject);
 		Cmd("click " + path, "click " + path, "wait 0.5");
 	}
+
+	[Fact]
+	public void WhenTheServerIsLostTheHallGoesBackToTheStartAndWhenFoundTheUserLogsInAgain()
+	{
+		ReachHall("roamer");
+		Server.Stop();
+		Assert.True(Through(() => Active("Wifi/_off") != null && Active("_prefabsMainMenu(Clone)/Login") != null, 10), "offline: the start dialog");
+		Server.Start(Server.Port);
+		Assert.True(WaitFor(() => Active("Wifi/_on") != null, 5), "online again");
+		Cmd("click _prefabsMainMenu(Clone)/Login", "wait 0.5");
+		LogIn("roamer", "secret1");
+		Assert.Equal("roamer", ANIMAL_GameData.Instance.Player.GetName());
+	}
 }
