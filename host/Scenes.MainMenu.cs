@@ -135,6 +135,10 @@ namespace Host
 				Button(panel, "OK", daily, "DeatroyAll");
 			});
 
+			// the black card won when the bar is full: it turns over in the child "Card"
+			Child(c._blackCardsWin, "Card");
+			Add<ANIMAL_WinBlackCard>(c._blackCardsWin);
+
 			Add<ANIMAL_CheckNewChallenge>(c._newChallengeController);
 			Add<ANIMAL_MenuUpdateWifi>(Child(c.gameObject, "Wifi"));
 			Add<ANIMAL_MessageAlertChangedVersion>(c._prefabsDialogMessageAlertChangedVersion);
