@@ -82,11 +82,18 @@ public abstract class GameTest : IDisposable
 			"type _prefabsDialogRegister/_rispostaSegreta answer", "click _buttonRegiter");
 		Assert.True(Through(() => Active("_prefabsDialogLogin(Clone)/ButtonLogin") != null, 10), "the login dialog after registering");
 	}
+	// The program's start, with the game's statics as a new process has them (an earlier test's run changed them).
+	protected static void StartProgram()
+	{
+		ANIMAL_GameData.FromOS = true;
+		foreach (string once in new[] { "_daily", "_checkAlertMessage", "_thereAreIncompatibleCard" })
+			typeof(ANIMAL_MainMenuController).GetField(once, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		Host.Scenes.Start();
+	}
 	// The program's start up to the start dialog (log in, register, exit), the administrator message closed.
 	protected static void StartDialog()
 	{
-		ANIMAL_GameData.FromOS = true;	// as the program starts (an earlier test's run in this process cleared it)
-		Host.Scenes.Start();
+		StartProgram();
 		Assert.True(Through(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10), "the administrator message");
 		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
 		Assert.True(Through(() => Active("_prefabsMainMenu(Clone)/Register") != null, 10), "the start dialog");
@@ -107,13 +114,16 @@ public abstract class GameTest : IDisposable
 			Cmd("send _prefabsDialogMessageBoxFacebook(Clone) NO");
 		Cmd("wait 1");
 	}
-	// Game time runs, tutorials are tapped through and the daily reward is closed, until the condition holds.
+	// Game time runs, tutorials are tapped through and the daily reward is closed once given, until the condition holds.
 	protected static bool Through(Func<bool> condition, float seconds)
 	{
 		return WaitFor(() =>
 		{
 			if (Active("Skin/Hand") != null) Cmd("click Skin/Hand", "wait 0.1");
-			if (Active("_prefabsDaily(Clone)/Panel/OK") != null) Cmd("click _prefabsDaily(Clone)/Panel/OK");
+			GameObject daily = Active("_prefabsDaily(Clone)");
+			if (daily != null && (daily.GetComponent<ANIMAL_RewardFidelity>()._rocks.Any(r => r.transform.GetChild(0).gameObject.activeSelf)
+				|| daily.GetComponent<ANIMAL_RewardFidelity>()._noRewardMessage.activeSelf))
+				Cmd("click _prefabsDaily(Clone)/Panel/OK");
 			return condition();
 		}, seconds);
 	}

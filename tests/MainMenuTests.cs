@@ -8,8 +8,7 @@ public class MainMenuTests : GameTest
 	[Fact]
 	public void StartUpShowsTheAdministratorMessageThenTheFirstTutorialThenTheStartDialog()
 	{
-		ANIMAL_GameData.FromOS = true;
-		Host.Scenes.Start();
+		StartProgram();
 		Assert.True(WaitFor(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10));
 		Assert.Equal("Welcome to Animal Action!", Active("_prefabsDialogMessageBox(Clone)").GetComponent<ANIMAL_FormMessageBox>()._text.text);
 		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
@@ -33,6 +32,8 @@ public class HallTests : GameTest
 		Assert.Contains(hall, a => a.Data._name == "Luigi");
 		Assert.Equal(12, ANIMAL_GameData.Instance.Player.Deck.Count);
 		Assert.Equal("0/100", Active("_prefabsBlackCardsCounter/Label").GetComponent<tk2dTextMesh>().text);
+		GameObject daily = Runtime.AllObjects().First(g => g.name == "_prefabsDaily(Clone)");
+		Assert.True(daily.GetComponent<ANIMAL_RewardFidelity>()._rocks[0].transform.Find("Reward").gameObject.activeSelf, "the first day's reward");
 		Assert.True(Find<ANIMAL_MainMenuButtons>().Enable);
 	}
 
@@ -42,14 +43,13 @@ public class HallTests : GameTest
 		ReachHall("keeper", rememberMe: true);
 		Runtime.ApplicationQuit();
 		Runtime.Reset();
-		StartDialogOrHall();
+		StartAgainToTheHall();
 		Assert.Equal("keeper", ANIMAL_GameData.Instance.Player.GetName());
 		Assert.Null(Active("_prefabsDialogLogin(Clone)"));
 	}
-	void StartDialogOrHall()
+	void StartAgainToTheHall()
 	{
-		ANIMAL_GameData.FromOS = true;
-		Host.Scenes.Start();
+		StartProgram();
 		Assert.True(Through(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10));
 		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
 		HallFilled();
