@@ -71,7 +71,7 @@ namespace Host
 			GameObject bar = c._buttons;
 			bar.SetActive(true);
 			foreach (string b in new[] { "Deck", "CreateGame", "AcceptChallenge", "VS", "Shop", "Profile", "Training", "Reload", "More", "NewCard", "Leaderboard", "Favorites", "BlackCounter" })
-				Label(Button(bar, b, bar, "CallButton" + b), -1, b);
+				Label(Button(bar, b, bar, b == "Favorites" ? "CallButtonFavorite" : "CallButton" + b), -1, b);
 			c._buttonLogout.transform.SetParent(bar.transform);
 			Label(Wire(c._buttonLogout, bar, "CallButtonLogout"), 20026);
 
