@@ -106,6 +106,8 @@ public abstract class GameTest : IDisposable
 		Cmd("click ButtonLogin");
 		HallFilled();
 	}
+	// Waits until the hall is filled (its avatars placed, the wait overlay gone), then answers no to the Facebook question
+	// that follows the new-challenge check the first time.
 	protected static void HallFilled()
 	{
 		Assert.True(Through(() => Active("_avatarsLocators/Locator0") != null && Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>().Length > 0
