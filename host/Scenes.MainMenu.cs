@@ -9,7 +9,6 @@ namespace Host
 	{
 		static partial void MainMenuHall(ANIMAL_MainMenuController c)
 		{
-			GameObject scene = c.gameObject;
 			Build("Controller", null, Add<Util_Controller>);
 			Build("VirtualKeyboard", null, VirtualKeyboard);
 			Build("Facebook", null, Add<ANIMAL_Facebook>);
@@ -160,8 +159,7 @@ namespace Host
 		// A child object of a scene object (active, as the children of a prefab are).
 		public static GameObject Child(GameObject parent, string name)
 		{
-			GameObject go = Runtime.Placeholder(name, parent.transform, null);
-			return go;
+			return Runtime.Placeholder(name, parent.transform, null);
 		}
 		// A button of the scene: a tap sends the method to the target.
 		public static GameObject Button(GameObject parent, string name, GameObject target, string method)
