@@ -230,11 +230,10 @@ public class MainMenuListsHallTests : GameTest
 		Assert.Equal(Util_Texts.getText(20004), Shown("_prefabsChallenge(Clone)/_info"));
 	}
 
-	// Log out from the hall, then log in again through the start dialog's login form.
-	static void LogOutAndIn(string name, string password)
+	// Log out from the hall, to the start dialog's login form.
+	static void LogOut()
 	{
 		Cmd("click _buttons/_buttonLogout", "click _prefabsDialogMessageBox(Clone)/_button", "click _prefabsMainMenu(Clone)/Login", "wait 0.5");
-		Cmd("type _prefabsDialogLogin(Clone)/_username " + name, "type _prefabsDialogLogin(Clone)/_password " + password, "click ButtonLogin", "wait 2");
 	}
 
 	[Fact]
@@ -249,8 +248,9 @@ public class MainMenuListsHallTests : GameTest
 		Cmd("wait 0.5", "click _prefabsAvatarProfile(Clone)/Exit", "wait 1");
 		Assert.Null(Active("_prefabsAvatarProfile(Clone)"));
 
-		LogOutAndIn("tester", "secret1");
-		Assert.True(Through(() => ANIMAL_GameData.Instance.Player.Properties != null && ANIMAL_GameData.Instance.Player.Properties._avatar._grender == 2, 10));
+		LogOut();
+		LogIn("tester", "secret1");
+		Assert.Equal(2, ANIMAL_GameData.Instance.Player.Properties._avatar._grender);
 		Cmd("click _buttons/Profile", "wait 0.2");
 		ANIMAL_AvatarCharacterSetup avatar = Active("_prefabsAvatarProfile(Clone)").GetComponent<ANIMAL_AvatarProfile>()._avatar;
 		Assert.Equal(new[] { "capelli2", "volto2", "corpo2", "gambe2", "extra2", "character2", "braccio2" },
@@ -279,12 +279,61 @@ public class MainMenuListsHallTests : GameTest
 		Assert.False(Util_File.Exists("_dungeonarena.bin", true), "the deleted player's files are wiped");
 		Util_File.UseTag("");
 
-		LogOutAndIn("tester", "secret1");
+		LogOut();
+		Cmd("type _prefabsDialogLogin(Clone)/_username tester", "type _prefabsDialogLogin(Clone)/_password secret1", "click ButtonLogin", "wait 1");
 		Assert.Null(ANIMAL_GameData.Instance.Player.Properties);
 		Assert.Equal(Util_Texts.getText(20017), Shown("_prefabsDialogMessageBox(Clone)/_caption"));
 	}
 	static string AccountId(string name)
 	{
 		return System.Xml.Linq.XDocument.Parse(Post("avatar_search.php", "username", name, "version", "1.5")).Descendants("player").FirstOrDefault()?.Attribute("player_id").Value;
+	}
+
+	[Fact]
+	public void TheNewsNoticeOpensTheNewsAndStaysOffOnceRead()
+	{
+		ReachHall(rememberMe: true);
+		Assert.NotNull(Active("MainMenu/_buttonNotice"));
+		Cmd("click MainMenu/_buttonNotice", "wait 0.2");
+		Assert.StartsWith("Welcome to Animal Action!\nNew cards", Shown("_prefabsNews(Clone)/_text"));
+		Assert.Null(Active("MainMenu/_buttonNotice"));
+		Cmd("click _prefabsNews(Clone)/Exit", "wait 1");
+		Assert.Null(Active("_prefabsNews(Clone)"));
+		Assert.True(Find<ANIMAL_MainMenuButtons>().Enable);
+
+		Runtime.ApplicationQuit();
+		Runtime.Reset();
+		StartProgram();
+		Assert.True(Through(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10));
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
+		HallFilled();
+		Assert.NotNull(Active("MainMenu/_newsObject"));
+		Assert.Null(Active("MainMenu/_buttonNotice"));
+	}
+
+	[Fact]
+	public void FacebookConnectsAndDisconnectsFromTheHallButtons()
+	{
+		ReachHall();
+		Assert.Null(Active("MainMenu/_buttonFacebookLogout"));
+		Cmd("click MainMenu/_buttonFacebookLogin", "click _prefabsDialogMessageBoxFacebookLogin(Clone)/_button", "wait 0.2");
+		Assert.True(Facebook.Unity.FB.IsLoggedIn);
+		Assert.Null(Active("MainMenu/_buttonFacebookLogin"));
+		Cmd("click MainMenu/_buttonFacebookLogout", "click _prefabsDialogMessageBoxFacebookLogout(Clone)/_button", "wait 0.2");
+		Assert.False(Facebook.Unity.FB.IsLoggedIn);
+		Assert.NotNull(Active("MainMenu/_buttonFacebookLogin"));
+	}
+
+	[Fact]
+	public void TheBackKeyAsksBeforeQuitting()
+	{
+		ReachHall();
+		Cmd("key Escape", "wait 0.1");
+		Assert.Equal(Util_Texts.getText(20041), Shown("_prefabsDialogMessageBoxExit(Clone)/_text"));
+		Cmd("click _prefabsDialogMessageBoxExit(Clone)/_buttonNo", "wait 1");
+		Assert.False(Application.Quitting);
+		Assert.True(Find<ANIMAL_MainMenuButtons>().Enable);
+		Cmd("key Escape", "click _prefabsDialogMessageBoxExit(Clone)/_button");
+		Assert.True(Application.Quitting);
 	}
 }
