@@ -37,6 +37,13 @@ namespace Host
 			Add<ANIMAL_News>(c._prefabsNews, n => Button(n.gameObject, "Exit", n.gameObject, "OnExit"));
 			Add<ANIMAL_Notifica>(c._newsObject, n => n._buttonNotice = c._buttonNotice);
 			Wire(c._buttons.transform.Find("Favorites").gameObject, c._buttons, "CallButtonFavorite");	// the bar's method has no 's'
+			// the buttons of the lists pulse now and then, their labels with them
+			foreach (string b in new[] { "VS", "Profile", "Leaderboard", "Favorites", "More" })
+			{
+				Add<ANIMAL_MainMenuAnimationButton>(c._buttons.transform.Find(b).gameObject);
+				Add<ANIMAL_ScaleLabel>(c._buttons.transform.Find(b).gameObject);
+			}
+			Add<ANIMAL_AvatarHallAnimation>(c._prefabsAvatar);
 			Wire(c._buttonNotice, c._buttons, "CallButtonNotice");
 			Wire(c._buttonFacebookLogin, c.gameObject, "CallFacebookLogin");
 			Wire(c._buttonFacebookLogout, c.gameObject, "CallFacebookLogout");
