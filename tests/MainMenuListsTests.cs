@@ -336,4 +336,17 @@ public class MainMenuListsHallTests : GameTest
 		Cmd("key Escape", "click _prefabsDialogMessageBoxExit(Clone)/_button");
 		Assert.True(Application.Quitting);
 	}
+
+	// The bots keep version 1 while the game is 1.5: a bot is challenged anyway, from its row as from the hall.
+	[Fact]
+	public void ABotOfAnotherVersionIsChallengedFromItsRow()
+	{
+		ReachHall();
+		Cmd("click _buttons/VS", "click _buttonFilterAvatars", "wait 0.5");
+		Cmd("click _prefabsChallengeAvatars(Clone)/Skin/Button");
+		Assert.Null(Active("_prefabsDialogMessageBox(Clone)"));
+		Assert.True(WaitFor(() => ScenesLoaded.Contains("FakeMainMenuDeck"), 5));
+		Assert.Equal(4, ANIMAL_GameData.Instance.IdPlayerRemote);	// Giulia, the first: the most wins
+		Assert.Equal(-1, ANIMAL_GameData.Instance.MatchId);
+	}
 }
