@@ -1,7 +1,6 @@
 // The main menu's lists and forms as the scene's prefabs held them: the challenges (VS) list and its rows, the leaderboard,
 // the favourites, the player search, the own profile with the avatar editor, the More menu with credits and the quit
 // question, the news popup, and the Facebook buttons and message boxes. Art is a blank placeholder.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -36,17 +35,19 @@ namespace Host
 			Profile(c._prefabsAvatarProfile, c._prefabsDialogMessageBox);
 			Add<ANIMAL_News>(c._prefabsNews, n => Button(n.gameObject, "Exit", n.gameObject, "OnExit"));
 			Add<ANIMAL_Notifica>(c._newsObject, n => n._buttonNotice = c._buttonNotice);
-			Wire(c._buttons.transform.Find("Favorites").gameObject, c._buttons, "CallButtonFavorite");	// the bar's method has no 's'
-			// the buttons of the lists pulse now and then, their labels with them
+			Add<ANIMAL_AvatarHallAnimation>(c._prefabsAvatar);
+
+			// the hall's buttons of these jobs: the news notice and Facebook connect/disconnect; the bar's favourites button sends
+			// CallButtonFavorite (the bar's name, no 's'); the lists' buttons pulse now and then, their labels with them
+			Wire(c._buttonNotice, c._buttons, "CallButtonNotice");
+			Wire(c._buttonFacebookLogin, c.gameObject, "CallFacebookLogin");
+			Wire(c._buttonFacebookLogout, c.gameObject, "CallFacebookLogout");
+			Wire(c._buttons.transform.Find("Favorites").gameObject, c._buttons, "CallButtonFavorite");
 			foreach (string b in new[] { "VS", "Profile", "Leaderboard", "Favorites", "More" })
 			{
 				Add<ANIMAL_MainMenuAnimationButton>(c._buttons.transform.Find(b).gameObject);
 				Add<ANIMAL_ScaleLabel>(c._buttons.transform.Find(b).gameObject);
 			}
-			Add<ANIMAL_AvatarHallAnimation>(c._prefabsAvatar);
-			Wire(c._buttonNotice, c._buttons, "CallButtonNotice");
-			Wire(c._buttonFacebookLogin, c.gameObject, "CallFacebookLogin");
-			Wire(c._buttonFacebookLogout, c.gameObject, "CallFacebookLogout");
 			FacebookBox<ANIMAL_FormMessageBoxFacebook>(c._prefabsDialogMessageBoxFacebook);
 			FacebookBox<ANIMAL_FormMessageBoxFacebookLogin>(c._prefabsDialogMessageBoxFacebookLogin);
 			FacebookBox<ANIMAL_FormMessageBoxFacebookLogout>(c._prefabsDialogMessageBoxFacebookLogout);
