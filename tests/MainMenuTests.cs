@@ -28,12 +28,14 @@ public class HallTests : GameTest
 	{
 		ReachHall("newuser");
 		Assert.Equal("newuser", ANIMAL_GameData.Instance.Player.GetName());
+		Assert.Equal(ANIMAL_GameVersion.Version, ANIMAL_GameData.Instance.Player.Properties._avatar._version);	// own avatar, from get_avatar
 		ANIMAL_Avatar[] hall = Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>();
 		Assert.Contains(hall, a => a.Data._name == "Luigi");
 		Assert.Equal(12, ANIMAL_GameData.Instance.Player.Deck.Count);
 		Assert.Equal("0/100", Active("_prefabsBlackCardsCounter/Label").GetComponent<tk2dTextMesh>().text);
 		GameObject daily = Runtime.AllObjects().First(g => g.name == "_prefabsDaily(Clone)");
 		Assert.True(daily.GetComponent<ANIMAL_RewardFidelity>()._rocks[0].transform.Find("Reward").gameObject.activeSelf, "the first day's reward");
+		Assert.Equal(1, PlayerPrefs.GetInt("_facebookLogoutDisable"));	// the Facebook question that follows "no new challenge"
 		Assert.True(Find<ANIMAL_MainMenuButtons>().Enable);
 	}
 
