@@ -141,6 +141,7 @@ namespace Host
 			Add<ANIMAL_CheckNewChallenge>(c._newChallengeController);
 			Add<ANIMAL_MenuUpdateWifi>(Child(c.gameObject, "Wifi"));
 			Add<ANIMAL_MessageAlertChangedVersion>(c._prefabsDialogMessageAlertChangedVersion);
+			Label(c._prefabsDialogMessageAlertChangedVersion, 20050);
 			Button(c._prefabsDialogMessageAlertChangedVersion, "OK", c._prefabsDialogMessageAlertChangedVersion, "Exit");
 
 			// the loading curtains: shown, they open after a second and their end loads the scene
