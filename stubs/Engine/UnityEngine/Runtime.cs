@@ -360,6 +360,8 @@ namespace UnityEngine
 		{
 			if (v == null) return null;
 			if (v is Object o) return map.TryGetValue(o, out object m) ? m : o;
+			// a listener of a UnityEvent on an object inside the clone calls the clone's, as a persistent listener does
+			if (v is Delegate d && d.Target is Object to && map.TryGetValue(to, out object mt)) return Delegate.CreateDelegate(d.GetType(), mt, d.Method);
 			Type t = v.GetType();
 			if (v is Array a && t.GetElementType() != null && !t.GetElementType().IsPrimitive)
 			{
