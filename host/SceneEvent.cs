@@ -6,9 +6,9 @@ namespace Host
 {
 	public class SceneEvent : MonoBehaviour
 	{
-		internal float _after;
-		internal GameObject _target;
-		internal string _method;
+		[SerializeField] internal float _after;
+		[SerializeField, HideInInspector] internal GameObject _target;
+		[SerializeField] internal string _method;
 
 		IEnumerator Start()
 		{
