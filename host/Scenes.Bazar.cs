@@ -58,7 +58,7 @@ namespace Host
 			MessageBoxPrefab(c._prefabsDialogMessageBoxNoCrystal, true);
 			DoubleMessageBoxPrefab(c._prefabsDialogDoubleMessageBox);
 			TutorialPrefab(c._prefabTutorial);
-			BuyCardsPrefab(c._prefabsBuyCards, bazar);
+			BuyCardsPrefab(c._prefabsBuyCards, c, bazar);
 			PurchaserPrefab(c._prefabsIAP);
 
 			// the filter buttons, each with its label
@@ -133,17 +133,16 @@ namespace Host
 		}
 
 		// The pack reveal: its intro animation's end asks for the cards; its start and end lock and free the shop.
-		static void BuyCardsPrefab(GameObject g, ANIMAL_Bazar bazar)
+		static void BuyCardsPrefab(GameObject g, ANIMAL_BazarController c, ANIMAL_Bazar bazar)
 		{
 			Runtime.Placeholder("Card", g.transform, null);
 			Add<ANIMAL_BazarBuyCards>(g, b =>
 			{
 				b._isDungeon = false;
-				b._prefabsTemplateCard.Add(CardPrefab<ANIMAL_CardSpecialEntity>(Runtime.Placeholder("TemplateSpecial", g.transform, typeof(GameObject))));
-				foreach (string exp in new[] { "ExpM_250", "ExpM_500", "ExpM_1000", "ExpF_250", "ExpF_500", "ExpF_1000", "ExpM_5000", "ExpF_5000", "ExpM_1500", "ExpF_1500" })
-					b._prefabsTemplateCard.Add(CardPrefab<ANIMAL_CardSpecialEntity>(Runtime.Placeholder("Template" + exp, g.transform, typeof(GameObject))));
-				b._prefabsTemplateCard.Add(CardPrefab<ANIMAL_CardEntity>(Runtime.Placeholder("TemplateAnimal", g.transform, typeof(GameObject))));
-				b._prefabsTemplateCard.Add(CardPrefab<ANIMAL_CardBlackEntity>(Runtime.Placeholder("TemplateBlack", g.transform, typeof(GameObject))));
+				// the won card's prefab by kind: 0 special, 1-10 the experience cards, 11 animal, 12 black
+				for (int i = 0; i < 11; i++) b._prefabsTemplateCard.Add(c._prefabSpecialCard);
+				b._prefabsTemplateCard.Add(c._prefabAnimalCard);
+				b._prefabsTemplateCard.Add(c._prefabBlackCard);
 				b._startEvent.AddListener(bazar.HandleCardEarnedStart);
 				b._finishedEvent.AddListener(bazar.HandleCardEarnedFinished);
 			});

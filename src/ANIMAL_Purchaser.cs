@@ -140,9 +140,9 @@ public class ANIMAL_Purchaser : MonoBehaviour
 
         if (OnClose != null) OnClose();
 
-        yield return new WaitForSeconds(0.1f);
+        DestroyObject(gameObject, 0.1f);
 
-        DestroyObject(gameObject);
+        yield break;
     }
 
     public void Close()
@@ -166,7 +166,7 @@ public class ANIMAL_Purchaser : MonoBehaviour
                 _products[index]._prize = i.metadata.localizedPriceString;
                 _products[index]._title = i.metadata.localizedTitle;
                 _products[index]._currency = i.metadata.isoCurrencyCode;
-                _products[index]._id = i.transactionID;
+                _products[index]._id = i.definition.id;
 
                 char[] delim = { '(' };
                 string[] title = i.metadata.localizedTitle.Split(delim);
@@ -233,7 +233,7 @@ public class ANIMAL_Purchaser : MonoBehaviour
             _products[index]._prize = i.metadata.localizedPriceString;
             _products[index]._title = i.metadata.localizedTitle;
             _products[index]._currency = i.metadata.isoCurrencyCode;
-            _products[index]._id = i.transactionID;
+            _products[index]._id = i.definition.id;
 
             char[] delim = { '(' };
             string[] title = i.metadata.localizedTitle.Split(delim);
@@ -362,7 +362,7 @@ public class ANIMAL_Purchaser : MonoBehaviour
 
     public void GotRewardVideo()
     {
-        _timerToEnableVideo = ANIMAL_GameProperties.Instance._IAP_BAG_1;
+        _timerToEnableVideo = ANIMAL_GameProperties.Instance._IAP_VIDEO_TIME;
 
         Enable();
     }
@@ -487,6 +487,7 @@ public class ANIMAL_Purchaser : MonoBehaviour
             {
                 _buttonVideoOn.SetActive(true);
                 _buttonVideoOff.SetActive(false);
+                Enable();
 
                 yield break;
             }

@@ -377,7 +377,7 @@ public class ANIMAL_BazarBuyCards : MonoBehaviour {
 				break;
 		}
 
-		ANIMAL_CardProperties[] myCards = new ANIMAL_CardProperties[ 0 ];
+		ANIMAL_CardProperties[] myCards = null;
 		yield return __executeBuyCard( type, count, ( ANIMAL_CardProperties[] cards ) => {
 			myCards = cards;
 		} );
