@@ -55,6 +55,7 @@ namespace Host
 
 			MessageBox(c._prefabsDialogMessageBox);
 			MessageBox(c._prefabsDialogMessageBoxNoCrystal);
+			c._prefabsDialogMessageBoxNoCrystal.GetComponent<ANIMAL_FormMessageBox>()._buttonChiudi.SetActive(true);
 			Add<ANIMAL_FormDoubleMessageBox>(c._prefabsDialogDoubleMessageBox, b =>
 			{
 				Child(c._prefabsDialogDoubleMessageBox, "Background");
