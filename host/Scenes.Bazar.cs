@@ -53,13 +53,13 @@ namespace Host
 			CardPrefab<ANIMAL_CardSpecialEntity>(c._prefabSpecialCard);
 			CardPrefab<ANIMAL_CardBustinaEntity>(c._prefabBustineCard);
 
-			MessageBox(c._prefabsDialogMessageBox);
-			MessageBox(c._prefabsDialogMessageBoxNoCrystal);
+			MessageBox(c._prefabsDialogMessageBox, false);
+			MessageBox(c._prefabsDialogMessageBoxNoCrystal, false);
 			c._prefabsDialogMessageBoxNoCrystal.GetComponent<ANIMAL_FormMessageBox>()._buttonChiudi.SetActive(true);
 			Add<ANIMAL_FormDoubleMessageBox>(c._prefabsDialogDoubleMessageBox, b =>
 			{
 				Child(c._prefabsDialogDoubleMessageBox, "Background");
-				MessageBox(b._prefabsMessageBox);
+				MessageBox(b._prefabsMessageBox, true);
 				Wire(b._buttonYes.gameObject, c._prefabsDialogDoubleMessageBox, "OK");
 				Wire(b._buttonNo.gameObject, c._prefabsDialogDoubleMessageBox, "NO");
 			});
@@ -122,7 +122,7 @@ namespace Host
 			Add<ANIMAL_Gui>(panel);
 			Add<ANIMAL_Purchaser>(panel, p =>
 			{
-				MessageBox(p._prefabsMessageBox);
+				MessageBox(p._prefabsMessageBox, false);
 				string[] bags = { "BuyBagSmall", "BuyBagMedium", "BuyBagBig", "BuyBagHeavy" };
 				p._descriptions = new tk2dTextMesh[4];
 				p._prices = new tk2dTextMesh[4];
