@@ -46,10 +46,15 @@ public class BazarTests : GameTest
 	}
 	void Confirm() { Cmd("click _prefabsDialogDoubleMessageBox(Clone)/_buttonYes", "click _prefabsMessageBox(Clone)/_button"); }
 
+	// From the hall, as a player goes: the shop button, its loading curtain, FakeShop, the bazar.
 	[Fact]
-	public void TheShopShowsTheCatalogueTheCoinsAndTheFirstVisitTutorial()
+	public void TheHallsShopButtonShowsTheCatalogueTheCoinsAndTheFirstVisitTutorial()
 	{
-		OpenShop(250, true);
+		ReachHall("Shopper");
+		_id = ANIMAL_GameData.Instance.Player.GetID();
+		Post("add_coins.php", "user_id=" + _id + "&coins=250");
+		Cmd("click _buttons/Shop");
+		Assert.True(WaitFor(() => Shop != null && Active("_loadingClosed") == null, 10), "the curtain opens when the catalogue is in");
 		Assert.Equal("250", Active("_userMoney").GetComponent<tk2dTextMesh>().text);
 		Assert.Equal(new[] { "1011", "1012", "3002", "9001" }, Shown());
 		Assert.Equal("150", Active("contentContainer/_prefabItem(Clone)/BazarInfo/SkinPrice/Text").GetComponent<tk2dTextMesh>().text);
