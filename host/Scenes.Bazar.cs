@@ -19,7 +19,6 @@ namespace Host
 		{
 			Build("Bazar", null, go => Add<ANIMAL_Bazar>(go, b =>
 			{
-				b._errorJumpToMainMenu = false;
 				BazarController(b._deckController, b);
 				b._buttons.Add(Button(go, "Back", go, "OnPressBackButton").GetComponent<tk2dUIItem>());
 				// the closing curtain's end

@@ -39,7 +39,7 @@ public class BazarTests : GameTest
 	}
 	ANIMAL_BazarController Shop { get { return ANIMAL_BazarController.Instance; } }
 	IEnumerable<string> Shown() { return Shop._currentItems.Select(i => Shop._allItems[i]._properties._name); }
-	// A filter that shows one kind first, then the first cell's buy button.
+	// A filter, then the buy button of its first card.
 	void Buy(string filter)
 	{
 		Cmd("click Filters/" + filter, "click ButtonBuy");
@@ -61,7 +61,7 @@ public class BazarTests : GameTest
 		Assert.Equal("T-Rex", Active("contentContainer/_prefabAnimalCard(Clone)/skin/name").GetComponent<tk2dTextMesh>().text);
 		Assert.NotNull(Active("_prefabTutorial(Clone)"));
 		Cmd("click Filters/All");
-		Assert.Equal(4, Shown().Count());
+		Assert.Equal(4, Shown().Count());	// the filters wait for the first visit's tutorial
 	}
 
 	[Fact]
