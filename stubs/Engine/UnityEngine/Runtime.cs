@@ -176,7 +176,7 @@ namespace UnityEngine
 
 		public static int Frames { get; private set; }
 
-		// Runs one frame: Start, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy, scene loading.
+		// Runs one frame: Start, Update, Invoke, coroutines, LateUpdate, OnGUI, end of frame, Destroy, scene loading.
 		public static void Frame()
 		{
 			Time.Advance();
@@ -192,6 +192,8 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in AllBehaviours()) if (!mb._destroyed && mb.gameObject.activeInHierarchy) mb.RunInvokes();
 			RunCoroutines(false);
 			foreach (MonoBehaviour mb in all) if (Live(mb)) Call(mb, "LateUpdate", null);
+			GUI.Drawn.Clear();
+			foreach (MonoBehaviour mb in all) if (Live(mb)) Call(mb, "OnGUI", null);
 			RunCoroutines(true);
 			foreach (var d in _toDestroy.ToList())
 				if (d.Value <= Time.time) { _toDestroy.Remove(d); DestroyNow(d.Key); }
@@ -360,6 +362,8 @@ namespace UnityEngine
 		{
 			if (v == null) return null;
 			if (v is Object o) return map.TryGetValue(o, out object m) ? m : o;
+			// a listener on a method of the cloned hierarchy calls the clone's, as Unity's persistent listeners do
+			if (v is Delegate d) return d.Target is Object dt && map.TryGetValue(dt, out object dm) ? Delegate.CreateDelegate(d.GetType(), dm, d.Method) : d;
 			Type t = v.GetType();
 			if (v is Array a && t.GetElementType() != null && !t.GetElementType().IsPrimitive)
 			{

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ScriptableObject, MissingReferenceException, Ping (sends nothing), Profiler and GUI (OnGUI is never called).
+// Stand-in for UnityEngine.ScriptableObject, MissingReferenceException, Ping (sends nothing), Profiler and GUI (what OnGUI draws in a frame is kept as text).
 namespace UnityEngine
 {
 	public class ScriptableObject : Object { }
@@ -24,6 +24,8 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		public static string TextArea(Rect position, string text) { return text; }
+		// What the last frame's OnGUI calls drew, for the host's screen.
+		public static readonly System.Collections.Generic.List<string> Drawn = new System.Collections.Generic.List<string>();
+		public static string TextArea(Rect position, string text) { Drawn.Add("text area \"" + text + "\""); return text; }
 	}
 }

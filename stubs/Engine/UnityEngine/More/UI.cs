@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI: Canvas, RectTransform and UnityEngine.UI's Text, Image and Button; they keep their state, nothing is drawn.
+// Stand-in for Unity's UI: Canvas, RectTransform and UnityEngine.UI's Text, Image, Button and InputField; they keep their state, nothing is drawn.
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -41,5 +41,12 @@ namespace UnityEngine.UI
 		[System.Serializable] public class ButtonClickedEvent : UnityEvent { }
 		ButtonClickedEvent _onClick = new ButtonClickedEvent();
 		public ButtonClickedEvent onClick { get { return _onClick; } set { _onClick = value; } }
+	}
+
+	// The host's type sets its text, which its text component shows.
+	public class InputField : Selectable
+	{
+		public Text textComponent;
+		public string text { get { return textComponent != null ? textComponent.text : ""; } set { if (textComponent != null) textComponent.text = value ?? ""; } }
 	}
 }
