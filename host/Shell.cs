@@ -74,6 +74,7 @@ namespace Host
 					string shown = Shown(c);
 					if (shown != null) _out.WriteLine(Path(go) + ": " + shown);
 				}
+			foreach (string drawn in GUI.Drawn) _out.WriteLine("OnGUI: " + drawn);
 		}
 		static string Shown(Component c)
 		{
@@ -84,6 +85,8 @@ namespace Host
 				case tk2dUIProgressBar p: return "progress " + p.Value.ToString("0.##", CultureInfo.InvariantCulture);
 				case tk2dUIToggleButton b: return "toggle " + (b.IsOn ? "on" : "off");
 				case UnityEngine.UI.Text t: return t.enabled ? "\"" + t.text + "\"" : null;
+				case TextMesh t: return "\"" + t.text + "\"";
+				case GUIText t: return t.enabled ? "\"" + t.text + "\"" : null;
 			}
 			return null;
 		}
@@ -112,7 +115,7 @@ namespace Host
 			Input.Tap(ScreenPoint(go));
 			Physics.HitForThisFrame = go;
 			foreach (tk2dUIItem item in go.GetComponents<tk2dUIItem>()) item.SimulateClick();
-			foreach (UnityEngine.UI.Button b in go.GetComponents<UnityEngine.UI.Button>()) if (b.interactable) b.onClick.Invoke();
+			foreach (UnityEngine.UI.Button b in go.GetComponents<UnityEngine.UI.Button>()) if (b.isActiveAndEnabled && b.interactable) b.onClick.Invoke();
 			go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
@@ -142,6 +145,7 @@ namespace Host
 		static void Type(GameObject go, string text)
 		{
 			foreach (tk2dUITextInput i in go.GetComponents<tk2dUITextInput>()) i.SimulateType(text);
+			foreach (UnityEngine.UI.InputField f in go.GetComponents<UnityEngine.UI.InputField>()) if (f.isActiveAndEnabled && f.interactable) f.text = text;
 		}
 
 		static void Send(GameObject go, string method, string arg)
