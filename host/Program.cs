@@ -1,4 +1,4 @@
-// The start program: builds the first scene, then runs one frame after each typed command read from standard input.
+// The start program: builds the first scene (or the scene named on the command line), then runs one frame after each typed command read from standard input.
 using System;
 using UnityEngine;
 
@@ -9,7 +9,7 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			Scenes.Register();
-			Scenes.Start();
+			Scenes.Start(args.Length > 0 ? args[0] : "Logos");
 			var shell = new Shell(Console.Out);
 			string line;
 			while (!Application.Quitting && (line = Console.ReadLine()) != null)

@@ -39,10 +39,10 @@ namespace Host
 		static partial void MainMenuHall(ANIMAL_MainMenuController c);
 		static partial void MainMenuLists(ANIMAL_MainMenuController c);
 
-		// The program's start: the first scene.
-		public static void Start()
+		// The program's start: the first scene, or the scene named.
+		public static void Start(string name = "Logos")
 		{
-			SceneManagerLoad("Logos");
+			SceneManagerLoad(name);
 		}
 		static void SceneManagerLoad(string name)
 		{

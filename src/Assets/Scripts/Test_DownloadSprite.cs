@@ -4,7 +4,7 @@ using System.IO;
 
 public class Test_DownloadSprite : MonoBehaviour {
 
-	string	url = "http://forum.unity3d.com/attachments/logo-titled-png.16698/";
+	string	url = ANIMAL_Urls.kCardsPath + "lion.png";
 	
 	void Start () {
 		Util_DownloadSprite.OnDownloadTexture2D += HandleOnDownloadTexture2D;
@@ -31,8 +31,9 @@ public class Test_DownloadSprite : MonoBehaviour {
 	
 	void HandleOnDownloadTexture2D (string url, Texture2D texture) {
 		DebugConsole.Log("* Downloaded " + url);
-		 string[] urlSplit  = url.Split(new char[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+		 string[] urlSplit  = url.Split(new char[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries);
 		Util_Texture2D.Save(urlSplit[urlSplit.Length-1], texture);
+		StartCoroutine(TestSpriteFromDisk(urlSplit[urlSplit.Length-1]));
 	}
 	
 	// Update is called once per frame
