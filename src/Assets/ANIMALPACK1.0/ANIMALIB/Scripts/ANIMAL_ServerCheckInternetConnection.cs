@@ -61,8 +61,12 @@ public class ANIMAL_ServerCheckInternetConnection : MonoBehaviour
 	}
 
 	//=====================================
-	public static bool IsConnected(string hostedURL  = "http://www.google.com")
+	// the setting ANIMAL_SERVER points the check at that server, as it does ANIMAL_Urls
+	static string kHostedURL = string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("ANIMAL_SERVER")) ? "http://www.google.com" : ANIMAL_Urls.kServerPing;
+
+	public static bool IsConnected(string hostedURL  = null)
 	{
+		if (hostedURL == null) hostedURL = kHostedURL;
 		try {
 			string HtmlText = GetHtmlFromUri(hostedURL);
 			if (HtmlText == string.Empty) {

@@ -3,7 +3,8 @@ using System.Collections;
 
 public class ANIMAL_ServerPing: MonoBehaviour
 {
-	const string IPServer = "74.125.232.146";
+	// the setting ANIMAL_SERVER points the ping at that server, as it does ANIMAL_Urls
+	static string IPServer = string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("ANIMAL_SERVER")) ? "74.125.232.146" : new System.Uri(ANIMAL_Urls.kServer).Host;
 	private Ping ping;
 	
 	private float _timeToNextPing = 0;
