@@ -49,6 +49,19 @@ public abstract class GameTest : IDisposable
 		Server.Start(Port);
 	}
 
+	// The server answers from a copy of the data files with one file changed, so a value can only have come from it.
+	protected void Serve(string file, string from, string to)
+	{
+		string dir = Path.Combine(_data, "resources");
+		Directory.CreateDirectory(dir);
+		foreach (string f in Directory.GetFiles(Server.ResourcesPath)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+		string path = Path.Combine(dir, file);
+		File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+		System.Environment.SetEnvironmentVariable("ANIMAL_RESOURCES", dir);
+		Restart();
+		System.Environment.SetEnvironmentVariable("ANIMAL_RESOURCES", null);
+	}
+
 	protected static void Wait(float seconds) { Host.Shell.Frames((int)Math.Ceiling(seconds / UnityEngine.Time.Step)); }
 	protected static T Find<T>() where T : Component { return Runtime.AllObjects().SelectMany(g => g.GetComponents<T>()).FirstOrDefault(); }
 	// Game time runs until the condition holds (at most the given seconds); whether it holds.

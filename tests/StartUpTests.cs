@@ -6,19 +6,6 @@ using Xunit;
 
 public class StartUpTests : GameTest
 {
-	// The server answers from a copy of the data files with one file changed, so a value can only have come from it.
-	void Serve(string file, string from, string to)
-	{
-		string dir = Path.Combine(_data, "resources");
-		Directory.CreateDirectory(dir);
-		foreach (string f in Directory.GetFiles(Server.ResourcesPath)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
-		string path = Path.Combine(dir, file);
-		File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
-		System.Environment.SetEnvironmentVariable("ANIMAL_RESOURCES", dir);
-		Restart();
-		System.Environment.SetEnvironmentVariable("ANIMAL_RESOURCES", null);
-	}
-
 	[Fact]
 	public void StartUpGoesFromLogosToTheLoadingOfTheMainMenu()
 	{
