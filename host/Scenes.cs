@@ -38,6 +38,7 @@ namespace Host
 		// The main menu's prefabs: the hall and its forms (Scenes.MainMenu.cs), the lists and profile (Scenes.MainMenuLists.cs).
 		static partial void MainMenuHall(ANIMAL_MainMenuController c);
 		static partial void MainMenuLists(ANIMAL_MainMenuController c);
+		static partial void MainMenuCardPictures(ANIMAL_MainMenuController c);	// Scenes.CardPictures.cs
 
 		// The program's start: the first scene, or the scene named.
 		public static void Start(string name = "Logos")
@@ -129,7 +130,7 @@ namespace Host
 		// The main menu, behind the loading curtain that opens when the scene is ready.
 		static void MainMenu()
 		{
-			GameObject menu = Build("MainMenu", null, go => Add<ANIMAL_MainMenuController>(go, c => { MainMenuHall(c); MainMenuLists(c); }));
+			GameObject menu = Build("MainMenu", null, go => Add<ANIMAL_MainMenuController>(go, c => { MainMenuHall(c); MainMenuLists(c); MainMenuCardPictures(c); }));
 			Build("Loading", null, go =>
 			{
 				Add<ANIMAL_GameLoading>(go, l => l._finishedEvent.AddListener(menu.GetComponent<ANIMAL_MainMenuController>().OnLoadingOpened));
