@@ -49,7 +49,7 @@ public class TestScenesTests : GameTest
 	{
 		Host.Scenes.Start("Test_DownloadSprite");
 		Wait(1.5f);
-		Assert.True(File.Exists(Path.Combine(_data, "lion.png")));
+		Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(_data, "1001.png")), 1, 3));
 		Assert.NotNull(At("Test_DownloadSprite/Sprite").GetComponent<SpriteRenderer>().sprite);
 	}
 

@@ -605,6 +605,7 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
     private void ContinueLogon()
     {
         _state = State.kWaitDownloadCards;
+        Instantiate(_prefabsDialogDownload);
 
         StartCoroutine(__getAvatar());
 

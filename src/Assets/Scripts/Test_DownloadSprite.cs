@@ -4,7 +4,7 @@ using System.IO;
 
 public class Test_DownloadSprite : MonoBehaviour {
 
-	string	url = ANIMAL_Urls.kCardsPath + "lion.png";
+	string	url = ANIMAL_Urls.kCardsPath + "1001.png";
 	
 	void Start () {
 		Util_DownloadSprite.OnDownloadTexture2D += HandleOnDownloadTexture2D;
