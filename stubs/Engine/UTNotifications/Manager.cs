@@ -1,4 +1,4 @@
-// Stands in for the UTNotifications asset: the manager records what is scheduled and cancelled instead of posting notifications.
+// Stands in for the UTNotifications asset: the manager records (and prints) what is scheduled and cancelled instead of posting notifications.
 using System.Collections.Generic;
 
 namespace UTNotifications
@@ -37,11 +37,13 @@ namespace UTNotifications
 		{
 			Scheduled.RemoveAll(n => n.id == id);
 			Scheduled.Add(new ScheduledNotification { triggerInSeconds = triggerInSeconds, title = title, text = text, id = id });
+			System.Console.WriteLine("[Notification] scheduled " + id + " in " + triggerInSeconds + " s: " + title + ": " + text);
 		}
 
 		public void CancelAllNotifications()
 		{
 			Cancelled.AddRange(Scheduled);
+			System.Console.WriteLine("[Notification] cancelled all (" + Scheduled.Count + ")");
 			Scheduled.Clear();
 		}
 	}
