@@ -38,7 +38,7 @@ namespace Host
 		// The main menu's prefabs: the hall and its forms (Scenes.MainMenu.cs), the lists and profile (Scenes.MainMenuLists.cs).
 		static partial void MainMenuHall(ANIMAL_MainMenuController c);
 		static partial void MainMenuLists(ANIMAL_MainMenuController c);
-		static partial void MainMenuCardPictures(ANIMAL_MainMenuController c);	// Scenes.CardPictures.cs
+		static partial void MainMenuRemaining(ANIMAL_MainMenuController c);	// Scenes.Remaining.cs: card picture dialogs, keyboard inputs
 
 		// The program's start: the first scene, or the scene named.
 		public static void Start(string name = "Logos")
@@ -130,7 +130,7 @@ namespace Host
 		// The main menu, behind the loading curtain that opens when the scene is ready.
 		static void MainMenu()
 		{
-			GameObject menu = Build("MainMenu", null, go => Add<ANIMAL_MainMenuController>(go, c => { MainMenuHall(c); MainMenuLists(c); MainMenuCardPictures(c); }));
+			GameObject menu = Build("MainMenu", null, go => Add<ANIMAL_MainMenuController>(go, c => { MainMenuHall(c); MainMenuLists(c); MainMenuRemaining(c); }));
 			Build("Loading", null, go =>
 			{
 				Add<ANIMAL_GameLoading>(go, l => l._finishedEvent.AddListener(menu.GetComponent<ANIMAL_MainMenuController>().OnLoadingOpened));
