@@ -53,3 +53,20 @@ public class CardPicturesTests : GameTest
 		Assert.DoesNotContain("*** updated", next);
 	}
 }
+
+public class VirtualKeyboardTests : GameTest
+{
+	[Fact]
+	public void TheKeyboardOpensForTheTappedFieldAndHandsItTheTextOnReturn()
+	{
+		Host.Scenes.Start();
+		Assert.True(WaitFor(() => Find<ANIMAL_MainMenuController>() != null, 15));
+		Cmd("send MainMenu ShowDialogLogin", "click _prefabsDialogLogin(Clone)/_username", "click VirtualKeyboard/A", "click VirtualKeyboard/A", "click VirtualKeyboard/Canc", "key A");
+		tk2dUITextInput user = Active("_prefabsDialogLogin(Clone)/_username").GetComponent<tk2dUITextInput>();
+		Assert.True(ANIMAL_VirtualKeyboard.Instance.visibile);
+		Assert.Equal("", user.Text);
+		Cmd("click VirtualKeyboard/Return");
+		Assert.False(ANIMAL_VirtualKeyboard.Instance.visibile);
+		Assert.Equal("AA", user.Text);
+	}
+}

@@ -15,10 +15,22 @@ public class ANIMAL_VirtualKeyboard : MonoBehaviour
 	private		bool				_done		= false;
 	private		bool				_active		= false;
 
+	// the form's text input that the keyboard types into: a tap on the input opens the keyboard, Return hands it the text
+	private		tk2dUITextInput		_input		= null;
+
+	private void OnOpen(tk2dUIItem field)
+	{
+		_input = field.GetComponent<tk2dUITextInput>();
+		Text = _input.Text;
+		Open();
+	}
+
 	private void Done()
 	{
 		_done = true;
 		active = false;
+		if (_input != null)
+			_input.Text = text;
 	}
 
 	private void Awake()
