@@ -115,7 +115,7 @@ public abstract class GameTest : IDisposable
 	protected static void HallFilled()
 	{
 		Assert.True(Through(() => Active("_avatarsLocators/Locator0") != null && Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>().Length > 0
-			&& Active("_prefabsAttendere(Clone)") == null, 20), "the hall filled");
+			&& Active("_prefabsAttendere(Clone)") == null && Active("_prefabsDialogDownload(Clone)") == null && Active("_prefabsDialogUpdate(Clone)") == null, 20), "the hall filled");
 		if (Through(() => Active("_prefabsDialogMessageBoxFacebook(Clone)") != null, 2))
 			Cmd("send _prefabsDialogMessageBoxFacebook(Clone) NO");
 		Cmd("wait 1");
