@@ -20,37 +20,22 @@ public class ConnectionCheckTests : GameTest
 
 public class CardPicturesTests : GameTest
 {
-	// Starts the game and logs in as the login form does; the logon goes on (card pictures, hall) until both picture dialogs are done. What the game printed.
-	string StartAndLogIn()
-	{
-		TextWriter stdout = System.Console.Out;
-		var output = new StringWriter();
-		System.Console.SetOut(output);
-		Host.Scenes.Start();
-		Assert.True(WaitFor(() => Find<ANIMAL_MainMenuController>() != null, 15));
-		ANIMAL_ServerControl.Instance.User_Login("tester", "secret1");
-		Assert.True(WaitFor(() => Active("_prefabsDialogUpdate(Clone)") != null, 10));
-		Assert.True(WaitFor(() => Active("_prefabsDialogUpdate(Clone)") == null, 10));
-		System.Console.SetOut(stdout);
-		return output.ToString();
-	}
+	string[] Pictures() { return Directory.GetFiles(_data, "*.png"); }
 
 	[Fact]
 	public void NewPicturesAreDownloadedAndAnUpdateAppliedOnceNotAgainAtTheNextStart()
 	{
-		Serve("update.xml", "<updates/>", "<updates><update tag=\"u1\"><download tag=\"1001\" file=\"" + ANIMAL_Urls.kCardsPath + "1002.png\"/></update></updates>");
-		WWWForm form = new WWWForm();
-		foreach (var f in new[] { "username=tester", "password=secret1", "secret_question=1", "secret_answer=dog", "version=1.5" }) form.AddField(f.Split('=')[0], f.Split('=')[1]);
-		Assert.Equal("<result><error id=\"0\"/></result>", new WWW(ANIMAL_Urls.kRegister, form).text);
-		string first = StartAndLogIn();
-		Assert.Contains("* download: 1001", first);
-		Assert.True(File.Exists(Path.Combine(_data, "1001.png")));
-		Assert.Contains("*** updated 1001", first);
+		Serve("update.xml", "<updates/>", "<updates><update tag=\"u1\"><download tag=\"9999\" file=\"" + ANIMAL_Urls.kCardsPath + "1002.png\"/></update></updates>");
+		ReachHall();
+		Assert.Equal(19, Pictures().Length);	// the 18 of the card list, and the update's
+		Assert.True(File.Exists(Path.Combine(_data, "9999.png")));
+		Assert.True(Util_File.Exists("update.bin", true));
+		foreach (string picture in Pictures()) File.Delete(picture);
 		Runtime.Reset();
-		string next = StartAndLogIn();
-		Assert.Contains("* no card downloaded", next);
-		Assert.Contains("*** skip updated u1", next);
-		Assert.DoesNotContain("*** updated", next);
+		StartDialog();
+		Cmd("click _prefabsMainMenu(Clone)/Login");
+		LogIn("tester", "secret1");
+		Assert.Empty(Pictures());
 	}
 }
 

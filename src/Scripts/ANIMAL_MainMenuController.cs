@@ -605,7 +605,6 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
     private void ContinueLogon()
     {
         _state = State.kWaitDownloadCards;
-        Instantiate(_prefabsDialogDownload);
 
         StartCoroutine(__getAvatar());
 
@@ -634,6 +633,7 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
 
     private void HandleServer_OnAvatarUpdated()
     {
+        Instantiate(_prefabsDialogDownload);
         return;
     }
 
