@@ -56,7 +56,7 @@ public class BazarTests : GameTest
 		Cmd("click _buttons/Shop");
 		Assert.True(WaitFor(() => Shop != null && Active("_loadingClosed") == null, 10), "the curtain opens when the catalogue is in");
 		Assert.Equal("250", Active("_userMoney").GetComponent<tk2dTextMesh>().text);
-		Assert.Equal(new[] { "1011", "1012", "3002", "9001" }, Shown());
+		Assert.Equal(new[] { "1011", "1012", "1102", "9001" }, Shown());
 		Assert.Equal("150", Active("contentContainer/_prefabItem(Clone)/BazarInfo/SkinPrice/Text").GetComponent<tk2dTextMesh>().text);
 		Assert.Equal("T-Rex", Active("contentContainer/_prefabAnimalCard(Clone)/skin/name").GetComponent<tk2dTextMesh>().text);
 		Assert.NotNull(Active("_prefabTutorial(Clone)"));
