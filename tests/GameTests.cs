@@ -3,8 +3,15 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class GameTests : GameTest
+public class GameTests : GameTest, System.IDisposable
 {
+	// A practice match leaves the game offline; the next test starts online, as the program does.
+	void System.IDisposable.Dispose()
+	{
+		ANIMAL_GameData.OFFLINE = false;
+		Dispose();
+	}
+
 	// As the deck screen does for a practice match: the chosen offline cards, the match made, then FakeGame.
 	// A test may give the offline cards to choose from, and the one offline card the opponent's five are drawn from.
 	void Practice(string cards, string[] offline = null, string opponent = null)
@@ -142,7 +149,7 @@ public class GameTests : GameTest
 		// the challenges list's fight button: the match against Luigi's cards
 		data.MatchId = int.Parse(match);
 		UnityEngine.SceneManagement.SceneManager.LoadScene("FakeGame");
-		int coins = ANIMAL_BazarUserMonay._coins;
+		int coins = ANIMAL_BazarUserMonay._coins, coinsOnServer = int.Parse(Post(ANIMAL_Urls.kCoinsGet, "user_id", me.ToString()));
 		Assert.True(Through(() => Active("_prefabsResult(Clone)") != null, 90), "the result screen");
 		int local = data.PointsLocal, remote = data.PointsRemote;
 		Assert.Equal("5 - 0", Active("_prefabsResult(Clone)").GetComponent<ANIMAL_GameResult>()._textPoints.text);
@@ -156,7 +163,7 @@ public class GameTests : GameTest
 		Assert.Contains("player2_score=\"" + remote + "\"", closed);
 		Assert.Equal(coins + 20, ANIMAL_BazarUserMonay._coins);	// COINS_WIN_VS_PLAYER
 		Assert.Equal(0, PlayerPrefs.GetInt("_special"));
-		Assert.Equal(ANIMAL_BazarUserMonay._coins.ToString(), Post(ANIMAL_Urls.kCoinsGet, "user_id", me.ToString()).Trim());
+		Assert.Equal(coinsOnServer + 20, int.Parse(Post(ANIMAL_Urls.kCoinsGet, "user_id", me.ToString())));
 		Assert.All(fighters, id => Assert.True(Exp(me, id) > exp[id], "experience saved for card " + id));
 	}
 }
