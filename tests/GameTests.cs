@@ -166,4 +166,38 @@ public class GameTests : GameTest, System.IDisposable
 		Assert.Equal(coinsOnServer + 20, int.Parse(Post(ANIMAL_Urls.kCoinsGet, "user_id", me.ToString())));
 		Assert.All(fighters, id => Assert.True(Exp(me, id) > exp[id], "experience saved for card " + id));
 	}
+
+	// Rob challenges the player with five cards of his deck, as his own game would; the match's id.
+	static string ChallengeFromRob(int me)
+	{
+		Post(ANIMAL_Urls.kServerPath + "register.php", "username", "rob", "password", "secret1", "secret_question", "1", "secret_answer", "x", "version", "1.5");
+		string rob = System.Xml.Linq.XDocument.Parse(Post(ANIMAL_Urls.kServerPath + "avatar_search.php", "username", "rob", "version", "1.5")).Descendants("player").First().Attribute("player_id").Value;
+		var cards = System.Xml.Linq.XDocument.Parse(Post(ANIMAL_Urls.kDeck, "user_id", rob, "version", "1.5")).Descendants("card").Where(c => c.Attribute("grender").Value.Length == 1 && "mf".Contains(c.Attribute("grender").Value)).Take(5);
+		string reply = Post(ANIMAL_Urls.kServerPath + "match.php", "params", "-1;" + rob + ";" + me + ";" + string.Concat(cards.Select(c => "@" + c.Attribute("id").Value)));
+		return System.Xml.Linq.XDocument.Parse(reply).Descendants("match").First().Attribute("id").Value;
+	}
+
+	[Fact]
+	public void AChallengeIsAnsweredFromTheChallengesListWithFiveCardsOfTheDeckScreenAndPlayedToItsEnd()
+	{
+		ReachHall("bob");
+		int me = ANIMAL_GameData.Instance.Player.GetID();
+		string match = ChallengeFromRob(me);
+		Cmd("click _buttons/VS", "click _buttonFilterInAttesa", "wait 0.5", "click _prefabsChallengeRecordPartiteAccetta(Clone)/Skin/Button");
+		Assert.True(Through(() => Active("_prefabTutorial(Clone)") != null, 20), "the deck screen's tutorial");
+		Assert.True(Through(() => Active("_prefabTutorial(Clone)") == null, 10), "the tutorial read");
+		for (int i = 1; i <= 5; i++)
+			Cmd("drag _prefabAnimalCard(Clone)/skin#" + i + " Deck/Animal" + i, "wait 0.5");
+		Cmd("click Menu/Play");
+		Assert.True(Through(() => Runtime.ActiveScene == "Game", 10), "the match starts");
+		Assert.Equal(int.Parse(match), ANIMAL_GameData.Instance.MatchId);
+		Assert.True(Through(() => Active("_prefabsResult(Clone)") != null, 90), "the result screen");
+		Assert.Equal("rob", ANIMAL_GameData.Instance.PlayerRemoteName);
+		int local = ANIMAL_GameData.Instance.PointsLocal, remote = ANIMAL_GameData.Instance.PointsRemote;
+		Assert.True(Through(() => Active("_avatarsLocators") != null, 90), "back to the hall");
+		string closed = Post(ANIMAL_Urls.kMatchFilter, "user_id", me.ToString(), "filter", "-2", "count", "10");
+		Assert.Contains("match_id=\"" + match + "\"", closed);
+		Assert.Contains("player1_score=\"" + remote + "\" ", closed);	// rob's points, he made the match
+		Assert.Contains("player2_score=\"" + local + "\"", closed);
+	}
 }
