@@ -29,6 +29,7 @@ namespace GameServer
 			ListRoutes(routes);
 			BazarRoutes(routes);
 			FileRoutes(routes);
+			DungeonRoutes(routes);
 			return routes;
 		}
 		// Each area's endpoints, in a file of its own beside this one (Server.Accounts.cs, Server.Cards.cs, ...).
@@ -38,6 +39,7 @@ namespace GameServer
 		partial void ListRoutes(Dictionary<string, Func<Request, Reply>> routes);
 		partial void BazarRoutes(Dictionary<string, Func<Request, Reply>> routes);
 		partial void FileRoutes(Dictionary<string, Func<Request, Reply>> routes);
+		partial void DungeonRoutes(Dictionary<string, Func<Request, Reply>> routes);
 
 		// text.php: language = it|en|ar -> the texts file (no Arabic texts: English)
 		Reply Text(Request r)
