@@ -12,9 +12,9 @@ namespace Host
 		{
 			Runtime.Scenes["Logos"] = Logos;
 			Runtime.Scenes["Intro.IT"] = Intro;
-			foreach (string name in new[] { "FakeMainMenu", "FakeMainMenu.IT", "FakeDungeonMenu", "FakeDungeonMenu.IT", "FakeDungeonGame", "FakeDungeonArena" })
+			foreach (string name in new[] { "FakeMainMenu", "FakeMainMenu.IT" })
 				Runtime.Scenes[name] = () => Build(name, null, Add<ANIMAL_FakeMainMenu>);
-			foreach (string name in new[] { "FakeMainMenuChartboost", "FakeDungeonMenuChartboost", "FakeDungeonGameChartboost", "FakeDungeonArenaChartboost" })
+			foreach (string name in new[] { "FakeMainMenuChartboost" })
 				Runtime.Scenes[name] = () => Build(name, null, go => Add<ANIMAL_FakeMainMenu>(go, f => f._waitingChartboost = true));
 			Runtime.Scenes["FakeMainMenuDeck"] = () => Build("FakeMainMenuDeck", null, Add<ANIMAL_FakeMainMenuDeck>);
 			Runtime.Scenes["FakeMainMenuDeckManagement"] = () => Build("FakeMainMenuDeckManagement", null, Add<ANIMAL_FakeMainMenuDeckManagement>);
@@ -103,6 +103,7 @@ namespace Host
 			}));
 			Build("BadWords", null, go => Add<ANIMAL_BadWords>(go, b => b._badwordsText = Data("badwords")));
 			Build("Feeding", null, Add<ANIMAL_Feeding>);
+			Build("DungeonGameData", null, DungeonGameData);
 			Build("Logos", null, go =>
 			{
 				Add<ANIMAL_Logos>(go, l =>
