@@ -178,6 +178,11 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 		return d;
 	}
 
+	public List<Dungeon> GetDungeons()
+	{
+		return _dungeons;
+	}
+
 	public Dungeon GetDungeon(string tag)
 	{
 		int dc = _dungeons.Count;
