@@ -134,7 +134,6 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 		_specialGiftFrequency.Add((float)_specialGiftFrequency_Exp250F);
 		_specialGiftFrequency.Add((float)_specialGiftFrequency_Exp500F);
 		_specialGiftFrequency.Add((float)_specialGiftFrequency_Exp1000F);
-		_specialGiftFrequency.Add((float)_specialGiftFrequency_Exp1000F);
 
 		if (
 
@@ -146,6 +145,7 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 		{
 			
 			_specialGiftFrequency_Animal = (int)(_specialGiftFrequency_Animal * 2f);
+			_specialGiftFrequency.Add((float)_specialGiftFrequency_Animal);
 		}
 		else if (ANIMAL_DungeonMenu._lastMissionDifficulty == DungeonMissionType.kHard ||
 		         ANIMAL_DungeonMenu._lastMissionDifficulty == DungeonMissionType.kMaster)

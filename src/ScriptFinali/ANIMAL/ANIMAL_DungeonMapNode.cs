@@ -202,7 +202,7 @@ public class ANIMAL_DungeonMapNode
 
     public void BonusOpened()
     {
-        _bonusUsed = true;
+        _bonusOpened = true;
     }
 
     public bool IsBonusUsed
@@ -723,6 +723,7 @@ public class ANIMAL_DungeonMapNode
         totemFrequency.Add(dungeonData.GetTotemFrequencyByType(TotemType.kLand)); //totem terra
         totemFrequency.Add(dungeonData.GetTotemFrequencyByType(TotemType.kAmphibia)); //totem anfibi
         totemFrequency.Add(dungeonData.GetTotemFrequencyByType(TotemType.kWater)); //totem acqua
+        totemFrequency.Add(dungeonData.GetTotemFrequencyByType(TotemType.kFlying)); //totem volanti
         totemFrequency.Add(dungeonData.GetTotemFrequencyByType(TotemType.kInsects)); //totem insetti
         totemFrequency.Add(dungeonData.GetTotemFrequencyByType(TotemType.kPrehistoric)); //totem preistorici
 
@@ -844,10 +845,10 @@ public class ANIMAL_DungeonMapNode
             switch (ANIMAL_DungeonMenu.CurrentMission._type)
             {
                 case DungeonMissionType.kMaster:
-                    assetName = ANIMAL_DungeonGameData.GetInstance().GetParameters().Values["cardpack_cerbero"]._string;
+                    assetName = ANIMAL_DungeonGameData.GetInstance().GetParameters().Values["cardpack_master"]._string;
                     break;
                 case DungeonMissionType.kCerbero:
-                    assetName = ANIMAL_DungeonGameData.GetInstance().GetParameters().Values["cardpack_master"]._string;
+                    assetName = ANIMAL_DungeonGameData.GetInstance().GetParameters().Values["cardpack_cerbero"]._string;
                     break;
 
                 case DungeonMissionType.kEasyFilterCard:

@@ -81,7 +81,7 @@ public class ANIMAL_DungeonDoor : MonoBehaviour {
 		_closeIcon = transform.FindChild("IconDoorOpenClose").FindChild("Close").gameObject;
 		_openIcon = transform.FindChild("IconDoorOpenClose").FindChild("Open").gameObject;
 
-		if ( _opened == false ) {
+		if ( _opened ) {
 			Open ();
 		} else {
 			Close ();

@@ -441,12 +441,13 @@ public class ANIMAL_DungeonMain : MonoBehaviour {
 				valuesList.Add ((float) _map.DungeonGameData.GetTotemFrequencyByType(ANIMAL_DungeonMapNode.TotemType.kLand));
 				valuesList.Add ((float) _map.DungeonGameData.GetTotemFrequencyByType(ANIMAL_DungeonMapNode.TotemType.kAmphibia));
 				valuesList.Add ((float) _map.DungeonGameData.GetTotemFrequencyByType(ANIMAL_DungeonMapNode.TotemType.kWater));
+				valuesList.Add ((float) _map.DungeonGameData.GetTotemFrequencyByType(ANIMAL_DungeonMapNode.TotemType.kFlying));
 				valuesList.Add ((float) _map.DungeonGameData.GetTotemFrequencyByType(ANIMAL_DungeonMapNode.TotemType.kInsects));
 				valuesList.Add ((float) _map.DungeonGameData.GetTotemFrequencyByType(ANIMAL_DungeonMapNode.TotemType.kPrehistoric));
 				
 				int res = RandomFromDistribution.RandomChoiceFollowingDistribution (valuesList);
 				
-				ANIMAL_DungeonMapNode.TotemType kind = (ANIMAL_DungeonMapNode.TotemType) (res - 1);
+				ANIMAL_DungeonMapNode.TotemType kind = (ANIMAL_DungeonMapNode.TotemType) res;
 				
 				switch(kind) {
 				case ANIMAL_DungeonMapNode.TotemType.kNone:
@@ -987,7 +988,7 @@ public class ANIMAL_DungeonMain : MonoBehaviour {
 							_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorLeft.Open();
 						} else {
 							if (_avatars.Count == 0) {
-								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorUp.Close();
+								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorLeft.Close();
 								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorLeft.OpenWithAnimation();
 							} else {
 								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorLeft.Open();
@@ -1011,7 +1012,7 @@ public class ANIMAL_DungeonMain : MonoBehaviour {
 							_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorRight.Open();
 						} else {
 							if (_avatars.Count == 0) {
-								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorUp.Close();
+								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorRight.Close();
 								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorRight.OpenWithAnimation();
 							} else {
 								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorRight.Open();
@@ -1059,7 +1060,7 @@ public class ANIMAL_DungeonMain : MonoBehaviour {
 							_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorDown.Open();
 						} else {
 							if (_avatars.Count == 0) {
-								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorUp.Close();
+								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorDown.Close();
 								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorDown.OpenWithAnimation();
 							} else {
 								_currentRoom.GetComponent<ANIMAL_DungeonRoom>()._doorDown.Open();
@@ -1151,7 +1152,7 @@ public class ANIMAL_DungeonMain : MonoBehaviour {
 			return ;
 		}
 
-		int id = Random.Range (0, _avatars.Count - 1);
+		int id = Random.Range (0, _avatars.Count);
 		GameObject avatar = _avatars [id];
 
 		if (avatar != null) {
@@ -1390,7 +1391,7 @@ public class ANIMAL_DungeonMain : MonoBehaviour {
 				// leggendo le prefs vedo se posso premiare l'utente con un premio generico!
 				// apro il dialog
 				t = (GameObject) Instantiate (_prefabsWinSpecialCard);
-				_prefabsWinSpecialCard.GetComponent<ANIMAL_DungeonWinSpecialCardGame>()._isScrigno = true;
+				t.GetComponent<ANIMAL_DungeonWinSpecialCardGame>()._isScrigno = true;
 			}
 			t.SetActive(true);
 

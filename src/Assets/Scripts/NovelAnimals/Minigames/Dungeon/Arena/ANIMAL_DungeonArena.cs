@@ -163,6 +163,7 @@ public class ANIMAL_DungeonArena : MonoBehaviour
         {
             Util_File.RemoveFile(id.ToString() + "_" + file, true);
             ResetDefeatMaster();
+            ANIMAL_GameData.DUNGEONARENARESET = false;
         }
 
         Enable = false;
@@ -222,7 +223,7 @@ public class ANIMAL_DungeonArena : MonoBehaviour
 
         while (true)
         {
-            index = UnityEngine.Random.Range(0, names.Length - 1);
+            index = UnityEngine.Random.Range(0, names.Length);
             foreach (int i in _currentAvatarsName)
             {
                 if (i == index)
@@ -408,7 +409,9 @@ public class ANIMAL_DungeonArena : MonoBehaviour
                 for (int i = 0; i < ANIMAL_GameData.Instance.Player.Deck.Count; ++i)
                 {
                     ANIMAL_CardProperties card = ANIMAL_GameData.Instance.Player.Deck[i];
-                    if (card != null && card.Type < ANIMAL_CardProperties.AAcard_Type.kSpecial_Power_1_Land)
+                    if (card == null)
+                        continue;
+                    if (card.Type < ANIMAL_CardProperties.AAcard_Type.kSpecial_Power_1_Land)
                         avatarPower.Add(card.Power);
                     avatarExp.Add(card.Exp);
                 }

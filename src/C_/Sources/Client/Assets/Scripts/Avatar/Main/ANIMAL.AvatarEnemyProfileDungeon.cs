@@ -283,6 +283,7 @@ public class ANIMAL_AvatarEnemyProfileDungeon : MonoBehaviour
             this._dungeons.transform.GetChild(data._dungeonGfxID).gameObject.SetActive(true);
         }
         this._dataDungeon = data;
+        this._data = data._data;
         this._expGiocatore.text = forza.ToString();
         this._partiteVinte.text = vinte.ToString();
         this._partitePerse.text = perse.ToString();
