@@ -24,6 +24,20 @@ public class DungeonTests : GameTest
 		var shell = new Host.Shell(System.Console.Out);
 		foreach (string line in commands.Split('\n')) shell.Run(line);
 	}
+	// Into the first room of a mission, through its first tutorial (a touch shows a text whole, the next goes on).
+	protected void EnterMission(string node)
+	{
+		ToDungeonMenu();
+		Run("click " + node + "\nwait 5\n" + string.Concat(Enumerable.Repeat("click Map\nwait 0.2\n", 8)));
+	}
+	// What a won battle does to each avatar of the room, then the room again.
+	protected static void WinRoom()
+	{
+		ANIMAL_DungeonMapNode room = ANIMAL_DungeonMap.GetInstance().GetCurrentRoom();
+		foreach (ANIMAL_DungeonMapNode.Avatar a in room._avatar) room.SetAvatarDefeat(a._data);
+		SceneManager.LoadScene("FakeDungeonGame");
+		Wait(6);
+	}
 
 	[Fact]
 	public void TheDungeonConfigLoadsFromTheServerOrElseFromTheLocalFile()
@@ -64,4 +78,46 @@ public class DungeonTests : GameTest
 		Assert.NotNull(Find<ANIMAL_DungeonRoom>());
 		Assert.True(Util_File.Exists(m._file + ".dat", true), "the map is saved");
 	}
+
+	[Fact]
+	public void MovingToTheNextRoomUpdatesTheMapAndTheSaveRestoresIt()
+	{
+		EnterMission("Mission1");
+		WinRoom();
+		Assert.True(ANIMAL_DungeonMap.GetInstance().GetCurrentRoom().RoomEmpty);
+		ANIMAL_DungeonDoor door = Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<ANIMAL_DungeonDoor>()).First();
+		Assert.True(door.transform.Find("IconDoorOpenClose/Open").gameObject.activeSelf, "the door opened once the room was empty");
+		(int x, int y) next = (door._room._x, door._room._y);
+		Run("click Open\nwait 3");
+		ANIMAL_DungeonMapNode room = ANIMAL_DungeonMap.GetInstance().GetCurrentRoom();
+		Assert.Equal(next, (room._x, room._y));
+		Assert.True(room.IsVisited);
+		Assert.Equal((5, 9), (ANIMAL_DungeonMain._lastRoomX, ANIMAL_DungeonMain._lastRoomY));
+		Assert.Equal(new Color(194f / 255, 134f / 255, 30f / 255), Shell("Room5_9").GetComponent<tk2dSprite>().color);
+		Assert.True(Shell("Room" + next.x + "_" + next.y).GetComponent<Renderer>().enabled);
+		Assert.False(Shell("Room0_0").GetComponent<Renderer>().enabled);
+		Assert.True(Enumerable.Range(0, 30).Any(i => { Wait(0.1f); return Runtime.AllObjects().Any(g => g.name == "Particle(Clone)"); }), "the fog drifts");
+
+		Run("click _buttonExit\nwait 1\nclick _prefabsMessageBox(Clone)/_buttonYES\nwait 3\nclick Mission1\nwait 4");
+		Assert.Equal(new[] { "DungeonMenu", "FakeDungeonGame", "DungeonGame" }, ScenesLoaded.Skip(ScenesLoaded.Count - 3));
+		room = ANIMAL_DungeonMap.GetInstance().GetCurrentRoom();
+		Assert.Equal(next, (room._x, room._y));
+		Assert.True(ANIMAL_DungeonMap.GetInstance().GetRoom(5, 9).RoomEmpty);
+	}
+
+	[Fact]
+	public void LeavingTheDungeonGoesBackToTheMenuAndThenToTheHall()
+	{
+		EnterMission("Mission1");
+		Run("click _buttonExit\nwait 1\nclick _prefabsMessageBox(Clone)/_buttonNO\nwait 1");
+		Assert.Equal("DungeonGame", ScenesLoaded.Last());
+		Assert.True(Find<ANIMAL_DungeonMain>().Enable);
+		Run("click _buttonExit\nwait 1\nclick _prefabsMessageBox(Clone)/_buttonYES\nwait 3");
+		Assert.Equal("DungeonMenu", ScenesLoaded.Last());
+		Assert.True(ANIMAL_GameData.DUNGEONMODE);
+		Run("click Exit\nwait 2");
+		Assert.Equal(new[] { "FakeMainMenu", "MainMenu" }, ScenesLoaded.Skip(ScenesLoaded.Count - 2));
+		Assert.False(ANIMAL_GameData.DUNGEONMODE);
+	}
+	static GameObject Shell(string path) { return Host.Shell.Find(path, true); }
 }
