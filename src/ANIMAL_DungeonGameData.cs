@@ -169,7 +169,7 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 
 		int i = RandomFromDistribution.RandomRangeNormalDistribution(0, dc * 1000 - 1, RandomFromDistribution.ConfidenceLevel_e._60) / 1000;
 
-		Dungeon d = _dungeons[i];
+		Dungeon d = _dungeons[i].Copy();
 		if (d.GetMissionType() == Dungeon.MissionType.kFindObjects)
 		{
 			d.CreateObjectsForMission();
@@ -600,6 +600,12 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 			}
 
 			return "kill";
+		}
+
+		// the map's own copy: its mission and name change (SetMission, InitFromXML), the catalogue's do not
+		public Dungeon Copy()
+		{
+			return (Dungeon)MemberwiseClone();
 		}
 
 		public void SetMission(string type, int findName, int findObject, int count)
