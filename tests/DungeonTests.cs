@@ -85,7 +85,7 @@ public class DungeonTests : GameTest
 		EnterMission("Mission1");
 		WinRoom();
 		Assert.True(ANIMAL_DungeonMap.GetInstance().GetCurrentRoom().RoomEmpty);
-		ANIMAL_DungeonDoor door = Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<ANIMAL_DungeonDoor>()).First();
+		ANIMAL_DungeonDoor door = Active<ANIMAL_DungeonDoor>();
 		Assert.True(door.transform.Find("IconDoorOpenClose/Open").gameObject.activeSelf, "the door opened once the room was empty");
 		(int x, int y) next = (door._room._x, door._room._y);
 		Run("click Open\nwait 3");
@@ -119,5 +119,50 @@ public class DungeonTests : GameTest
 		Assert.Equal(new[] { "FakeMainMenu", "MainMenu" }, ScenesLoaded.Skip(ScenesLoaded.Count - 2));
 		Assert.False(ANIMAL_GameData.DUNGEONMODE);
 	}
+	[Fact]
+	public void AChestOfAFindMissionHoldsAnObjectAndOneOfAKillMissionAPrize()
+	{
+		EnterMission("Mission2");
+		ANIMAL_DungeonMap.GetInstance().GetCurrentRoom()._bonus = ANIMAL_TypeBonus.kBonus;
+		WinRoom();
+		Run("click _prefabsTesoro(Clone)\nwait 1");
+		Assert.NotNull(Active<ANIMAL_DungeonMissionObject>());
+		Assert.Equal(1, ANIMAL_DungeonMenu.CurrentMission._findObjectsCount);
+		Assert.Equal(1, ANIMAL_DungeonMap.GetInstance()._data._findObjectsCount);
+		Assert.Equal(ANIMAL_TypeBonus.kUsed, ANIMAL_DungeonMap.GetInstance().GetCurrentRoom()._bonus);
+		Wait(3);
+		Assert.Null(Active<ANIMAL_DungeonMissionObject>());
+		Assert.True(Find<ANIMAL_DungeonMain>().Enable);
+
+		Run("click _buttonExit\nwait 1\nclick _prefabsMessageBox(Clone)/_buttonYES\nwait 3\nclick Mission1\nwait 5\n" + string.Concat(Enumerable.Repeat("click Map\nwait 0.2\n", 8)));
+		ANIMAL_DungeonMap.GetInstance().GetCurrentRoom()._bonus = ANIMAL_TypeBonus.kBonus;
+		WinRoom();
+		int females = ANIMAL_GameData.Instance.Player.Deck.Cards().Where(c => c.Grender == ANIMAL_CardProperties.AAcard_Grender.kFemale).Sum(c => c.Exp);
+		RandomFromDistribution.StandInReseed(2);
+		Run("click _prefabsTesoro(Clone)\nwait 1");
+		Assert.Equal("+250 EXP", Active<ANIMAL_DungeonWinSpecialCardGame>()._text.text);
+		Assert.True(ANIMAL_GameData.Instance.Player.Deck.Cards().Where(c => c.Grender == ANIMAL_CardProperties.AAcard_Grender.kFemale).Sum(c => c.Exp) > females);
+		Wait(3);
+		Assert.Null(Active<ANIMAL_DungeonWinSpecialCardGame>());
+		Assert.Equal(1, PlayerPrefs.GetInt("_tutorialspecialcardexp"));
+		Assert.NotNull(Active<ANIMAL_Tutorial>());
+	}
+
+	[Fact]
+	public void MissionInfoShowsTheObjectsToFind()
+	{
+		EnterMission("Mission2");
+		Run("click _buttonInfo\nwait 1");
+		ANIMAL_FormMessageBoxDungeon info = Active<ANIMAL_FormMessageBoxDungeon>();
+		Assert.Equal("Tempio del Serpente", info._caption.text);
+		Assert.StartsWith("Find in the chests:", info._text.text);
+		Assert.Equal("x2", info.transform.Find("Object/Count").GetComponent<tk2dTextMesh>().text);
+		Assert.False(Find<ANIMAL_DungeonMain>().Enable);
+		Run("click _prefabsMessageBoxInfo(Clone)/_buttonYES\nwait 1");
+		Assert.Null(Active<ANIMAL_FormMessageBoxDungeon>());
+		Assert.True(Find<ANIMAL_DungeonMain>().Enable);
+	}
+
+	static T Active<T>() where T : Component { return Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).FirstOrDefault(); }
 	static GameObject Shell(string path) { return Host.Shell.Find(path, true); }
 }
