@@ -1,0 +1,104 @@
+// The main menu's start dialog, account forms and hall (issue 6).
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MainMenuTests : GameTest
+{
+	[Fact]
+	public void StartUpShowsTheAdministratorMessageThenTheFirstTutorialThenTheStartDialog()
+	{
+		ANIMAL_GameData.FromOS = true;
+		Host.Scenes.Start();
+		Assert.True(WaitFor(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10));
+		Assert.Equal("Welcome to Animal Action!", Active("_prefabsDialogMessageBox(Clone)").GetComponent<ANIMAL_FormMessageBox>()._text.text);
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
+		ANIMAL_Tutorial tutorial = Active("_prefabsTutorialRight(Clone)").GetComponent<ANIMAL_Tutorial>();
+		Cmd("click Skin", "wait 0.2");
+		Assert.Equal(Util_Texts.getText(3000), tutorial.transform.Find("Skin/Text").GetComponent<tk2dTextMesh>().text);
+		Assert.True(WaitFor(() => { Cmd("click Skin", "wait 0.1"); return tutorial == null; }, 5));
+		Assert.Equal(1, PlayerPrefs.GetInt("_tutorial1"));
+		Assert.NotNull(Active("_prefabsMainMenu(Clone)/Login"));
+	}
+}
+
+public class HallTests : GameTest
+{
+	[Fact]
+	public void ANewUserRegistersLogsInAndSeesTheHallFilledFromTheServer()
+	{
+		ReachHall("newuser");
+		Assert.Equal("newuser", ANIMAL_GameData.Instance.Player.GetName());
+		ANIMAL_Avatar[] hall = Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>();
+		Assert.Contains(hall, a => a.Data._name == "Luigi");
+		Assert.Equal(12, ANIMAL_GameData.Instance.Player.Deck.Count);
+		Assert.Equal("0/100", Active("_prefabsBlackCardsCounter/Label").GetComponent<tk2dTextMesh>().text);
+		Assert.True(Find<ANIMAL_MainMenuButtons>().Enable);
+	}
+
+	[Fact]
+	public void RememberMeLogsInAtTheNextStart()
+	{
+		ReachHall("keeper", rememberMe: true);
+		Runtime.ApplicationQuit();
+		Runtime.Reset();
+		StartDialogOrHall();
+		Assert.Equal("keeper", ANIMAL_GameData.Instance.Player.GetName());
+		Assert.Null(Active("_prefabsDialogLogin(Clone)"));
+	}
+	void StartDialogOrHall()
+	{
+		ANIMAL_GameData.FromOS = true;
+		Host.Scenes.Start();
+		Assert.True(Through(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10));
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
+		HallFilled();
+	}
+
+	[Fact]
+	public void LogOutThenLogInWithAnEmptyThenAWrongThenTheRightPassword()
+	{
+		ReachHall("walker");
+		Cmd("click _buttons/_buttonLogout");
+		Assert.Equal(Util_Texts.getText(20027), Box());
+		Assert.Equal("", PlayerPrefs.GetString("_user"));
+		Assert.Empty(Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click _prefabsMainMenu(Clone)/Login", "wait 0.5");
+		Cmd("type _prefabsDialogLogin(Clone)/_username walker", "click ButtonLogin");
+		Assert.Equal(Util_Texts.getText(11), Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "type _prefabsDialogLogin(Clone)/_password wrong", "click ButtonLogin", "wait 0.5");
+		Assert.Equal(Util_Texts.getText(51), Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
+		LogIn("walker", "secret1");
+		Assert.Equal("walker", ANIMAL_GameData.Instance.Player.GetName());
+	}
+	static string Box() { return Active("_prefabsDialogMessageBox(Clone)").GetComponent<ANIMAL_FormMessageBox>()._text.text; }
+
+	[Fact]
+	public void RegisteringRefusesAnEmptyFieldABadWordAndATakenName()
+	{
+		StartDialog();
+		Cmd("click _prefabsMainMenu(Clone)/Register", "click _buttonRegiter");
+		Assert.Equal("Completare tutti i campi!", Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "type _prefabsDialogRegister/_username supidiot", "type _prefabsDialogRegister/_password secret1",
+			"type _prefabsDialogRegister/_rispostaSegreta rex", "click _buttonRegiter");
+		Assert.Equal("Parole non consentite dentro username!", Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "type _prefabsDialogRegister/_username Luigi", "click _buttonRegiter", "wait 0.5");
+		Assert.Equal(Util_Texts.getText(48), Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "type _prefabsDialogRegister/_username Mario", "click _buttonRegiter");
+		Assert.True(Through(() => Active("_prefabsDialogLogin(Clone)/ButtonLogin") != null, 10));
+	}
+
+	[Fact]
+	public void ARecoveredPasswordIsShownOnlyForTheRightSecretAnswer()
+	{
+		StartDialog();
+		Register("forgetful", "secret1");
+		Cmd("type _prefabsDialogLogin(Clone)/_username forgetful", "click ButtonRecoverPassword", "wait 0.5");
+		Assert.Equal(ANIMAL_FormRegister._sercretQuestion[0], Active("_prefabsRecoverPassword(Clone)/_domanda").GetComponent<tk2dTextMesh>().text);
+		Cmd("type _prefabsRecoverPassword(Clone)/_risposta wrong", "click _prefabsRecoverPassword(Clone)/ButtonOK");
+		Assert.Equal(Util_Texts.getText(20020), Box());
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click ButtonRecoverPassword", "wait 0.5", "type _prefabsRecoverPassword(Clone)/_risposta ANSWER", "click _prefabsRecoverPassword(Clone)/ButtonOK");
+		Assert.Equal("secret1", Box());
+	}
+}
