@@ -7,28 +7,20 @@ using Xunit;
 
 public class DungeonTests : GameTest
 {
-	// What the hall holds when its training button loads the dungeon menu: a logged-in player with a deck.
+	// From the hall's training button to the dungeon menu.
 	protected void ToDungeonMenu()
 	{
-		Host.Scenes.Start();
-		Wait(0.5f);
-		ANIMAL_Player p = ANIMAL_GameData.Instance.Player;
-		p.Properties = new ANIMAL_ServerProtocol.PLAYER { _avatar = new ANIMAL_ServerProtocol.AVATAR { _id = 7, _name = "Tester", _exp = 30 } };
-		foreach (string card in File.ReadAllLines(Path.Combine(Server.ResourcesPath, "_cards.txt")).Where(c => c.Split('@')[2] != "s" && c.Split('@')[2] != "b"))
-			p.Deck.AddCardFromString(card);
-		SceneManager.LoadScene("FakeDungeonMenu");
-		Wait(1);
-	}
-	protected static void Run(string commands)
-	{
-		var shell = new Host.Shell(System.Console.Out);
-		foreach (string line in commands.Split('\n')) shell.Run(line);
+		ReachHall();
+		Cmd("click Training");
+		Assert.True(WaitFor(() => ScenesLoaded.Last() == "DungeonMenu", 10), "the dungeon menu");
+		Cmd("wait 0.5");
 	}
 	// Into the first room of a mission, through its first tutorial (a touch shows a text whole, the next goes on).
 	protected void EnterMission(string node)
 	{
 		ToDungeonMenu();
-		Run("click " + node + "\nwait 5\n" + string.Concat(Enumerable.Repeat("click Map\nwait 0.2\n", 8)));
+		Cmd("click " + node, "wait 3");
+		Assert.True(Through(() => Find<ANIMAL_DungeonMain>().Enable, 20), "in the room, its tutorial tapped through");
 	}
 	// What a won battle does to each avatar of the room, then the room again.
 	protected static void WinRoom()
@@ -65,7 +57,7 @@ public class DungeonTests : GameTest
 	{
 		ToDungeonMenu();
 		Assert.Equal("Tempio del Serpente", Find<ANIMAL_DungeonMenu>()._missions[1].transform.Find("Sprite/Label").GetComponent<tk2dTextMesh>().text);
-		Run("click Mission2\nwait 3");
+		Cmd("click Mission2", "wait 3");
 		Assert.Equal("DungeonGame", ScenesLoaded.Last());
 		ANIMAL_DungeonMenu.Mission m = ANIMAL_DungeonMenu.CurrentMission;
 		Assert.Equal(("Tempio del Serpente", DungeonMissionType.kNormal, DungeonMissionMode.kFindObjects, 2), (m._name, m._type, m._mode, m._findObjectsCount));
@@ -88,7 +80,7 @@ public class DungeonTests : GameTest
 		ANIMAL_DungeonDoor door = Active<ANIMAL_DungeonDoor>();
 		Assert.True(door.transform.Find("IconDoorOpenClose/Open").gameObject.activeSelf, "the door opened once the room was empty");
 		(int x, int y) next = (door._room._x, door._room._y);
-		Run("click Open\nwait 3");
+		Cmd("click Open", "wait 3");
 		ANIMAL_DungeonMapNode room = ANIMAL_DungeonMap.GetInstance().GetCurrentRoom();
 		Assert.Equal(next, (room._x, room._y));
 		Assert.True(room.IsVisited);
@@ -98,7 +90,7 @@ public class DungeonTests : GameTest
 		Assert.False(Shell("Room0_0").GetComponent<Renderer>().enabled);
 		Assert.True(Enumerable.Range(0, 30).Any(i => { Wait(0.1f); return Runtime.AllObjects().Any(g => g.name == "Particle(Clone)"); }), "the fog drifts");
 
-		Run("click _buttonExit\nwait 1\nclick _prefabsMessageBox(Clone)/_buttonYES\nwait 3\nclick Mission1\nwait 4");
+		Cmd("click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonYES", "wait 3", "click Mission1", "wait 4");
 		Assert.Equal(new[] { "DungeonMenu", "FakeDungeonGame", "DungeonGame" }, ScenesLoaded.Skip(ScenesLoaded.Count - 3));
 		room = ANIMAL_DungeonMap.GetInstance().GetCurrentRoom();
 		Assert.Equal(next, (room._x, room._y));
@@ -109,13 +101,13 @@ public class DungeonTests : GameTest
 	public void LeavingTheDungeonGoesBackToTheMenuAndThenToTheHall()
 	{
 		EnterMission("Mission1");
-		Run("click _buttonExit\nwait 1\nclick _prefabsMessageBox(Clone)/_buttonNO\nwait 1");
+		Cmd("click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonNO", "wait 1");
 		Assert.Equal("DungeonGame", ScenesLoaded.Last());
 		Assert.True(Find<ANIMAL_DungeonMain>().Enable);
-		Run("click _buttonExit\nwait 1\nclick _prefabsMessageBox(Clone)/_buttonYES\nwait 3");
+		Cmd("click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonYES", "wait 3");
 		Assert.Equal("DungeonMenu", ScenesLoaded.Last());
 		Assert.True(ANIMAL_GameData.DUNGEONMODE);
-		Run("click Exit\nwait 2");
+		Cmd("click Exit", "wait 2");
 		Assert.Equal(new[] { "FakeMainMenu", "MainMenu" }, ScenesLoaded.Skip(ScenesLoaded.Count - 2));
 		Assert.False(ANIMAL_GameData.DUNGEONMODE);
 	}
@@ -125,7 +117,7 @@ public class DungeonTests : GameTest
 		EnterMission("Mission2");
 		ANIMAL_DungeonMap.GetInstance().GetCurrentRoom()._bonus = ANIMAL_TypeBonus.kBonus;
 		WinRoom();
-		Run("click _prefabsTesoro(Clone)\nwait 1");
+		Cmd("click _prefabsTesoro(Clone)", "wait 1");
 		Assert.NotNull(Active<ANIMAL_DungeonMissionObject>());
 		Assert.Equal(1, ANIMAL_DungeonMenu.CurrentMission._findObjectsCount);
 		Assert.Equal(1, ANIMAL_DungeonMap.GetInstance()._data._findObjectsCount);
@@ -134,12 +126,13 @@ public class DungeonTests : GameTest
 		Assert.Null(Active<ANIMAL_DungeonMissionObject>());
 		Assert.True(Find<ANIMAL_DungeonMain>().Enable);
 
-		Run("click _buttonExit\nwait 1\nclick _prefabsMessageBox(Clone)/_buttonYES\nwait 3\nclick Mission1\nwait 5\n" + string.Concat(Enumerable.Repeat("click Map\nwait 0.2\n", 8)));
+		Cmd("click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonYES", "wait 3", "click Mission1", "wait 3");
+		Assert.True(Through(() => Find<ANIMAL_DungeonMain>().Enable, 20));
 		ANIMAL_DungeonMap.GetInstance().GetCurrentRoom()._bonus = ANIMAL_TypeBonus.kBonus;
 		WinRoom();
 		int females = ANIMAL_GameData.Instance.Player.Deck.Cards().Where(c => c.Grender == ANIMAL_CardProperties.AAcard_Grender.kFemale).Sum(c => c.Exp);
 		RandomFromDistribution.StandInReseed(2);
-		Run("click _prefabsTesoro(Clone)\nwait 1");
+		Cmd("click _prefabsTesoro(Clone)", "wait 1");
 		Assert.Equal("+250 EXP", Active<ANIMAL_DungeonWinSpecialCardGame>()._text.text);
 		Assert.True(ANIMAL_GameData.Instance.Player.Deck.Cards().Where(c => c.Grender == ANIMAL_CardProperties.AAcard_Grender.kFemale).Sum(c => c.Exp) > females);
 		Wait(3);
@@ -152,13 +145,13 @@ public class DungeonTests : GameTest
 	public void MissionInfoShowsTheObjectsToFind()
 	{
 		EnterMission("Mission2");
-		Run("click _buttonInfo\nwait 1");
+		Cmd("click _buttonInfo", "wait 1");
 		ANIMAL_FormMessageBoxDungeon info = Active<ANIMAL_FormMessageBoxDungeon>();
 		Assert.Equal("Tempio del Serpente", info._caption.text);
 		Assert.StartsWith("Find in the chests:", info._text.text);
 		Assert.Equal("x2", info.transform.Find("Object/Count").GetComponent<tk2dTextMesh>().text);
 		Assert.False(Find<ANIMAL_DungeonMain>().Enable);
-		Run("click _prefabsMessageBoxInfo(Clone)/_buttonYES\nwait 1");
+		Cmd("click _prefabsMessageBoxInfo(Clone)/_buttonYES", "wait 1");
 		Assert.Null(Active<ANIMAL_FormMessageBoxDungeon>());
 		Assert.True(Find<ANIMAL_DungeonMain>().Enable);
 	}
