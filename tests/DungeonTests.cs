@@ -156,6 +156,34 @@ public class DungeonTests : GameTest
 		Assert.True(Find<ANIMAL_DungeonMain>().Enable);
 	}
 
+	[Fact]
+	public void ARoomAvatarIsChallengedAndFoughtInDungeonModeAndAfterAWinItIsDefeated()
+	{
+		EnterMission("Mission1");
+		ANIMAL_DungeonMapNode.Avatar enemy = ANIMAL_DungeonMap.GetInstance().GetCurrentRoom()._avatar[0];
+		string avatar = Host.Shell.Path(Find<ANIMAL_DungeonMain>().Avatars[0]);
+		Cmd("click " + avatar, "click " + avatar, "wait 1");
+		ANIMAL_AvatarEnemyProfileDungeon profile = Active<ANIMAL_AvatarEnemyProfileDungeon>();
+		Assert.StartsWith(enemy._isTotem ? "Totem of" : "Guardian of", profile._name.text);
+		Assert.Equal(enemy._forza.ToString(), profile._expGiocatore.text);
+		Assert.Equal(enemy.ID, ANIMAL_GameData.DungeonCurrentEnemyID);
+		Cmd("click _prefabsAvatarSkin(Clone)/Sfida");
+		Assert.True(Through(() => Active("Menu/Play") != null && GameObject.FindWithTag("Tutorial") == null, 20), "the deck screen");
+		ANIMAL_GameData data = ANIMAL_GameData.Instance;
+		data.MatchCardsId = string.Concat(data.Player.Deck.Cards().Where(c => (int)c._type < 7).Take(5).Select(c => "@" + c.ID));
+		Cmd("click Menu/Play");
+		Assert.True(WaitFor(() => Runtime.ActiveScene == "Game", 10), "the battle");
+		Assert.True(Through(() => Runtime.ActiveScene == "DungeonGame", 120), "back to the room");
+		string remote = Log.First(l => l.StartsWith("Log: *** create remote cards: "));
+		int[] ids = remote.Substring(remote.IndexOf('@')).Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Select(c => int.Parse(c.Split('@')[1])).ToArray();
+		Assert.Equal(5, ids.Length);
+		Assert.All(ids, id => Assert.Contains(id, enemy._cards.Select(c => c.ID)));	// drawn from the avatar's cards
+		bool won = data.PointsLocal > data.PointsRemote;
+		Assert.Equal(won, ANIMAL_DungeonMap.GetInstance().GetCurrentRoom()._avatar[0]._defeat);
+		Assert.True(Through(() => Find<ANIMAL_DungeonMain>().Enable, 10));
+		Assert.Equal(won ? 0 : 1, Find<ANIMAL_DungeonMain>().Avatars.Count);
+	}
+
 	static T Active<T>() where T : Component { return Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).FirstOrDefault(); }
 	static GameObject Shell(string path) { return Host.Shell.Find(path, true); }
 }
