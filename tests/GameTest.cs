@@ -26,6 +26,9 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("ANIMAL_DATA", _data);
 		Runtime.Reset();
+		// the game's statics that earlier tests change: each test starts online, outside the dungeon and the arena, with no coins
+		ANIMAL_GameData.OFFLINE = ANIMAL_GameData.DUNGEONMODE = ANIMAL_GameData.ARENAMODE = false;
+		ANIMAL_BazarUserMonay._coins = 0;
 		Server.Start(Port);
 		Application.logMessageReceived += Logged;
 		Runtime.SceneBuilt += ScenesLoaded.Add;
