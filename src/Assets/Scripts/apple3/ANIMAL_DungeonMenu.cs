@@ -77,6 +77,9 @@ public class ANIMAL_DungeonMenu : MonoBehaviour {
 	[Header ("Missioni sulla mappa")]
 	public List<ANIMAL_DungeonMapNodeMission> _missions;
 
+	[Header ("Premio della missione completata")]
+	public GameObject _prefabsWinSpecialCard;
+
 	[Header ("Porte che si chiudono prima di cambiare scena")]
 	public ANIMAL_LoadingOpening _loadingOpened;
 
@@ -90,10 +93,12 @@ public class ANIMAL_DungeonMenu : MonoBehaviour {
 			yield return new WaitForEndOfFrame();
 		}
 
-		// missione completata nella stanza: la mappa si cancella e il nodo torna libero
+		// missione completata nella stanza: il premio, la mappa si cancella e il nodo torna libero
 		if (ANIMAL_DungeonGameData.GetInstance().IsDungeonFinished && CurrentMission != null) {
 			ANIMAL_DungeonGameData.GetInstance().IsDungeonFinished = false;
 			Util_File.RemoveFile(CurrentMission._file+".dat", true);
+			GameObject prize = (GameObject) Instantiate(_prefabsWinSpecialCard);
+			prize.SetActive(true);
 		}
 
 		List<ANIMAL_DungeonGameData.Dungeon> dungeons = ANIMAL_DungeonGameData.GetInstance().GetDungeons();

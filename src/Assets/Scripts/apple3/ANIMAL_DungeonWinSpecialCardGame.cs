@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Dialogo del premio vinto nel dungeon (prefab ANIMAL_DungeonMain._prefabsWinSpecialCard): estrae il premio
 /// (ANIMAL_DungeonGameData.GetSpecialGiftCard), lo assegna (carta speciale o animale dal server, esperienza alle
-/// carte maschio o femmina del mazzo), lo mostra e poi lo passa a ANIMAL_DungeonMain.OnSpecialCardWon.
+/// carte maschio o femmina del mazzo), lo mostra e poi lo passa a ANIMAL_DungeonMain.OnSpecialCardWon (nella stanza;
+/// nel menu e' il premio della missione completata).
 /// </summary>
 public class ANIMAL_DungeonWinSpecialCardGame : MonoBehaviour {
 
@@ -44,7 +45,9 @@ public class ANIMAL_DungeonWinSpecialCardGame : MonoBehaviour {
 
 	private IEnumerator __finish() {
 		yield return new WaitForSeconds(_timeToShow);
-		ANIMAL_DungeonMain.Instance.OnSpecialCardWon(_kind);
+		if (ANIMAL_DungeonMain.Instance != null) {
+			ANIMAL_DungeonMain.Instance.OnSpecialCardWon(_kind);
+		}
 		Destroy(gameObject);
 	}
 
