@@ -23,12 +23,13 @@ public class DungeonTests : GameTest
 		Assert.True(Through(() => Find<ANIMAL_DungeonMain>().Enable, 20), "in the room, its tutorial tapped through");
 	}
 	// What a won battle does to each avatar of the room, then the room again.
-	protected static void WinRoom()
+	protected void WinRoom()
 	{
 		ANIMAL_DungeonMapNode room = ANIMAL_DungeonMap.GetInstance().GetCurrentRoom();
 		foreach (ANIMAL_DungeonMapNode.Avatar a in room._avatar) room.SetAvatarDefeat(a._data);
 		SceneManager.LoadScene("FakeDungeonGame");
 		Wait(6);
+		Assert.True(Through(() => Find<ANIMAL_DungeonMain>().Enable, 20), "the room again, its tutorial tapped through");
 	}
 
 	[Fact]
@@ -182,6 +183,47 @@ public class DungeonTests : GameTest
 		Assert.Equal(won, ANIMAL_DungeonMap.GetInstance().GetCurrentRoom()._avatar[0]._defeat);
 		Assert.True(Through(() => Find<ANIMAL_DungeonMain>().Enable, 10));
 		Assert.Equal(won ? 0 : 1, Find<ANIMAL_DungeonMain>().Avatars.Count);
+	}
+
+	[Fact]
+	public void AMissionIsCompletedByFindingItsObjectsOrDefeatingEveryAvatarAndItsPrizeIsGiven()
+	{
+		EnterMission("Mission2");
+		ANIMAL_DungeonMap map = ANIMAL_DungeonMap.GetInstance();
+		string file = ANIMAL_DungeonMenu.CurrentMission._file + ".dat";
+		ANIMAL_DungeonMenu.CurrentMission._findObjectsCount = map._data._findObjectsCount = 1;	// one object left
+		map.GetCurrentRoom()._bonus = ANIMAL_TypeBonus.kBonus;
+		WinRoom();
+		Cmd("click _prefabsTesoro(Clone)", "wait 4");
+		Assert.True(ANIMAL_DungeonGameData.GetInstance().IsDungeonFinished);
+		Assert.NotNull(Active<ANIMAL_Tutorial>());	// "You found every object: mission complete!"
+		int id = ANIMAL_GameData.Instance.Player.GetID();
+		Assert.True(Through(() => Runtime.ActiveScene == "DungeonMenu", 20), "back to the menu");
+		Wait(0.5f);
+		Assert.Equal(1, PlayerPrefs.GetInt(id + "dungeonMissioniCompletate"));
+		Assert.False(Util_File.Exists(file, true), "the finished mission's map is erased");
+		Assert.NotNull(Active<ANIMAL_DungeonWinSpecialCardGame>());
+		Assert.False(ANIMAL_DungeonGameData.GetInstance().IsDungeonFinished);
+		Wait(4);
+		Assert.Null(Active<ANIMAL_DungeonWinSpecialCardGame>());
+
+		// kill them all: every room visited and every avatar defeated (as moving and fighting do), then the room again
+		Cmd("click Mission1", "wait 3");
+		Assert.True(Through(() => Find<ANIMAL_DungeonMain>().Enable, 20));
+		map = ANIMAL_DungeonMap.GetInstance();
+		ANIMAL_DungeonMapNode start = map.GetCurrentRoom();
+		foreach (ANIMAL_DungeonMapNode room in map._data._rooms)
+			if (room != null)
+			{
+				map.SetCurrentRoom(room._x, room._y);
+				foreach (ANIMAL_DungeonMapNode.Avatar a in room._avatar) room.SetAvatarDefeat(a._data);
+			}
+		map.SetCurrentRoom(start._x, start._y);
+		map.Save();
+		Cmd("click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonYES", "wait 3", "click Mission1", "wait 3");
+		Assert.True(map != ANIMAL_DungeonMap.GetInstance() && ANIMAL_DungeonMap.GetInstance().IsFinished());
+		Assert.True(Through(() => Runtime.ActiveScene == "DungeonMenu" && Active<ANIMAL_DungeonWinSpecialCardGame>() != null, 30), "the prize in the menu");
+		Assert.Equal(2, PlayerPrefs.GetInt(id + "dungeonMissioniCompletate"));
 	}
 
 	static T Active<T>() where T : Component { return Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).FirstOrDefault(); }
