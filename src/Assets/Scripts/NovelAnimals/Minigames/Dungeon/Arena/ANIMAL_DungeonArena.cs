@@ -161,7 +161,7 @@ public class ANIMAL_DungeonArena : MonoBehaviour
 
         if (ANIMAL_GameData.DUNGEONARENARESET)
         {
-            Util_File.RemoveFile(id.ToString() + "_" + file, true);
+            Util_File.RemoveFile(file, true);
             ResetDefeatMaster();
             ANIMAL_GameData.DUNGEONARENARESET = false;
         }
