@@ -135,8 +135,9 @@ public class ANIMAL_DungeonMenu : MonoBehaviour {
 		mission._mode = node._mode;
 		mission._enviroment = TypeEnviromentMission.kRovine;
 
+		List<ANIMAL_DungeonGameData.Dungeon> dungeons = ANIMAL_DungeonGameData.GetInstance().GetDungeons();
 		if (node._type == DungeonMissionType.kMaster) {
-			mission._name = Util_Texts.getText(30312);
+			mission._name = dungeons[0].Name;
 			mission._file = "_dungeonarena";
 			if (ANIMAL_GameData.Instance != null) {
 				mission._masterExp = ANIMAL_GameData.Instance.Player.Deck.ExpFromCardsPower();
@@ -147,7 +148,6 @@ public class ANIMAL_DungeonMenu : MonoBehaviour {
 			handle.Close(true, false);
 			_toScene = ANIMAL_ITALIAN.IsItalian ? "FakeDungeonArena.IT" : "FakeDungeonArena";
 		} else {
-			List<ANIMAL_DungeonGameData.Dungeon> dungeons = ANIMAL_DungeonGameData.GetInstance().GetDungeons();
 			ANIMAL_DungeonGameData.Dungeon d = dungeons[_missions.IndexOf(node) % dungeons.Count];
 			mission._name = d.Name;
 			mission._file = FileName(d);
