@@ -226,6 +226,45 @@ public class DungeonTests : GameTest
 		Assert.Equal(2, PlayerPrefs.GetInt(id + "dungeonMissioniCompletate"));
 	}
 
+	[Fact]
+	public void TheArenaMastersAreFoughtInTurnAWinUnlocksTheNextAndALossResetsIt()
+	{
+		ToDungeonMenu();
+		Cmd("click Arena", "wait 5");
+		Assert.Equal("DungeonArena", Runtime.ActiveScene);
+		ANIMAL_DungeonArena arena = Find<ANIMAL_DungeonArena>();
+		Assert.Equal("Arena Rovine della Tigre\nMaster 1", arena._title.text);
+		Cmd("click Place1/Master", "wait 1");
+		Assert.NotNull(Active<ANIMAL_AvatarEnemyProfileDungeon>());
+		Cmd("click _prefabsAvatarSkin(Clone)/Sfida");
+		Assert.True(Through(() => Active("Menu/Play") != null && GameObject.FindWithTag("Tutorial") == null, 20), "the deck screen");
+		Assert.True(ANIMAL_GameData.ARENAMODE);
+		ANIMAL_GameData data = ANIMAL_GameData.Instance;
+		data.MatchCardsId = string.Concat(data.Player.Deck.Cards().Where(c => (int)c._type < 7).Take(5).Select(c => "@" + c.ID));
+		Cmd("click Menu/Play");
+		Assert.True(Through(() =>
+		{
+			if (Active("_prefabsMessageBox(Clone)/_button") != null) Cmd("click _prefabsMessageBox(Clone)/_button");	// "you lost"
+			return Runtime.ActiveScene == "DungeonArena";
+		}, 120), "back to the arena");
+		Wait(5);
+		arena = Find<ANIMAL_DungeonArena>();
+		bool won = data.PointsLocal > data.PointsRemote;
+		Assert.Equal(won ? "2/8" : "", arena._counterChallenge.text);
+		Assert.EndsWith(won ? "Master 2" : "Master 1", arena._title.text);
+		Assert.False(ANIMAL_GameData.DUNGEONARENARESET);
+
+		// a lost match, as the battle leaves it: the arena starts again from its first master, once
+		ANIMAL_GameData.DUNGEONARENARESET = true;
+		SceneManager.LoadScene("FakeDungeonArena");
+		Wait(5);
+		Assert.EndsWith("Master 1", Find<ANIMAL_DungeonArena>()._title.text);
+		Assert.False(ANIMAL_GameData.DUNGEONARENARESET);
+		Cmd("click _buttonExit", "wait 2");
+		Assert.Equal("DungeonMenu", Runtime.ActiveScene);
+		Assert.False(ANIMAL_GameData.ARENAMODE);
+	}
+
 	static T Active<T>() where T : Component { return Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).FirstOrDefault(); }
 	static GameObject Shell(string path) { return Host.Shell.Find(path, true); }
 }
