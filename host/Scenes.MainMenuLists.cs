@@ -37,12 +37,11 @@ namespace Host
 			Add<ANIMAL_Notifica>(c._newsObject, n => n._buttonNotice = c._buttonNotice);
 			Add<ANIMAL_AvatarHallAnimation>(c._prefabsAvatar);
 
-			// the hall's buttons of these jobs: the news notice and Facebook connect/disconnect; the bar's favourites button sends
-			// CallButtonFavorite (the bar's name, no 's'); the lists' buttons pulse now and then, their labels with them
+			// the hall's buttons of these jobs: the news notice and Facebook connect/disconnect; the lists' buttons pulse now and then,
+			// their labels with them
 			Wire(c._buttonNotice, c._buttons, "CallButtonNotice");
 			Wire(c._buttonFacebookLogin, c.gameObject, "CallFacebookLogin");
 			Wire(c._buttonFacebookLogout, c.gameObject, "CallFacebookLogout");
-			Wire(c._buttons.transform.Find("Favorites").gameObject, c._buttons, "CallButtonFavorite");
 			foreach (string b in new[] { "VS", "Profile", "Leaderboard", "Favorites", "More" })
 			{
 				Add<ANIMAL_MainMenuAnimationButton>(c._buttons.transform.Find(b).gameObject);
