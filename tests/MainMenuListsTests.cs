@@ -14,7 +14,7 @@ public class MainMenuListsTests : GameTest
 	[Fact]
 	public void MusicAndSoundOffAreKeptAcrossStarts()
 	{
-		Host.Scenes.Start();
+		StartProgram();
 		OpenMore();
 		Assert.DoesNotContain("MusicON/Label", Cmd("screen"));
 		Cmd("click MusicOFF", "click SoundOFF");
@@ -24,7 +24,7 @@ public class MainMenuListsTests : GameTest
 		Assert.False(Util_AudioManager.IsEnableMusic());
 
 		Runtime.Reset();
-		Host.Scenes.Start();
+		StartProgram();
 		OpenMore();
 		screen = Cmd("screen");
 		Assert.Contains("MusicON/Label", screen);
@@ -37,13 +37,13 @@ public class MainMenuListsTests : GameTest
 	[Fact]
 	public void CreditsRollToTheEndAndATouchEndsThemOnce()
 	{
-		Host.Scenes.Start();
+		StartProgram();
 		OpenMore();
 		Cmd("click Credits", "wait 1.2");
 		Assert.Null(Active("_prefabsMore(Clone)"));
 		Assert.Contains("ANIMAL ACTION", Cmd("screen"));
 		Assert.True(WaitFor(() => Active("_prefabsCredits(Clone)") == null, 10));
-		Assert.Contains("Music_Hall", Util_AudioManagerClip());
+		Assert.Contains("Music_Hall", MusicPlaying());
 
 		OpenMore();
 		Cmd("click Credits", "wait 1");
@@ -52,12 +52,12 @@ public class MainMenuListsTests : GameTest
 		Assert.Null(Active("_prefabsCredits(Clone)"));
 		Assert.DoesNotContain(Log.Skip(before), l => l.StartsWith("Exception"));
 	}
-	static string Util_AudioManagerClip() { return GameObject.Find("Util_AudioManager").GetComponent<AudioSource>().clip.name; }
+	static string MusicPlaying() { return GameObject.Find("Util_AudioManager").GetComponent<AudioSource>().clip.name; }
 
 	[Fact]
 	public void TheMoreMenuAsksBeforeQuitting()
 	{
-		Host.Scenes.Start();
+		StartProgram();
 		OpenMore();
 		Cmd("click Quit");
 		Assert.Equal(Util_Texts.getText(20041), Active("_prefabsDialogMessageQuestion(Clone)/_text").GetComponent<tk2dTextMesh>().text);
@@ -70,7 +70,7 @@ public class MainMenuListsTests : GameTest
 	[Fact]
 	public void FacebookConnectsAndDisconnectsFromTheMoreMenu()
 	{
-		Host.Scenes.Start();
+		StartProgram();
 		OpenMore();
 		Assert.NotNull(Active("Facebook/_facebookOff"));
 		Cmd("click Facebook/_facebookOff", "wait 0.1");
