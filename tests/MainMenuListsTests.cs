@@ -349,4 +349,17 @@ public class MainMenuListsHallTests : GameTest
 		Assert.Equal(4, ANIMAL_GameData.Instance.IdPlayerRemote);	// Giulia, the first: the most wins
 		Assert.Equal(-1, ANIMAL_GameData.Instance.MatchId);
 	}
+
+	[Fact]
+	public void AnAvatarThatCannotBeSavedSaysSo()
+	{
+		ReachHall();
+		Cmd("click _buttons/Profile", "click _prefabsAvatarProfile(Clone)/Capelli");
+		Server.Stop();
+		Cmd("click _prefabsAvatarProfile(Clone)/Save", "wait 0.1");
+		Assert.Equal("Cannot connect to destination host", Shown("_prefabsDialogMessageBox(Clone)/_text"));
+		Assert.False(Active("_prefabsAvatarProfile(Clone)/Save").GetComponent<BoxCollider>().enabled);
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
+		Assert.True(Active("_prefabsAvatarProfile(Clone)/Save").GetComponent<BoxCollider>().enabled);
+	}
 }
