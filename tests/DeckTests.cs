@@ -1,0 +1,123 @@
+// The deck screens: the player's cards, the deck's slots, the match, selling and feeding; the card rules they rest on.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class DeckTests : GameTest
+{
+	const string kCard = "_prefabAnimalCard(Clone)/skin";
+
+	// The player as login leaves him (an account of the server, his deck loaded), the tutorials seen; then the hall's button opens the screen.
+	void OpenDeck(string method, params System.Action<int>[] rewards)
+	{
+		Host.Scenes.Start();
+		Assert.True(WaitFor(() => Find<ANIMAL_MainMenuController>() != null, 10));
+		ANIMAL_ServerControl.Instance.User_Register("mario", "secret", 1, "dog");
+		Wait(0.2f);
+		ANIMAL_ServerControl.Instance.User_Login("mario", "secret");
+		Assert.True(WaitFor(() => Id > 0, 2));
+		foreach (var reward in rewards) { reward(Id); Wait(0.2f); }
+		ANIMAL_ServerControl.Instance.Deck_Load(Id.ToString());
+		Assert.True(WaitFor(() => ANIMAL_GameData.Instance.Player.Deck.Count > 0, 2));
+		foreach (string key in new[] { "_tutorial3", "_tutorial4", "_deckmessage", "_tutorial4slots", "__tutorialFeeding" })
+			PlayerPrefs.SetInt(key, 1);
+		Cmd("send MainMenu " + method);
+		Assert.True(WaitFor(() => Find<ANIMAL_GameLoading>() == null && Find<ANIMAL_DeckController>() != null, 10));
+	}
+	static int Id { get { return ANIMAL_GameData.Instance.Player.GetID(); } }
+	static void Special(int id) { ANIMAL_ServerControl.Instance.Game_GetSpecialCard(id.ToString()); }
+	static void Animal(int id) { ANIMAL_ServerControl.Instance.Game_GetAnimalCard(id.ToString(), DungeonMissionType.kEasy); }
+	// The names on the listed cards, left to right.
+	static string[] Listed(string part = "name")
+	{
+		return Runtime.AllObjects().Where(g => g.activeInHierarchy && g.name == part && g.transform.parent.parent.parent.name == "contentContainer")
+			.OrderBy(g => g.transform.position.x).Select(g => g.GetComponent<tk2dTextMesh>().text).ToArray();
+	}
+	// A request to the server, as the game makes it.
+	static string Post(string url, params string[] fields)
+	{
+		WWWForm form = new WWWForm();
+		for (int i = 0; i < fields.Length; i += 2) form.AddField(fields[i], fields[i + 1]);
+		return new WWW(url, form).text;
+	}
+	static string MessageText(string box) { return Active(box).GetComponent<ANIMAL_FormMessageBox>()._text.text; }
+
+	[Fact]
+	public void TheDeckScreenListsThePlayersAnimalsNewFirstThenByPowerAndFilters()
+	{
+		OpenDeck("OnLoadDeckGame", Animal);
+		string newest = ANIMAL_GameData.Instance.Player.Deck.Cards().Last()._name;
+		Assert.Equal(Util_Texts.getText(int.Parse(newest)), Listed()[0]);
+		Assert.True(Active(kCard + "/New") != null);
+		int[] powers = Listed("power/Value".Split('/')[1]).Skip(1).Select(int.Parse).ToArray();
+		Assert.Equal(powers.OrderByDescending(p => p), powers);
+		Cmd("click Insetti", "wait 1.5");
+		Assert.Equal(new[] { "Beetle", "Bee" }, Listed().Where(n => n != Util_Texts.getText(int.Parse(newest))));
+		Cmd("click Exp", "wait 1.5");
+		Assert.Equal(6, Listed().Length);
+		Find<tk2dUIScrollableArea>().SimulateDrag(Vector3.zero, new Vector3(-20, 0, 0));
+		Wait(1.5f);
+		Assert.Contains("Bee", Listed());
+	}
+
+	[Fact]
+	public void AnimalsAndASpecialDraggedIntoTheSlotsMakeTheMatchCardsAndFewerThanFiveAreRefused()
+	{
+		OpenDeck("OnLoadDeckGame", Special);
+		for (int i = 1; i <= 4; i++)
+			Cmd("drag " + kCard + "#" + i + " Animal" + i);
+		Cmd("click Specials", "wait 1.5", "drag _prefabSpecialCard(Clone)/skin Special1", "wait 0.5");
+		string special = Find<ANIMAL_CardSpecialEntity>().Properties.ID.ToString();
+		Assert.EndsWith("@" + special, ANIMAL_GameData.Instance.MatchCardsId);
+		Cmd("click Special1/remove");
+		Assert.DoesNotContain(special, ANIMAL_GameData.Instance.MatchCardsId);
+		Cmd("click Play");
+		Assert.Equal("Disponi almeno 5 carte animali per giocare!", MessageText("_prefabsMessageBox(Clone)"));
+		Cmd("click _prefabsMessageBox(Clone)/_button", "click Exp", "wait 1.5", "drag " + kCard + "#5 Animal5");
+		Assert.Equal(5, ANIMAL_GameData.Instance.MatchCardsId.Split('@').Length - 1);
+	}
+
+	[Fact]
+	public void SellingACardIsRefusedWithFiveAnimalsAndOtherwisePaysAndDestroysIt()
+	{
+		OpenDeck("OnLoadDeck");
+		ANIMAL_CardProperties sold = Find<ANIMAL_CardEntity>().Properties;
+		Cmd("click " + kCard + "/destroy", "wait 0.2", "click _prefabsDialogDoubleMessageBox(Clone)/_buttonYes");
+		Cmd("click _prefabsMessageBox(Clone)/_button", "wait 0.5");
+		Assert.Null(ANIMAL_GameData.Instance.Player.Deck.GetCardByID(sold.ID));
+		Assert.DoesNotContain("id=\"" + sold.ID + "\"", Post(ANIMAL_Urls.kDeck, "user_id", Id.ToString(), "version", "1.5"));
+		Assert.True(int.Parse(Post(ANIMAL_Urls.kCoinsGet, "user_id", Id.ToString())) > 0);
+		Assert.DoesNotContain(sold.ID, Find<ANIMAL_DeckController>()._allItems.Select(i => i._properties.ID));
+
+		foreach (var card in ANIMAL_GameData.Instance.Player.Deck.CardsAnimals().Skip(5).ToList())
+			ANIMAL_GameData.Instance.Player.Deck.RemoveCardFromDeck(card.ID);
+		Cmd("wait 1.5", "click " + kCard + "/destroy", "wait 0.2");
+		Assert.Equal(Util_Texts.getText(26), MessageText("_prefabsDialogMessageBox(Clone)"));
+		Assert.Null(Active("_prefabsDialogDoubleMessageBox(Clone)"));
+	}
+
+	[Fact]
+	public void FeedingSpendsBreadAndWaterAndGivesExperience()
+	{
+		OpenDeck("OnLoadDeck");
+		ANIMAL_CardProperties card = Find<ANIMAL_CardEntity>().Properties;
+		Cmd("click " + kCard + "/Feeding");
+		Assert.Equal(0, card._feeding_count_bread);
+		Cmd("wait 10", "click " + kCard + "/Feeding");
+		Assert.Equal(1, card._feeding_count_bread);
+		Assert.True(ANIMAL_PlayerTimerToAlimentationMangiare._rapTimerToAlimentation < 1 && ANIMAL_PlayerTimerToAlimentationBere._rapTimerToAlimentation < 1);
+		Assert.True(card.ExpProgress > 0);
+		Assert.True(ANIMAL_Feeding.Instance.GetBread(card.ID) > 0);
+	}
+
+	[Fact]
+	public void InfoOnASpecialCardShowsItsTextAndBackGoesToTheHall()
+	{
+		OpenDeck("OnLoadDeck", Special);
+		Cmd("click Specials", "wait 1.5", "click _prefabSpecialCard(Clone)/skin/info");
+		ANIMAL_CardProperties.AAcard_Type type = Find<ANIMAL_CardSpecialEntity>().Properties.Type;
+		Assert.StartsWith("No text n.21", MessageText("_prefabsDialogMessageBox(Clone)"));
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click Back", "wait 2");
+		Assert.Equal("FakeMainMenu", Runtime.ActiveScene);
+	}
+}
