@@ -61,7 +61,7 @@ public class DeckTests : GameTest
 	}
 
 	[Fact]
-	public void AnimalsAndASpecialDraggedIntoTheSlotsMakeTheMatchCardsAndFewerThanFiveAreRefused()
+	public void FiveAnimalsDraggedIntoTheSlotsCreateTheMatchFewerAreRefusedAndASpecialLeavesWithItsSlot()
 	{
 		OpenDeck("OnLoadDeckGame", Special);
 		for (int i = 1; i <= 4; i++)
@@ -75,6 +75,13 @@ public class DeckTests : GameTest
 		Assert.Equal("Disponi almeno 5 carte animali per giocare!", MessageText("_prefabsMessageBox(Clone)"));
 		Cmd("click _prefabsMessageBox(Clone)/_button", "click Exp", "wait 1.5", "drag " + kCard + "#5 Animal5");
 		Assert.Equal(5, ANIMAL_GameData.Instance.MatchCardsId.Split('@').Length - 1);
+		// a bot's challenge, accepted from the hall: the match exists on the server and waits for the player's cards
+		string[] bot = System.Text.RegularExpressions.Regex.Matches(Post(ANIMAL_Urls.kDeck, "user_id", "1", "version", "1.5"), "id=\"(\\d+)\" grender=\"[mf]\"").Select(m => m.Groups[1].Value).Take(5).ToArray();
+		string match = System.Text.RegularExpressions.Regex.Match(Post(ANIMAL_Urls.kMatch, "params", "-1;1;" + Id + ";@" + string.Join("@", bot)), "match id=\"(\\d+)\"").Groups[1].Value;
+		ANIMAL_GameData.Instance.MatchId = int.Parse(match);
+		Cmd("click Play", "wait 3");
+		Assert.Contains("FakeGame", ScenesLoaded);
+		Assert.Contains("match_id=\"" + match + "\"", Post(ANIMAL_Urls.kMatchFilter, "user_id", Id.ToString(), "filter", "-1", "count", "50", "version", "1.5"));
 	}
 
 	[Fact]
