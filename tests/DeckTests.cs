@@ -19,11 +19,13 @@ public class DeckTests : GameTest
 		foreach (var reward in rewards) { reward(Id); Wait(0.2f); }
 		ANIMAL_ServerControl.Instance.Deck_Load(Id.ToString());
 		Assert.True(WaitFor(() => ANIMAL_GameData.Instance.Player.Deck.Count > 0, 2));
+		Loaded?.Invoke(ANIMAL_GameData.Instance.Player.Deck);
 		foreach (string key in new[] { "_tutorial3", "_tutorial4", "_deckmessage", "_tutorial4slots", "__tutorialFeeding" })
 			PlayerPrefs.SetInt(key, 1);
 		Cmd("send MainMenu " + method);
 		Assert.True(WaitFor(() => Find<ANIMAL_GameLoading>() == null && Find<ANIMAL_DeckController>() != null, 10));
 	}
+	System.Action<ANIMAL_Deck> Loaded;
 	static int Id { get { return ANIMAL_GameData.Instance.Player.GetID(); } }
 	static void Special(int id) { ANIMAL_ServerControl.Instance.Game_GetSpecialCard(id.ToString()); }
 	static void Animal(int id) { ANIMAL_ServerControl.Instance.Game_GetAnimalCard(id.ToString(), DungeonMissionType.kEasy); }
@@ -115,6 +117,8 @@ public class DeckTests : GameTest
 		Assert.True(ANIMAL_PlayerTimerToAlimentationMangiare._rapTimerToAlimentation < 1 && ANIMAL_PlayerTimerToAlimentationBere._rapTimerToAlimentation < 1);
 		Assert.True(card.ExpProgress > 0);
 		Assert.True(ANIMAL_Feeding.Instance.GetBread(card.ID) > 0);
+		Cmd("wait 0.2");
+		Assert.Matches("id=\"" + card.ID + "\"[^>]* exp_progress=\"10\" feeding_count_bread=\"1\"", Post(ANIMAL_Urls.kDeck, "user_id", Id.ToString(), "version", "1.5"));
 	}
 
 	[Fact]
@@ -126,5 +130,76 @@ public class DeckTests : GameTest
 		Assert.StartsWith("No text n.21", MessageText("_prefabsDialogMessageBox(Clone)"));
 		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click Back", "wait 2");
 		Assert.Equal("FakeMainMenu", Runtime.ActiveScene);
+	}
+
+	// An animal card as a battle shows it (its wrapper updates it each frame), made from a card string.
+	ANIMAL_CardEntity Card(string card)
+	{
+		Host.Scenes.Start();
+		Wait(0.5f);
+		GameObject go = Host.Scenes.Build("Card", null, c => { Host.Scenes.CardPrefab<ANIMAL_CardEntity, ANIMAL_CardLoadAsync>(c); Host.Scenes.Add<ANIMAL_CardWrapperEntity>(c); });
+		ANIMAL_CardProperties p = new ANIMAL_CardProperties();
+		p.InitFromString(card);
+		go.GetComponent<ANIMAL_CardWrapperEntity>().Create(p);
+		Wait(1.5f);
+		return go.GetComponent<ANIMAL_CardEntity>();
+	}
+	static string Label(ANIMAL_CardEntity card, string path) { return card.transform.Find("skin/" + path).GetComponent<tk2dTextMesh>().text; }
+
+	[Fact]
+	public void ACardShowsThePowerOfItsLevelAndOfItsAdditionalValues()
+	{
+		ANIMAL_CardEntity card = Card("@1011@m@1011@p@trex@volcano@12@8@34@1.0@1.0@1.0@5@5@4@0@0@1");
+		Assert.Equal(ANIMAL_CardProperties.AAcard_Evolution.kAdult, card.Properties.Evolution);
+		Assert.Equal(new[] { "T-Rex", "13", "9", "11" }, new[] { "name", "attack", "defence", "power/Value" }.Select(l => Label(card, l)));
+		Assert.Equal(0.4f, card.transform.Find("skin/exp").GetComponent<tk2dUIProgressBar>().Value, 3);
+		card.AdditionalAttack = 3;
+		card.AdditionalDefence = 1;
+		Wait(0.1f);
+		Assert.Equal(new[] { "16", "10", "13" }, new[] { "attack", "defence", "power/Value" }.Select(l => Label(card, l)));
+		Assert.Equal(13, card.Power);
+	}
+
+	[Fact]
+	public void ExperienceFillsTheBarLevelsUpEvolvesAndIsSavedAtTheMaximumLevel()
+	{
+		ANIMAL_CardEntity card = Card("@1011@m@1011@p@trex@volcano@12@8@33@1.0@1.0@1.0@5@5@8@0@0@1");
+		int levels = 0;
+		card.Properties.OnNextLevel += () => levels++;
+		card.AddExperience(2);
+		Wait(0.5f);
+		Assert.Equal(1.0f, card.transform.Find("skin/exp").GetComponent<tk2dUIProgressBar>().Value, 3);
+		Assert.Equal(ANIMAL_CardProperties.AAcard_Evolution.kPet, card.Properties.Evolution);
+		card.AddExperience(1);
+		Wait(0.5f);
+		Assert.Equal(new[] { 1, 34 }, new[] { levels, card.Properties.Exp });
+		Assert.Equal(ANIMAL_CardProperties.AAcard_Evolution.kAdult, card.Properties.Evolution);
+		Assert.Equal("13", Label(card, "attack"));
+		card.Properties.Experience = 98;
+		card.AddExperience(12);
+		Wait(1.5f);
+		Assert.Equal(99, card.Properties.Exp);
+		Assert.False(card.IsAddExperience());
+		Assert.Contains("Log: Save card:" + card.Properties, Log);
+	}
+
+	[Fact]
+	public void ACardStringRoundTripsAndTheLevelFiltersSplitTheDeck()
+	{
+		ANIMAL_CardProperties p = new ANIMAL_CardProperties();
+		p.InitFromString("@7@f@1002@l@elephant@savana@8@10@40@1.5@1@1@5@5@3.5@2@1@1");
+		ANIMAL_CardProperties q = new ANIMAL_CardProperties();
+		q.InitFromString(p.ToString());
+		Assert.Equal(p.ToString(), q.ToString());
+		Assert.Equal(new object[] { 7, "1002", ANIMAL_CardProperties.AAcard_Grender.kFemale, 40, 3.5f, 2, 1 }, new object[] { q.ID, q._name, q.Grender, q.Exp, q.ExpProgress, q._feeding_count_bread, q._feeding_count_water });
+
+		Loaded = deck => deck.Cards().ForEach(c => c.Experience = c._name == "1002" ? 40 : c._name == "1003" ? 80 : 1);
+		OpenDeck("OnLoadDeck");
+		Cmd("click Adult", "wait 1.5");
+		Assert.Equal(new[] { "Elephant" }, Listed());
+		Cmd("click Evoluted", "wait 1.5");
+		Assert.Equal(new[] { "Frog" }, Listed());
+		Cmd("click Pet", "wait 1.5");
+		Assert.Equal(5, Listed().Except(new[] { "Elephant", "Frog" }).Count());
 	}
 }
