@@ -74,7 +74,7 @@ namespace Host
 		{
 			Add<ANIMAL_FormSellMessageBox>(go, m =>
 			{
-				MessageBox(m._prefabsMessageBox);
+				MessageBox(m._prefabsMessageBox, true);
 				Wire(m._buttonYes.gameObject, go, "OK");
 				Wire(m._buttonNo.gameObject, go, "NO");
 			});
@@ -113,7 +113,7 @@ namespace Host
 				CardPrefab<ANIMAL_CardSpecialEntity, ANIMAL_CardSpecialLoadAsync>(d._prefabSpecialCard);
 				CardPrefab<ANIMAL_CardBlackEntity, ANIMAL_CardBlackLoadAsync>(d._prefabBlackCard);
 				Tutorial(d._prefabTutorial);
-				MessageBox(d._prefabsDialogMessageBox);
+				MessageBox(d._prefabsDialogMessageBox, false);
 				SellMessageBox(d._prefabsDialogDoubleMessageBox);
 				for (int i = 0; i < (management ? 0 : 9); i++)
 				{
@@ -152,7 +152,7 @@ namespace Host
 				Event(m._loadingClosingToDungeonArena, 1, go, "OnToDungeonArena");
 				Event(m._loadingClosingToGame, 1, go, "OnToGame");
 				Event(m._loadingClosingToGameCerbero, 1, go, "OnToGameCerbero");
-				MessageBox(m._prefabsMessageBox);
+				MessageBox(m._prefabsMessageBox, false);
 				Tutorial(m._prefabsTutorialRight);
 				m._prefabsPartitaCreata.tag = "MessageBoxPartitaCreata";
 				Add<ANIMAL_MessagePartitaCreata>(m._prefabsPartitaCreata);

@@ -7,23 +7,19 @@ public class DeckTests : GameTest
 {
 	const string kCard = "_prefabAnimalCard(Clone)/skin";
 
-	// The player as login leaves him (an account of the server, his deck loaded), the tutorials seen; then the hall's button opens the screen.
-	void OpenDeck(string method, params System.Action<int>[] rewards)
+	// The player in the hall, the tutorials seen; his rewards (new cards) given and his deck loaded again; then the screen
+	// opens: the hall's deck button (management) or, as a challenge does, the loading to the match's deck screen.
+	void OpenDeck(bool management, params System.Action<int>[] rewards)
 	{
-		Host.Scenes.Start();
-		Assert.True(WaitFor(() => Find<ANIMAL_MainMenuController>() != null, 10));
-		ANIMAL_ServerControl.Instance.User_Register("mario", "secret", 1, "dog");
-		Wait(0.2f);
-		ANIMAL_ServerControl.Instance.User_Login("mario", "secret");
-		Assert.True(WaitFor(() => Id > 0, 2));
+		ReachHall("mario", "secret1");
 		foreach (var reward in rewards) { reward(Id); Wait(0.2f); }
 		ANIMAL_ServerControl.Instance.Deck_Load(Id.ToString());
-		Assert.True(WaitFor(() => ANIMAL_GameData.Instance.Player.Deck.Count > 0, 2));
+		Wait(0.5f);
 		Loaded?.Invoke(ANIMAL_GameData.Instance.Player.Deck);
 		foreach (string key in new[] { "_tutorial3", "_tutorial4", "_deckmessage", "_tutorial4slots", "__tutorialFeeding" })
 			PlayerPrefs.SetInt(key, 1);
-		Cmd("send MainMenu " + method);
-		Assert.True(WaitFor(() => Find<ANIMAL_GameLoading>() == null && Find<ANIMAL_DeckController>() != null, 10));
+		Cmd(management ? "click _buttons/Deck" : "send MainMenu OnLoadDeckGame");
+		Assert.True(WaitFor(() => Find<ANIMAL_DeckController>() != null && Find<ANIMAL_DeckController>()._currentItems.Count > 0 && Find<ANIMAL_GameLoading>() == null, 10));
 	}
 	System.Action<ANIMAL_Deck> Loaded;
 	static int Id { get { return ANIMAL_GameData.Instance.Player.GetID(); } }
@@ -47,7 +43,7 @@ public class DeckTests : GameTest
 	[Fact]
 	public void TheDeckScreenListsThePlayersAnimalsNewFirstThenByPowerAndFilters()
 	{
-		OpenDeck("OnLoadDeckGame", Animal);
+		OpenDeck(false, Animal);
 		string newest = ANIMAL_GameData.Instance.Player.Deck.Cards().Last()._name;
 		Assert.Equal(Util_Texts.getText(int.Parse(newest)), Listed()[0]);
 		Assert.True(Active(kCard + "/New") != null);
@@ -65,7 +61,7 @@ public class DeckTests : GameTest
 	[Fact]
 	public void FiveAnimalsDraggedIntoTheSlotsCreateTheMatchFewerAreRefusedAndASpecialLeavesWithItsSlot()
 	{
-		OpenDeck("OnLoadDeckGame", Special);
+		OpenDeck(false, Special);
 		for (int i = 1; i <= 4; i++)
 			Cmd("drag " + kCard + "#" + i + " Animal" + i);
 		Cmd("click Specials", "wait 1.5", "drag _prefabSpecialCard(Clone)/skin Special1", "wait 0.5");
@@ -89,7 +85,7 @@ public class DeckTests : GameTest
 	[Fact]
 	public void SellingACardIsRefusedWithFiveAnimalsAndOtherwisePaysAndDestroysIt()
 	{
-		OpenDeck("OnLoadDeck");
+		OpenDeck(true);
 		ANIMAL_CardProperties sold = Find<ANIMAL_CardEntity>().Properties;
 		Cmd("click " + kCard + "/destroy", "wait 0.2", "click _prefabsDialogDoubleMessageBox(Clone)/_buttonYes");
 		Cmd("click _prefabsMessageBox(Clone)/_button", "wait 0.5");
@@ -108,7 +104,7 @@ public class DeckTests : GameTest
 	[Fact]
 	public void FeedingSpendsBreadAndWaterAndGivesExperience()
 	{
-		OpenDeck("OnLoadDeck");
+		OpenDeck(true);
 		ANIMAL_CardProperties card = Find<ANIMAL_CardEntity>().Properties;
 		Cmd("click " + kCard + "/Feeding");
 		Assert.Equal(0, card._feeding_count_bread);
@@ -124,12 +120,12 @@ public class DeckTests : GameTest
 	[Fact]
 	public void InfoOnASpecialCardShowsItsTextAndBackGoesToTheHall()
 	{
-		OpenDeck("OnLoadDeck", Special);
+		OpenDeck(true, Special);
 		Cmd("click Specials", "wait 1.5", "click _prefabSpecialCard(Clone)/skin/info");
-		ANIMAL_CardProperties.AAcard_Type type = Find<ANIMAL_CardSpecialEntity>().Properties.Type;
 		Assert.StartsWith("No text n.21", MessageText("_prefabsDialogMessageBox(Clone)"));
-		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click Back", "wait 2");
-		Assert.Equal("FakeMainMenu", Runtime.ActiveScene);
+		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click Back");
+		Assert.True(WaitFor(() => ScenesLoaded.Count(n => n == "MainMenu") == 2, 10));
+		Assert.True(ANIMAL_GameData.Instance.FromMainMenuDeck);
 	}
 
 	// An animal card as a battle shows it (its wrapper updates it each frame), made from a card string.
@@ -194,7 +190,7 @@ public class DeckTests : GameTest
 		Assert.Equal(new object[] { 7, "1002", ANIMAL_CardProperties.AAcard_Grender.kFemale, 40, 3.5f, 2, 1 }, new object[] { q.ID, q._name, q.Grender, q.Exp, q.ExpProgress, q._feeding_count_bread, q._feeding_count_water });
 
 		Loaded = deck => deck.Cards().ForEach(c => c.Experience = c._name == "1002" ? 40 : c._name == "1003" ? 80 : 1);
-		OpenDeck("OnLoadDeck");
+		OpenDeck(true);
 		Cmd("click Adult", "wait 1.5");
 		Assert.Equal(new[] { "Elephant" }, Listed());
 		Cmd("click Evoluted", "wait 1.5");
