@@ -57,10 +57,18 @@ namespace Host
 		{
 			Child(card, "CardLoading");
 			T entity = card.AddComponent<T>();
+			entity._backgrounds = CardArt(6);
+			entity._spritesAnimal = CardArt(5);
 			Add<ANIMAL_CardCreateSkin>(card, s => CardSkin<TLoad>(s._prefabsSkin));
 			return entity;
 		}
 
+		// The card art the prefabs hold, by file name (field 5 of a card string: the animal, 6: the background), blank.
+		static Sprite[] CardArt(int field)
+		{
+			return Data("_cards").text.Split('\n').Where(l => l.StartsWith("@")).Select(l => l.Split('@')[field].Trim()).Distinct()
+				.Select(n => { Sprite art = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero); art.name = n; return art; }).ToArray();
+		}
 		// A tutorial prefab: child 0 is the balloon with the text and the hand; a tap goes on.
 		static void Tutorial(GameObject go)
 		{
@@ -70,19 +78,22 @@ namespace Host
 			Add<MeshRenderer>(Child(skin, "Hand"));
 			Add<ANIMAL_Tutorial>(go);
 		}
+		// The sale's box: the price and yes/no, then a question to confirm; the Italian scene's box asks yes/no only.
 		static void SellMessageBox(GameObject go)
 		{
-			Add<ANIMAL_FormSellMessageBox>(go, m =>
-			{
-				MessageBox(m._prefabsMessageBox, true);
-				Wire(m._buttonYes.gameObject, go, "OK");
-				Wire(m._buttonNo.gameObject, go, "NO");
-			});
-			Add<ANIMAL_FormDoubleMessageBox>(go, m =>
-			{
-				Wire(m._buttonYes.gameObject, go, "OK");
-				Wire(m._buttonNo.gameObject, go, "NO");
-			});
+			if (ANIMAL_ITALIAN.IsItalian)
+				Add<ANIMAL_FormDoubleMessageBox>(go, m =>
+				{
+					Wire(m._buttonYes.gameObject, go, "OK");
+					Wire(m._buttonNo.gameObject, go, "NO");
+				});
+			else
+				Add<ANIMAL_FormSellMessageBox>(go, m =>
+				{
+					MessageBox(m._prefabsMessageBox, true);
+					Wire(m._buttonYes.gameObject, go, "OK");
+					Wire(m._buttonNo.gameObject, go, "NO");
+				});
 		}
 
 		static readonly string[] kFilters = { "All", "Exp", "Pet", "Adult", "Evoluted", "Blacks", "Specials", "Terrestri", "Anfibii", "Acqua", "Volatili", "Insetti", "Preistorici" };
