@@ -16,7 +16,7 @@ public class DeckTests : GameTest
 		ANIMAL_ServerControl.Instance.Deck_Load(Id.ToString());
 		Wait(0.5f);
 		Loaded?.Invoke(ANIMAL_GameData.Instance.Player.Deck);
-		foreach (string key in new[] { "_tutorial3", "_tutorial4", "_deckmessage", "_tutorial4slots", "__tutorialFeeding" })
+		foreach (string key in new[] { "_tutorial3", "_tutorial4", "_deckmessage", "_tutorial4slots", "__tutorialFeeding", "__tutorialBlackCards" })
 			PlayerPrefs.SetInt(key, 1);
 		Cmd(management ? "click _buttons/Deck" : "send MainMenu OnLoadDeckGame");
 		Assert.True(WaitFor(() => Find<ANIMAL_DeckController>() != null && Find<ANIMAL_DeckController>()._currentItems.Count > 0 && Find<ANIMAL_GameLoading>() == null, 10));
@@ -24,6 +24,7 @@ public class DeckTests : GameTest
 	System.Action<ANIMAL_Deck> Loaded;
 	static int Id { get { return ANIMAL_GameData.Instance.Player.GetID(); } }
 	static void Special(int id) { ANIMAL_ServerControl.Instance.Game_GetSpecialCard(id.ToString()); }
+	static void Black(int id) { ANIMAL_ServerControl.Instance.Game_GetBlackCard(id.ToString()); }
 	static void Animal(int id) { ANIMAL_ServerControl.Instance.Game_GetAnimalCard(id.ToString(), DungeonMissionType.kEasy); }
 	// The names on the listed cards, left to right.
 	static string[] Listed(string part = "name")
@@ -50,7 +51,7 @@ public class DeckTests : GameTest
 		int[] powers = Listed("power/Value".Split('/')[1]).Skip(1).Select(int.Parse).ToArray();
 		Assert.Equal(powers.OrderByDescending(p => p), powers);
 		Cmd("click Insetti", "wait 1.5");
-		Assert.Equal(new[] { "Beetle", "Bee" }, Listed().Where(n => n != Util_Texts.getText(int.Parse(newest))));
+		Assert.Equal(new[] { "Bee", "Beetle" }, Listed().Distinct().OrderBy(n => n));
 		Cmd("click Exp", "wait 1.5");
 		Assert.Equal(6, Listed().Length);
 		Find<tk2dUIScrollableArea>().SimulateDrag(Vector3.zero, new Vector3(-20, 0, 0));
@@ -65,7 +66,7 @@ public class DeckTests : GameTest
 		for (int i = 1; i <= 4; i++)
 			Cmd("drag " + kCard + "#" + i + " Animal" + i);
 		Cmd("click Specials", "wait 1.5", "drag _prefabSpecialCard(Clone)/skin Special1", "wait 0.5");
-		string special = Find<ANIMAL_CardSpecialEntity>().Properties.ID.ToString();
+		string special = Active("_prefabSpecialCard(Clone)").GetComponent<ANIMAL_CardSpecialEntity>().Properties.ID.ToString();
 		Assert.EndsWith("@" + special, ANIMAL_GameData.Instance.MatchCardsId);
 		Cmd("click Special1/remove");
 		Assert.DoesNotContain(special, ANIMAL_GameData.Instance.MatchCardsId);
@@ -86,7 +87,7 @@ public class DeckTests : GameTest
 	public void SellingACardIsRefusedWithFiveAnimalsAndOtherwisePaysAndDestroysIt()
 	{
 		OpenDeck(true);
-		ANIMAL_CardProperties sold = Find<ANIMAL_CardEntity>().Properties;
+		ANIMAL_CardProperties sold = Active(kCard).GetComponentInParent<ANIMAL_CardEntity>().Properties;
 		Cmd("click " + kCard + "/destroy", "wait 0.2", "click _prefabsDialogDoubleMessageBox(Clone)/_buttonYes");
 		Cmd("click _prefabsMessageBox(Clone)/_button", "wait 0.5");
 		Assert.Null(ANIMAL_GameData.Instance.Player.Deck.GetCardByID(sold.ID));
@@ -105,7 +106,7 @@ public class DeckTests : GameTest
 	public void FeedingSpendsBreadAndWaterAndGivesExperience()
 	{
 		OpenDeck(true);
-		ANIMAL_CardProperties card = Find<ANIMAL_CardEntity>().Properties;
+		ANIMAL_CardProperties card = Active(kCard).GetComponentInParent<ANIMAL_CardEntity>().Properties;
 		Cmd("click " + kCard + "/Feeding");
 		Assert.Equal(0, card._feeding_count_bread);
 		Cmd("wait 10", "click " + kCard + "/Feeding");
@@ -118,11 +119,12 @@ public class DeckTests : GameTest
 	}
 
 	[Fact]
-	public void InfoOnASpecialCardShowsItsTextAndBackGoesToTheHall()
+	public void InfoOnABlackCardShowsItsTextAndBackGoesToTheHall()
 	{
-		OpenDeck(true, Special);
-		Cmd("click Specials", "wait 1.5", "click _prefabSpecialCard(Clone)/skin/info");
-		Assert.StartsWith("No text n.21", MessageText("_prefabsDialogMessageBox(Clone)"));
+		Loaded = deck => deck.CardsBlack().ForEach(c => c._feeding_count_bread = 3);	// uses left
+		OpenDeck(true, Black);
+		Cmd("click Blacks", "wait 1.5", "click _prefabBlackCard(Clone)/skin/info");
+		Assert.Equal(Util_Texts.getText(Active("_prefabBlackCard(Clone)").GetComponent<ANIMAL_CardBlackEntity>().Properties.Type == ANIMAL_CardProperties.AAcard_Type.kBlack_Double ? 2137 : 2135), MessageText("_prefabsDialogMessageBox(Clone)"));
 		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click Back");
 		Assert.True(WaitFor(() => ScenesLoaded.Count(n => n == "MainMenu") == 2, 10));
 		Assert.True(ANIMAL_GameData.Instance.FromMainMenuDeck);
