@@ -52,7 +52,8 @@ namespace Host
 			skin.SceneMade = false;	// an authored prefab: what it lacks before its parts load is not there
 			return skin;
 		}
-		// A card prefab: child 0 "CardLoading" shown while the skin loads, the card script, the skin made when it is enabled.
+		// A card prefab: child 0 "CardLoading" shown while the skin loads, the card script, the skin made when it is enabled;
+		// the wrapper that updates the card each frame, the battle's attack bump and shake (off until the battle turns it on).
 		public static T CardPrefab<T, TLoad>(GameObject card) where T : ANIMAL_CardEntity where TLoad : MonoBehaviour
 		{
 			Child(card, "CardLoading");
@@ -60,6 +61,9 @@ namespace Host
 			entity._backgrounds = CardArt(6);
 			entity._spritesAnimal = CardArt(5);
 			Add<ANIMAL_CardCreateSkin>(card, s => CardSkin<TLoad>(s._prefabsSkin));
+			Add<ANIMAL_CardWrapperEntity>(card);
+			Add<ANIMAL_CardAnimations>(card);
+			Add<ANIMAL_CardVibration>(card, v => v.enabled = false);
 			return entity;
 		}
 

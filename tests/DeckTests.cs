@@ -135,7 +135,7 @@ public class DeckTests : GameTest
 	{
 		Host.Scenes.Start();
 		Wait(0.5f);
-		GameObject go = Host.Scenes.Build("Card", null, c => { Host.Scenes.CardPrefab<ANIMAL_CardEntity, ANIMAL_CardLoadAsync>(c); Host.Scenes.Add<ANIMAL_CardWrapperEntity>(c); });
+		GameObject go = Host.Scenes.Build("Card", null, c => Host.Scenes.CardPrefab<ANIMAL_CardEntity, ANIMAL_CardLoadAsync>(c));
 		ANIMAL_CardProperties p = new ANIMAL_CardProperties();
 		p.InitFromString(card);
 		go.GetComponent<ANIMAL_CardWrapperEntity>().Create(p);
