@@ -29,8 +29,8 @@ public class DeckTests : GameTest
 	// The names on the listed cards, left to right.
 	static string[] Listed(string part = "name")
 	{
-		return Runtime.AllObjects().Where(g => g.activeInHierarchy && g.name == part && g.transform.parent.parent.parent.name == "contentContainer")
-			.OrderBy(g => g.transform.position.x).Select(g => g.GetComponent<tk2dTextMesh>().text).ToArray();
+		return Runtime.AllObjects().Where(g => g.activeInHierarchy && g.GetComponents<ANIMAL_CardEntity>().Length > 0 && g.transform.parent != null && g.transform.parent.name == "contentContainer")
+			.OrderBy(g => g.transform.position.x).Select(g => g.transform.Find("skin/" + part).GetComponent<tk2dTextMesh>().text).ToArray();
 	}
 	// A request to the server, as the game makes it.
 	static string Post(string url, params string[] fields)
@@ -48,7 +48,7 @@ public class DeckTests : GameTest
 		string newest = ANIMAL_GameData.Instance.Player.Deck.Cards().Last()._name;
 		Assert.Equal(Util_Texts.getText(int.Parse(newest)), Listed()[0]);
 		Assert.True(Active(kCard + "/New") != null);
-		int[] powers = Listed("power/Value".Split('/')[1]).Skip(1).Select(int.Parse).ToArray();
+		int[] powers = Listed("power/Value").Skip(1).Select(int.Parse).ToArray();
 		Assert.Equal(powers.OrderByDescending(p => p), powers);
 		Cmd("click Insetti", "wait 1.5");
 		Assert.Equal(new[] { "Bee", "Beetle" }, Listed().Distinct().OrderBy(n => n));
@@ -84,10 +84,12 @@ public class DeckTests : GameTest
 	}
 
 	[Fact]
-	public void SellingACardIsRefusedWithFiveAnimalsAndOtherwisePaysAndDestroysIt()
+	public void SellingACardKeepsItUntilConfirmedThenPaysAndDestroysItAndIsRefusedWithFiveAnimals()
 	{
 		OpenDeck(true);
 		ANIMAL_CardProperties sold = Active(kCard).GetComponentInParent<ANIMAL_CardEntity>().Properties;
+		Cmd("click " + kCard + "/destroy", "wait 0.2", "click _prefabsDialogDoubleMessageBox(Clone)/_buttonNo", "wait 0.1");
+		Assert.NotNull(ANIMAL_GameData.Instance.Player.Deck.GetCardByID(sold.ID));
 		Cmd("click " + kCard + "/destroy", "wait 0.2", "click _prefabsDialogDoubleMessageBox(Clone)/_buttonYes");
 		Cmd("click _prefabsMessageBox(Clone)/_button", "wait 0.5");
 		Assert.Null(ANIMAL_GameData.Instance.Player.Deck.GetCardByID(sold.ID));
@@ -192,7 +194,9 @@ public class DeckTests : GameTest
 		Assert.Equal(new object[] { 7, "1002", ANIMAL_CardProperties.AAcard_Grender.kFemale, 40, 3.5f, 2, 1 }, new object[] { q.ID, q._name, q.Grender, q.Exp, q.ExpProgress, q._feeding_count_bread, q._feeding_count_water });
 
 		Loaded = deck => deck.Cards().ForEach(c => c.Experience = c._name == "1002" ? 40 : c._name == "1003" ? 80 : 1);
-		OpenDeck(true);
+		OpenDeck(true, Animal);
+		int[] powers = Listed("power/Value").Skip(1).Select(int.Parse).ToArray();
+		Assert.Equal(powers.OrderByDescending(n => n), powers);
 		Cmd("click Adult", "wait 1.5");
 		Assert.Equal(new[] { "Elephant" }, Listed());
 		Cmd("click Evoluted", "wait 1.5");
