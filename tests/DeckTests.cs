@@ -193,7 +193,7 @@ public class DeckTests : GameTest
 		Assert.Equal(p.ToString(), q.ToString());
 		Assert.Equal(new object[] { 7, "1002", ANIMAL_CardProperties.AAcard_Grender.kFemale, 40, 3.5f, 2, 1 }, new object[] { q.ID, q._name, q.Grender, q.Exp, q.ExpProgress, q._feeding_count_bread, q._feeding_count_water });
 
-		Loaded = deck => deck.Cards().ForEach(c => c.Experience = c._name == "1002" ? 40 : c._name == "1003" ? 80 : 1);
+		Loaded = deck => { deck.Cards()[1].Experience = 40; deck.Cards()[2].Experience = 80; };	// the starter deck's elephant and frog
 		OpenDeck(true, Animal);
 		int[] powers = Listed("power/Value").Skip(1).Select(int.Parse).ToArray();
 		Assert.Equal(powers.OrderByDescending(n => n), powers);
@@ -202,6 +202,6 @@ public class DeckTests : GameTest
 		Cmd("click Evoluted", "wait 1.5");
 		Assert.Equal(new[] { "Frog" }, Listed());
 		Cmd("click Pet", "wait 1.5");
-		Assert.Equal(5, Listed().Except(new[] { "Elephant", "Frog" }).Count());
+		Assert.Equal(5, Listed().Length);
 	}
 }
