@@ -9,7 +9,6 @@ namespace Host
 	{
 		static partial void MainMenuHall(ANIMAL_MainMenuController c)
 		{
-			GameObject scene = c.gameObject;
 			Build("Controller", null, Add<Util_Controller>);
 			Build("VirtualKeyboard", null, VirtualKeyboard);
 			Build("Facebook", null, Add<ANIMAL_Facebook>);
@@ -71,7 +70,7 @@ namespace Host
 			GameObject bar = c._buttons;
 			bar.SetActive(true);
 			foreach (string b in new[] { "Deck", "CreateGame", "AcceptChallenge", "VS", "Shop", "Profile", "Training", "Reload", "More", "NewCard", "Leaderboard", "Favorites", "BlackCounter" })
-				Label(Button(bar, b, bar, "CallButton" + b), -1, b);
+				Label(Button(bar, b, bar, b == "Favorites" ? "CallButtonFavorite" : "CallButton" + b), -1, b);
 			c._buttonLogout.transform.SetParent(bar.transform);
 			Label(Wire(c._buttonLogout, bar, "CallButtonLogout"), 20026);
 
@@ -135,9 +134,14 @@ namespace Host
 				Button(panel, "OK", daily, "DeatroyAll");
 			});
 
+			// the black card won when the bar is full: it turns over in the child "Card"
+			Child(c._blackCardsWin, "Card");
+			Add<ANIMAL_WinBlackCard>(c._blackCardsWin);
+
 			Add<ANIMAL_CheckNewChallenge>(c._newChallengeController);
 			Add<ANIMAL_MenuUpdateWifi>(Child(c.gameObject, "Wifi"));
 			Add<ANIMAL_MessageAlertChangedVersion>(c._prefabsDialogMessageAlertChangedVersion);
+			Label(c._prefabsDialogMessageAlertChangedVersion, 20050);
 			Button(c._prefabsDialogMessageAlertChangedVersion, "OK", c._prefabsDialogMessageAlertChangedVersion, "Exit");
 
 			// the loading curtains: shown, they open after a second and their end loads the scene
@@ -156,8 +160,7 @@ namespace Host
 		// A child object of a scene object (active, as the children of a prefab are).
 		public static GameObject Child(GameObject parent, string name)
 		{
-			GameObject go = Runtime.Placeholder(name, parent.transform, null);
-			return go;
+			return Runtime.Placeholder(name, parent.transform, null);
 		}
 		// A button of the scene: a tap sends the method to the target.
 		public static GameObject Button(GameObject parent, string name, GameObject target, string method)

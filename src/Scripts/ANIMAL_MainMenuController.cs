@@ -633,6 +633,7 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
 
     private void HandleServer_OnAvatarUpdated()
     {
+        Instantiate(_prefabsDialogDownload);
         return;
     }
 
