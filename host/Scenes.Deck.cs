@@ -52,12 +52,18 @@ namespace Host
 			skin.SceneMade = false;	// an authored prefab: what it lacks before its parts load is not there
 			return skin;
 		}
-		// A card prefab: child 0 "CardLoading" shown while the skin loads, the card script, the skin made when it is enabled.
+		// A card prefab: child 0 "CardLoading" shown while the skin loads, the card script, the skin made when it is enabled;
+		// the wrapper that updates the card each frame, the battle's attack bump and shake (off until the battle turns it on).
 		public static T CardPrefab<T, TLoad>(GameObject card) where T : ANIMAL_CardEntity where TLoad : MonoBehaviour
 		{
 			Child(card, "CardLoading");
 			T entity = card.AddComponent<T>();
+			entity._backgrounds = CardArt(6);
+			entity._spritesAnimal = CardArt(5);
 			Add<ANIMAL_CardCreateSkin>(card, s => CardSkin<TLoad>(s._prefabsSkin));
+			Add<ANIMAL_CardWrapperEntity>(card);
+			Add<ANIMAL_CardAnimations>(card);
+			Add<ANIMAL_CardVibration>(card, v => v.enabled = false);
 			return entity;
 		}
 
@@ -70,19 +76,22 @@ namespace Host
 			Add<MeshRenderer>(Child(skin, "Hand"));
 			Add<ANIMAL_Tutorial>(go);
 		}
+		// The sale's box: the price and yes/no, then a question to confirm; the Italian scene's box asks yes/no only.
 		static void SellMessageBox(GameObject go)
 		{
-			Add<ANIMAL_FormSellMessageBox>(go, m =>
-			{
-				MessageBox(m._prefabsMessageBox, false);
-				Wire(m._buttonYes.gameObject, go, "OK");
-				Wire(m._buttonNo.gameObject, go, "NO");
-			});
-			Add<ANIMAL_FormDoubleMessageBox>(go, m =>
-			{
-				Wire(m._buttonYes.gameObject, go, "OK");
-				Wire(m._buttonNo.gameObject, go, "NO");
-			});
+			if (ANIMAL_ITALIAN.IsItalian)
+				Add<ANIMAL_FormDoubleMessageBox>(go, m =>
+				{
+					Wire(m._buttonYes.gameObject, go, "OK");
+					Wire(m._buttonNo.gameObject, go, "NO");
+				});
+			else
+				Add<ANIMAL_FormSellMessageBox>(go, m =>
+				{
+					MessageBox(m._prefabsMessageBox, true);
+					Wire(m._buttonYes.gameObject, go, "OK");
+					Wire(m._buttonNo.gameObject, go, "NO");
+				});
 		}
 
 		static readonly string[] kFilters = { "All", "Exp", "Pet", "Adult", "Evoluted", "Blacks", "Specials", "Terrestri", "Anfibii", "Acqua", "Volatili", "Insetti", "Preistorici" };

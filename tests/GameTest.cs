@@ -52,6 +52,19 @@ public abstract class GameTest : IDisposable
 		Server.Start(Port);
 	}
 
+	// The server answers from a copy of the data files with one file changed, so a value can only have come from it.
+	protected void Serve(string file, string from, string to)
+	{
+		string dir = Path.Combine(_data, "resources");
+		Directory.CreateDirectory(dir);
+		foreach (string f in Directory.GetFiles(Server.ResourcesPath)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+		string path = Path.Combine(dir, file);
+		File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+		System.Environment.SetEnvironmentVariable("ANIMAL_RESOURCES", dir);
+		Restart();
+		System.Environment.SetEnvironmentVariable("ANIMAL_RESOURCES", null);
+	}
+
 	protected static void Wait(float seconds) { Host.Shell.Frames((int)Math.Ceiling(seconds / UnityEngine.Time.Step)); }
 	protected static T Find<T>() where T : Component { return Runtime.AllObjects().SelectMany(g => g.GetComponents<T>()).FirstOrDefault(); }
 	// Game time runs until the condition holds (at most the given seconds); whether it holds.
@@ -85,11 +98,18 @@ public abstract class GameTest : IDisposable
 			"type _prefabsDialogRegister/_rispostaSegreta answer", "click _buttonRegiter");
 		Assert.True(Through(() => Active("_prefabsDialogLogin(Clone)/ButtonLogin") != null, 10), "the login dialog after registering");
 	}
+	// The program's start, with the game's statics as a new process has them (an earlier test's run changed them).
+	protected static void StartProgram()
+	{
+		ANIMAL_GameData.FromOS = true;
+		foreach (string once in new[] { "_daily", "_checkAlertMessage", "_thereAreIncompatibleCard" })
+			typeof(ANIMAL_MainMenuController).GetField(once, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		Host.Scenes.Start();
+	}
 	// The program's start up to the start dialog (log in, register, exit), the administrator message closed.
 	protected static void StartDialog()
 	{
-		ANIMAL_GameData.FromOS = true;	// as the program starts (an earlier test's run in this process cleared it)
-		Host.Scenes.Start();
+		StartProgram();
 		Assert.True(Through(() => Active("_prefabsDialogMessageBox(Clone)") != null, 10), "the administrator message");
 		Cmd("click _prefabsDialogMessageBox(Clone)/_button");
 		Assert.True(Through(() => Active("_prefabsMainMenu(Clone)/Register") != null, 10), "the start dialog");
@@ -102,21 +122,26 @@ public abstract class GameTest : IDisposable
 		Cmd("click ButtonLogin");
 		HallFilled();
 	}
+	// Waits until the hall is filled (its avatars placed, the wait overlay gone), then answers no to the Facebook question
+	// that follows the new-challenge check the first time.
 	protected static void HallFilled()
 	{
 		Assert.True(Through(() => Active("_avatarsLocators/Locator0") != null && Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>().Length > 0
-			&& Active("_prefabsAttendere(Clone)") == null, 20), "the hall filled");
+			&& Active("_prefabsAttendere(Clone)") == null && Active("_prefabsDialogDownload(Clone)") == null && Active("_prefabsDialogUpdate(Clone)") == null, 20), "the hall filled");
 		if (Through(() => Active("_prefabsDialogMessageBoxFacebook(Clone)") != null, 2))
 			Cmd("send _prefabsDialogMessageBoxFacebook(Clone) NO");
 		Cmd("wait 1");
 	}
-	// Game time runs, tutorials are tapped through and the daily reward is closed, until the condition holds.
+	// Game time runs, tutorials are tapped through and the daily reward is closed once given, until the condition holds.
 	protected static bool Through(Func<bool> condition, float seconds)
 	{
 		return WaitFor(() =>
 		{
 			if (Active("Skin/Hand") != null) Cmd("click Skin/Hand", "wait 0.1");
-			if (Active("_prefabsDaily(Clone)/Panel/OK") != null) Cmd("click _prefabsDaily(Clone)/Panel/OK");
+			GameObject daily = Active("_prefabsDaily(Clone)");
+			if (daily != null && (daily.GetComponent<ANIMAL_RewardFidelity>()._rocks.Any(r => r.transform.GetChild(0).gameObject.activeSelf)
+				|| daily.GetComponent<ANIMAL_RewardFidelity>()._noRewardMessage.activeSelf))
+				Cmd("click _prefabsDaily(Clone)/Panel/OK");
 			return condition();
 		}, seconds);
 	}
