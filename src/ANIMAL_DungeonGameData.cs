@@ -134,7 +134,6 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 		_specialGiftFrequency.Add((float)_specialGiftFrequency_Exp250F);
 		_specialGiftFrequency.Add((float)_specialGiftFrequency_Exp500F);
 		_specialGiftFrequency.Add((float)_specialGiftFrequency_Exp1000F);
-		_specialGiftFrequency.Add((float)_specialGiftFrequency_Exp1000F);
 
 		if (
 
@@ -146,6 +145,7 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 		{
 			
 			_specialGiftFrequency_Animal = (int)(_specialGiftFrequency_Animal * 2f);
+			_specialGiftFrequency.Add((float)_specialGiftFrequency_Animal);
 		}
 		else if (ANIMAL_DungeonMenu._lastMissionDifficulty == DungeonMissionType.kHard ||
 		         ANIMAL_DungeonMenu._lastMissionDifficulty == DungeonMissionType.kMaster)
@@ -169,13 +169,18 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 
 		int i = RandomFromDistribution.RandomRangeNormalDistribution(0, dc * 1000 - 1, RandomFromDistribution.ConfidenceLevel_e._60) / 1000;
 
-		Dungeon d = _dungeons[i];
+		Dungeon d = _dungeons[i].Copy();
 		if (d.GetMissionType() == Dungeon.MissionType.kFindObjects)
 		{
 			d.CreateObjectsForMission();
 		}
 
 		return d;
+	}
+
+	public List<Dungeon> GetDungeons()
+	{
+		return _dungeons;
 	}
 
 	public Dungeon GetDungeon(string tag)
@@ -595,6 +600,12 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 			}
 
 			return "kill";
+		}
+
+		// the map's own copy: its mission and name change (SetMission, InitFromXML), the catalogue's do not
+		public Dungeon Copy()
+		{
+			return (Dungeon)MemberwiseClone();
 		}
 
 		public void SetMission(string type, int findName, int findObject, int count)
