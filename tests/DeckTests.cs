@@ -54,8 +54,7 @@ public class DeckTests : GameTest
 		Assert.Equal(new[] { "Bee", "Beetle" }, Listed().Distinct().OrderBy(n => n));
 		Cmd("click Exp", "wait 1.5");
 		Assert.Equal(6, Listed().Length);
-		Find<tk2dUIScrollableArea>().SimulateDrag(Vector3.zero, new Vector3(-20, 0, 0));
-		Wait(1.5f);
+		Cmd("drag " + kCard + "#6 " + kCard + "#1", "wait 1.5", "drag " + kCard + "#4 " + kCard + "#1", "wait 1.5");
 		Assert.Contains("Bee", Listed());
 	}
 
