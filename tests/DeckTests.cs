@@ -54,8 +54,11 @@ public class DeckTests : GameTest
 		Assert.Equal(new[] { "Bee", "Beetle" }, Listed().Distinct().OrderBy(n => n));
 		Cmd("click Exp", "wait 1.5");
 		Assert.Equal(6, Listed().Length);
-		Cmd("drag " + kCard + "#6 " + kCard + "#1", "wait 1.5", "drag " + kCard + "#4 " + kCard + "#1", "wait 1.5");
-		Assert.Contains("Bee", Listed());
+		string[] first = Listed();
+		Cmd("drag " + kCard + "#6 " + kCard + "#1", "wait 1.5");
+		Assert.True(Find<tk2dUIScrollableArea>().Value > 0.5f);
+		Assert.Contains(Listed().Last(), new[] { "Owl", "Beetle", "Frog", "Bee", "Salamander" });
+		Assert.DoesNotContain(first[1], Listed());
 	}
 
 	[Fact]
