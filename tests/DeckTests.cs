@@ -57,7 +57,7 @@ public class DeckTests : GameTest
 		string[] first = Listed();
 		Cmd("drag " + kCard + "#6 " + kCard + "#1", "wait 1.5");
 		Assert.True(Find<tk2dUIScrollableArea>().Value > 0.5f);
-		Assert.Contains(Listed().Last(), new[] { "Owl", "Beetle", "Frog", "Bee", "Salamander" });
+		Assert.Equal(6, Listed().Length);	// the filter before left no stale places in the list
 		Assert.DoesNotContain(first[1], Listed());
 	}
 

@@ -538,6 +538,8 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		if ( refill )
 		{
 			firstCachedItem = -1;
+			foreach (Transform cached in cachedContentItems) DoSetActive( cached, false );
+			cachedContentItems.Clear();
 			maxVisibleItems = Mathf.CeilToInt( _scrollableArea.VisibleAreaLength / itemStride ) + 1;
 
 			_scrollableArea.SetScrollPercentWithoutEvent( 0 );
