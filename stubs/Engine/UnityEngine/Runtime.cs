@@ -323,6 +323,7 @@ namespace UnityEngine
 			GameObject copy = CloneTree(source, map);
 			copy.name = source.name + "(Clone)";
 			if (source._template) copy._activeSelf = true;
+			copy._template = false;	// the clone is a scene object; prefabs inside it stay prefabs
 			foreach (var pair in map.ToList())
 				if (pair.Key is Component from && !(from is Transform)) CopyFields(from, pair.Value, map);
 			if (parent != null) copy.transform.SetParentQuiet(parent); else Roots.Add(copy);
