@@ -80,6 +80,9 @@ public class ANIMAL_DungeonMenu : MonoBehaviour {
 	[Header ("Premio della missione completata")]
 	public GameObject _prefabsWinSpecialCard;
 
+	[Header ("Missione gia' iniziata: continua o cancella")]
+	public GameObject _prefabsEraseMission;
+
 	[Header ("Porte che si chiudono prima di cambiare scena")]
 	public ANIMAL_LoadingOpening _loadingOpened;
 
@@ -129,6 +132,29 @@ public class ANIMAL_DungeonMenu : MonoBehaviour {
 			return;
 		}
 		_enable = false;
+
+		// missione gia' iniziata: si chiede se continuarla o cancellarla
+		List<ANIMAL_DungeonGameData.Dungeon> started = ANIMAL_DungeonGameData.GetInstance().GetDungeons();
+		if (node._type != DungeonMissionType.kMaster && Util_File.Exists(FileName(started[_missions.IndexOf(node) % started.Count])+".dat", true)) {
+			string file = FileName(started[_missions.IndexOf(node) % started.Count])+".dat";
+			GameObject box = (GameObject) Instantiate(_prefabsEraseMission);
+			box.SetActive(true);
+			ANIMAL_FormMessageBoxDungeonEraseMission form = box.GetComponent<ANIMAL_FormMessageBoxDungeonEraseMission>();
+			form.setCaption(node.transform.FindChild("Sprite").FindChild("Label").GetComponent<tk2dTextMesh>().text);
+			form.setText(Util_Texts.getText(20042));
+			form.OnOK += () => StartMission(node);
+			form.OnERASE += () => {
+				Util_File.RemoveFile(file, true);
+				Destroy(box);
+				StartMission(node);
+			};
+			form.OnNO += () => _enable = true;
+			return;
+		}
+		StartMission(node);
+	}
+
+	private void StartMission(ANIMAL_DungeonMapNodeMission node) {
 
 		Mission mission = new Mission();
 		mission._type = node._type;
