@@ -91,7 +91,9 @@ public class DungeonTests : GameTest
 		Assert.False(Shell("Room0_0").GetComponent<Renderer>().enabled);
 		Assert.True(Enumerable.Range(0, 30).Any(i => { Wait(0.1f); return Runtime.AllObjects().Any(g => g.name == "Particle(Clone)"); }), "the fog drifts");
 
-		Cmd("click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonYES", "wait 3", "click Mission1", "wait 4");
+		Cmd("click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonYES", "wait 3", "click Mission1", "wait 0.5");
+		Assert.Equal("Rovine della Tigre", Active<ANIMAL_FormMessageBoxDungeonEraseMission>()._caption.text);	// started: go on or erase
+		Cmd("click _prefabsEraseMission(Clone)/_button", "wait 4");
 		Assert.Equal(new[] { "DungeonMenu", "FakeDungeonGame", "DungeonGame" }, ScenesLoaded.Skip(ScenesLoaded.Count - 3));
 		room = ANIMAL_DungeonMap.GetInstance().GetCurrentRoom();
 		Assert.Equal(next, (room._x, room._y));
@@ -108,6 +110,12 @@ public class DungeonTests : GameTest
 		Cmd("click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonYES", "wait 3");
 		Assert.Equal("DungeonMenu", ScenesLoaded.Last());
 		Assert.True(ANIMAL_GameData.DUNGEONMODE);
+		string file = ANIMAL_DungeonMenu.CurrentMission._file + ".dat";
+		Cmd("click Mission1", "wait 0.5", "click _prefabsEraseMission(Clone)/_buttonNo", "wait 0.5");
+		Assert.Equal("DungeonMenu", ScenesLoaded.Last());
+		Cmd("click Mission1", "wait 0.5", "click _prefabsEraseMission(Clone)/Erase", "wait 0.5");
+		Assert.False(Util_File.Exists(file, true), "erased: the mission starts anew");
+		Cmd("wait 3", "click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonYES", "wait 3");
 		Cmd("click Exit", "wait 2");
 		Assert.Equal(new[] { "FakeMainMenu", "MainMenu" }, ScenesLoaded.Skip(ScenesLoaded.Count - 2));
 		Assert.False(ANIMAL_GameData.DUNGEONMODE);
@@ -220,7 +228,7 @@ public class DungeonTests : GameTest
 			}
 		map.SetCurrentRoom(start._x, start._y);
 		map.Save();
-		Cmd("click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonYES", "wait 3", "click Mission1", "wait 3");
+		Cmd("click _buttonExit", "wait 1", "click _prefabsMessageBox(Clone)/_buttonYES", "wait 3", "click Mission1", "wait 0.5", "click _prefabsEraseMission(Clone)/_button", "wait 3");
 		Assert.True(map != ANIMAL_DungeonMap.GetInstance() && ANIMAL_DungeonMap.GetInstance().IsFinished());
 		Assert.True(Through(() => Runtime.ActiveScene == "DungeonMenu" && Active<ANIMAL_DungeonWinSpecialCardGame>() != null, 30), "the prize in the menu");
 		Assert.Equal(2, PlayerPrefs.GetInt(id + "dungeonMissioniCompletate"));
