@@ -42,6 +42,23 @@ namespace Host
 				Build("DownloadSprite", null, Add<Util_DownloadSprite>);
 				Build("Test_DownloadSprite", null, Add<Test_DownloadSprite>);
 			};
+			// the dungeon data of the first scene, the mission the menu would have chosen, the buttons of the two ways to build
+			// the map (new, or the saved one), the minimap whose touched cell becomes the current room, and its avatars' locators
+			Runtime.Scenes["ANIMAL_TestDungeonMap"] = () =>
+			{
+				ANIMAL_DungeonMenu.CurrentMission = new ANIMAL_DungeonMenu.Mission();
+				Build("DungeonGameData", null, DungeonGameData);
+				Build("TestDungeonMap", null, go => Add<ANIMAL_TestDungeonMap>(go, t =>
+				{
+					t._cards = Data("_cards");
+					t._name = "testdungeon";
+					t._prefabsAvatar.AddComponent<ANIMAL_AvatarCharacterSetup>();
+					for (int i = 0; i < 6; i++) t._locatorsAvatar.Add(Child(go, "Locator" + (i + 1)));
+					foreach (Transform cell in Minimap(go.transform).transform) cell.gameObject.AddComponent<BoxCollider2D>();
+					Button(go, "NewDungeon", go, "NewDungeon");
+					Button(go, "CreateDungeon", go, "CreateDungeon");
+				}));
+			};
 			Runtime.Scenes["ANIMAL_MenuTestDeck"] = () => Build("MenuTestDeck", null, go => Add<ANIMAL_MenuTestDeck>(go, m => m._contentDeckContainer.SetActive(true)));
 		}
 

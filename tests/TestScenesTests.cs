@@ -54,6 +54,21 @@ public class TestScenesTests : GameTest
 	}
 
 	[Fact]
+	public void TestDungeonMapShowsTheTouchedRoomAndSavesIt()
+	{
+		Host.Scenes.Start("ANIMAL_TestDungeonMap");
+		Wait(1);
+		Click("NewDungeon");
+		ANIMAL_DungeonMap map = ANIMAL_DungeonMap.GetInstance();
+		ANIMAL_DungeonMapNode room = map._data._rooms.Cast<ANIMAL_DungeonMapNode>().First(r => r != null && !r.Visited);
+		Click("Map/Room" + room._x + "_" + room._y);
+		Assert.True(room.Visited);
+		Assert.Equal(room.ToString(), At("TestDungeonMap/_info").GetComponent<tk2dTextMesh>().text);
+		Click("CreateDungeon");	// the map saved by the touch
+		Assert.Equal(room._x + "," + room._y, ANIMAL_DungeonMap.GetInstance()._data._currentRoomX + "," + ANIMAL_DungeonMap.GetInstance()._data._currentRoomY);
+	}
+
+	[Fact]
 	public void TestParserAndMenuTestDeckRun()
 	{
 		Host.Scenes.Start("TestParser");
