@@ -41,7 +41,7 @@ namespace GameServer
 		readonly List<Match> _matches = new List<Match>();
 		List<string> _catalogue;	// the card catalogue, one card string a line
 		int _nextAccount = 1, _nextMatch = 1, _nextCard = 100001;
-		readonly Random _random = new Random();
+		readonly Random _random = new Random(1);	// seeded, so runs repeat
 
 		const string kOK = "<result><error id=\"0\"/></result>";
 		static string Error(int id) { return "<result><error id=\"" + id + "\"/></result>"; }

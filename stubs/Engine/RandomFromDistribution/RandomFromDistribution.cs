@@ -8,7 +8,7 @@ public static class RandomFromDistribution
 	public enum ConfidenceLevel_e { _60 = 0, _80, _90, _95, _98, _99, _998, _999 }
 
 	static readonly double[] Confidence = { 0.60, 0.80, 0.90, 0.95, 0.98, 0.99, 0.998, 0.999 };
-	const int Seed = 20131216;
+	internal const int Seed = 20131216;
 	static Random _random = new Random(Seed);
 
 	// For tests: restart the sequence (runs are repeatable from the fixed seed).

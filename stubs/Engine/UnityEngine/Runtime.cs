@@ -246,6 +246,8 @@ namespace UnityEngine
 			Application.Quitting = false;
 			Frames = 0;
 			Time.Reset();
+			Random.Reset();
+			RandomFromDistribution.StandInReseed(RandomFromDistribution.Seed);
 			PlayerPrefs.Reload();
 		}
 

@@ -3,7 +3,9 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static readonly System.Random _random = new System.Random(20170101);
+		const int kSeed = 20170101;
+		static System.Random _random = new System.Random(kSeed);
+		internal static void Reset() { _random = new System.Random(kSeed); }
 
 		// min inclusive, max exclusive; max below min counts down as Unity does
 		public static int Range(int min, int max)
