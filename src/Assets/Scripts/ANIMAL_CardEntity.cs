@@ -106,7 +106,12 @@ public class ANIMAL_CardEntity : MonoBehaviour
 
 	public SpriteRenderer Animal
 	{
-		get { return _objectAnimal.GetComponent<SpriteRenderer>(); }
+		get
+		{
+			if (_objectAnimal == null)
+				_objectAnimal = _objectSkin.transform.FindChild("animal").gameObject;
+			return _objectAnimal.GetComponent<SpriteRenderer>();
+		}
 	}
 
 	public ANIMAL_CardProperties.AAcard_Type Type
