@@ -56,16 +56,8 @@ namespace Host
 				Add<ANIMAL_GameResult>(a._prefabsResult);
 				MessageBox(a._prefabsMessageBox, false);
 				Tutorial(a._prefabTutorial);
-				Add<ANIMAL_GameWinSpecialCard>(a._prefabsWinSpecialCard, w =>
-				{
-					// the won card: an authored special card, its skin already holding its parts (no loader)
-					Child(w._prefabsTemplateCard, "CardLoading");
-					GameObject skin = Child(w._prefabsTemplateCard, "skin");
-					skin.AddComponent<tk2dSprite>();
-					foreach (string button in new[] { "info", "destroy" })
-						Child(Child(skin, button), "icon").AddComponent<MeshRenderer>();
-					Add<ANIMAL_CardSpecialEntity>(w._prefabsTemplateCard);
-				});
+				WinSpecialCard(a._prefabsWinSpecialCard);
+				WinSpecialCard(a._prefabsWinSpecialCardCerbero);
 				Event(a._prefabsWinSpecialCardCerbero, 5, go, "Handle_SpecialCardCerberoDone");
 				Add<tk2dSprite>(a._prefabsBlackCardSpot);
 				Add<ParticleSystem>(a._particleBlackCardNotEffect);
@@ -93,6 +85,20 @@ namespace Host
 			card.AddComponent<ANIMAL_CardAnimations>();
 			card.AddComponent<ANIMAL_CardVibration>().enabled = false;
 			return entity;
+		}
+
+		// The special card won at the end of a match: the card, an authored special card whose skin already holds its parts (no loader).
+		static void WinSpecialCard(GameObject popup)
+		{
+			Add<ANIMAL_GameWinSpecialCard>(popup, w =>
+			{
+				Child(w._prefabsTemplateCard, "CardLoading");
+				GameObject skin = Child(w._prefabsTemplateCard, "skin");
+				skin.AddComponent<tk2dSprite>();
+				foreach (string button in new[] { "info", "destroy" })
+					Child(Child(skin, button), "icon").AddComponent<MeshRenderer>();
+				Add<ANIMAL_CardSpecialEntity>(w._prefabsTemplateCard);
+			});
 		}
 
 		// The card prefab's art, a blank sprite for each animal (field 5) or background (field 6) file named in the card catalogues.

@@ -5,10 +5,11 @@ using Xunit;
 
 public class GameTests : GameTest, System.IDisposable
 {
-	// A practice match leaves the game offline; the next test starts online, as the program does.
+	// A practice match leaves the game offline, a Cerbero match in the dungeon; the next test starts online, as the program does.
 	void System.IDisposable.Dispose()
 	{
-		ANIMAL_GameData.OFFLINE = false;
+		ANIMAL_GameData.OFFLINE = ANIMAL_GameData.DUNGEONMODE = false;
+		ANIMAL_DungeonMenu.CurrentMission = null;
 		Dispose();
 	}
 
@@ -199,5 +200,27 @@ public class GameTests : GameTest, System.IDisposable
 		Assert.Contains("match_id=\"" + match + "\"", closed);
 		Assert.Contains("player1_score=\"" + remote + "\" ", closed);	// rob's points, he made the match
 		Assert.Contains("player2_score=\"" + local + "\"", closed);
+	}
+
+	// The Cerbero mission's battle, as the dungeon menu and the deck screen start it: the guardian's cards are Cerbero cards
+	// with the dungeon's Cerbero powers; at the end, back to the dungeon menu.
+	[Fact]
+	public void ACerberoMatchIsFoughtAgainstTheGuardiansCardsAndGoesBackToTheDungeonMenu()
+	{
+		ReachHall("dora");
+		ANIMAL_GameData data = ANIMAL_GameData.Instance;
+		ANIMAL_GameData.DUNGEONMODE = true;
+		ANIMAL_DungeonMenu.CurrentMission = new ANIMAL_DungeonMenu.Mission { _type = DungeonMissionType.kCerbero, _name = "Tana di Cerbero" };
+		PlayerPrefs.SetString("_dungeon_player_cards", string.Concat(data.Player.Deck.Cards().Where(c => (int)c._type < 7).Take(5).Select(c => "@" + c.ID)));
+		data.MatchId = -2;
+		UnityEngine.SceneManagement.SceneManager.LoadScene("FakeGameCerbero");
+		Assert.True(Through(() => Active("_prefabsResult(Clone)") != null, 120), "the result screen");
+		Assert.Equal("Cerbero", data.PlayerRemoteName);
+		ANIMAL_CardEntity[] guardian = Find<ANIMAL_GameArcade>().transform.Find("CARDS/OPPONENT").Cast<Transform>().Select(t => t.GetComponent<ANIMAL_CardEntity>()).ToArray();
+		Assert.Equal(5, guardian.Length);
+		Assert.All(guardian, c => Assert.True(c._isCerbero));
+		Assert.All(guardian, c => Assert.InRange(c.Properties._attack, 8, 14));	// minCerberoPower, maxCerberoPower
+		Assert.True(Through(() => Runtime.ActiveScene == "DungeonMenu", 90), "back to the dungeon menu");
+		Assert.Equal(data.PointsLocal > data.PointsRemote ? 1 : 0, PlayerPrefs.GetInt(data.Player.GetID() + "__dungeonCerberoDefeat"));
 	}
 }
