@@ -72,6 +72,44 @@ namespace Host
 				Button(buttons, "Continue", go, "CallContinue");
 			}));
 			Build("Loading", null, go => Add<ANIMAL_GameLoading>(go, l => l._finishedEvent.AddListener(arcade.EndLoading)));
+			Decor();
+		}
+
+		// The table's decor: a flickering light, a flame, a glowing sphere, rising bubbles, the floating "+N" popups,
+		// the error panel and the player's place.
+		static void Decor()
+		{
+			Build("Decor", null, go =>
+			{
+				GameObject light = Child(go, "Light");
+				light.AddComponent<SpriteRenderer>();
+				Add<Util_iTweenAlpha>(light, t => t._nodes.Add(new Util_iTweenAlpha.Node { _start = 0.5f, _end = 1, _timeTo = 2 }));
+				Add<ANIMAL_Lighting>(light);
+				GameObject flame = Child(go, "Flame");
+				flame.AddComponent<SpriteRenderer>();
+				Add<ANIMAL_AnimationFlame>(flame);
+				GameObject sphere = Child(go, "Sphere");
+				sphere.AddComponent<SpriteRenderer>();
+				Add<Util_iTweenAlpha>(sphere);
+				Add<ANIMAL_BackgroundSphere>(sphere);
+				Add<ANIMAL_LittleParticleManager>(Child(go, "Bubbles"), m => Bubble(m._template));
+				Add<ANIMAL_LittleParticle>(Child(go, "Particle"));
+				Add<FX_PopupManager>(Child(go, "Popups"), m =>
+				{
+					GameObject text = Child(m._popup, "Text");
+					text.AddComponent<tk2dTextMesh>();
+					Child(text, "Shadow").AddComponent<tk2dTextMesh>();
+					Add<FX_Popup>(m._popup);
+				});
+				Add<ANIMAL_GameError>(Child(go, "Error"));
+				Add<ANIMAL_GamePlayer>(Child(go, "Player"));
+			});
+		}
+		// A bubble that rises, fades and goes.
+		static void Bubble(GameObject template)
+		{
+			Add<SpriteRenderer>(template);
+			Add<ANIMAL_LittleParticleSphere>(template);
 		}
 
 		// A card of the battle: the card prefab (its skin measured by its renderer) with the battle's scripts and the animals' art.

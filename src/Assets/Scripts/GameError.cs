@@ -17,7 +17,7 @@ public class ANIMAL_GameError : MonoBehaviour {
 
     // Use this for initialization
 	void Start () {
-        
+        _instance = this;
 	}
 	
 	// Update is called once per frame
