@@ -54,9 +54,11 @@ public class DeckTests : GameTest
 		Assert.Equal(new[] { "Bee", "Beetle" }, Listed().Distinct().OrderBy(n => n));
 		Cmd("click Exp", "wait 1.5");
 		Assert.Equal(6, Listed().Length);
-		Find<tk2dUIScrollableArea>().SimulateDrag(Vector3.zero, new Vector3(-20, 0, 0));
-		Wait(1.5f);
-		Assert.Contains("Bee", Listed());
+		string[] first = Listed();
+		Cmd("drag " + kCard + "#6 " + kCard + "#1", "wait 1.5");
+		Assert.True(Find<tk2dUIScrollableArea>().Value > 0.5f);
+		Assert.Equal(6, Listed().Length);	// the filter before left no stale places in the list
+		Assert.DoesNotContain(first[1], Listed());
 	}
 
 	[Fact]
