@@ -112,16 +112,11 @@ namespace Host
 			Add<ANIMAL_LittleParticleSphere>(template);
 		}
 
-		// A card of the battle: the card prefab (its skin measured by its renderer) with the battle's scripts and the animals' art.
+		// A card of the battle: the card prefab, its skin measured by its renderer.
 		static T GameCard<T, TLoad>(GameObject card) where T : ANIMAL_CardEntity where TLoad : MonoBehaviour
 		{
 			T entity = CardPrefab<T, TLoad>(card);
 			card.GetComponent<ANIMAL_CardCreateSkin>()._prefabsSkin.AddComponent<MeshRenderer>();
-			entity._spritesAnimal = CardArt(5);
-			entity._backgrounds = CardArt(6);
-			card.AddComponent<ANIMAL_CardWrapperEntity>();
-			card.AddComponent<ANIMAL_CardAnimations>();
-			card.AddComponent<ANIMAL_CardVibration>().enabled = false;
 			return entity;
 		}
 
