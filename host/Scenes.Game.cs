@@ -56,16 +56,8 @@ namespace Host
 				Add<ANIMAL_GameResult>(a._prefabsResult);
 				MessageBox(a._prefabsMessageBox, false);
 				Tutorial(a._prefabTutorial);
-				Add<ANIMAL_GameWinSpecialCard>(a._prefabsWinSpecialCard, w =>
-				{
-					// the won card: an authored special card, its skin already holding its parts (no loader)
-					Child(w._prefabsTemplateCard, "CardLoading");
-					GameObject skin = Child(w._prefabsTemplateCard, "skin");
-					skin.AddComponent<tk2dSprite>();
-					foreach (string button in new[] { "info", "destroy" })
-						Child(Child(skin, button), "icon").AddComponent<MeshRenderer>();
-					Add<ANIMAL_CardSpecialEntity>(w._prefabsTemplateCard);
-				});
+				WinSpecialCard(a._prefabsWinSpecialCard);
+				WinSpecialCard(a._prefabsWinSpecialCardCerbero);
 				Event(a._prefabsWinSpecialCardCerbero, 5, go, "Handle_SpecialCardCerberoDone");
 				Add<tk2dSprite>(a._prefabsBlackCardSpot);
 				Add<ParticleSystem>(a._particleBlackCardNotEffect);
@@ -80,19 +72,66 @@ namespace Host
 				Button(buttons, "Continue", go, "CallContinue");
 			}));
 			Build("Loading", null, go => Add<ANIMAL_GameLoading>(go, l => l._finishedEvent.AddListener(arcade.EndLoading)));
+			Decor();
 		}
 
-		// A card of the battle: the card prefab (its skin measured by its renderer) with the battle's scripts and the animals' art.
+		// The table's decor: a flickering light, a flame, a glowing sphere, rising bubbles, the floating "+N" popups,
+		// the error panel and the player's place.
+		static void Decor()
+		{
+			Build("Decor", null, go =>
+			{
+				GameObject light = Child(go, "Light");
+				light.AddComponent<SpriteRenderer>();
+				Add<Util_iTweenAlpha>(light, t => t._nodes.Add(new Util_iTweenAlpha.Node { _start = 0.5f, _end = 1, _timeTo = 2 }));
+				Add<ANIMAL_Lighting>(light);
+				GameObject flame = Child(go, "Flame");
+				flame.AddComponent<SpriteRenderer>();
+				Add<ANIMAL_AnimationFlame>(flame);
+				GameObject sphere = Child(go, "Sphere");
+				sphere.AddComponent<SpriteRenderer>();
+				Add<Util_iTweenAlpha>(sphere);
+				Add<ANIMAL_BackgroundSphere>(sphere);
+				Add<ANIMAL_LittleParticleManager>(Child(go, "Bubbles"), m => Bubble(m._template));
+				Add<ANIMAL_LittleParticle>(Child(go, "Particle"));
+				Add<FX_PopupManager>(Child(go, "Popups"), m =>
+				{
+					GameObject text = Child(m._popup, "Text");
+					text.AddComponent<tk2dTextMesh>();
+					Child(text, "Shadow").AddComponent<tk2dTextMesh>();
+					Add<FX_Popup>(m._popup);
+				});
+				Add<ANIMAL_GameError>(Child(go, "Error"));
+				Add<ANIMAL_GamePlayer>(Child(go, "Player"));
+			});
+		}
+		// A bubble that rises, fades and goes.
+		static void Bubble(GameObject template)
+		{
+			Add<SpriteRenderer>(template);
+			Add<ANIMAL_LittleParticleSphere>(template);
+		}
+
+		// A card of the battle: the card prefab, its skin measured by its renderer.
 		static T GameCard<T, TLoad>(GameObject card) where T : ANIMAL_CardEntity where TLoad : MonoBehaviour
 		{
 			T entity = CardPrefab<T, TLoad>(card);
 			card.GetComponent<ANIMAL_CardCreateSkin>()._prefabsSkin.AddComponent<MeshRenderer>();
-			entity._spritesAnimal = CardArt(5);
-			entity._backgrounds = CardArt(6);
-			card.AddComponent<ANIMAL_CardWrapperEntity>();
-			card.AddComponent<ANIMAL_CardAnimations>();
-			card.AddComponent<ANIMAL_CardVibration>().enabled = false;
 			return entity;
+		}
+
+		// The special card won at the end of a match: the card, an authored special card whose skin already holds its parts (no loader).
+		static void WinSpecialCard(GameObject popup)
+		{
+			Add<ANIMAL_GameWinSpecialCard>(popup, w =>
+			{
+				Child(w._prefabsTemplateCard, "CardLoading");
+				GameObject skin = Child(w._prefabsTemplateCard, "skin");
+				skin.AddComponent<tk2dSprite>();
+				foreach (string button in new[] { "info", "destroy" })
+					Child(Child(skin, button), "icon").AddComponent<MeshRenderer>();
+				Add<ANIMAL_CardSpecialEntity>(w._prefabsTemplateCard);
+			});
 		}
 
 		// The card prefab's art, a blank sprite for each animal (field 5) or background (field 6) file named in the card catalogues.
