@@ -85,7 +85,7 @@ public abstract class GameTest : IDisposable
 	// the register form, logs in (remember me on, if asked) and waits until the hall is filled: the hall avatars from the
 	// server, the deck loaded, the black-card bar; the daily reward (shown once per run) is closed and so is the Facebook
 	// question that ends the new-challenge check, so the hall's buttons are on. Tutorials are tapped through.
-	protected void ReachHall(string name = "tester", string password = "secret1", bool rememberMe = false)
+	protected static void ReachHall(string name = "tester", string password = "secret1", bool rememberMe = false)
 	{
 		StartDialog();
 		Register(name, password);
