@@ -8,19 +8,34 @@ using Xunit;
 public class DungeonTests : GameTest
 {
 	// From the hall's training button to the dungeon menu.
-	protected void ToDungeonMenu()
+	internal static void ToDungeonMenu()
 	{
 		ReachHall();
 		Cmd("click Training");
-		Assert.True(WaitFor(() => ScenesLoaded.Last() == "DungeonMenu", 10), "the dungeon menu");
+		Assert.True(WaitFor(() => Runtime.ActiveScene == "DungeonMenu", 10), "the dungeon menu");
 		Cmd("wait 0.5");
 	}
 	// Into the first room of a mission, through its first tutorial (a touch shows a text whole, the next goes on).
-	protected void EnterMission(string node)
+	internal static void EnterMission(string node)
 	{
 		ToDungeonMenu();
 		Cmd("click " + node, "wait 3");
 		Assert.True(Through(() => Find<ANIMAL_DungeonMain>().Enable, 20), "in the room, its tutorial tapped through");
+	}
+	// A touch on the room's first avatar shows its name, a second its profile.
+	internal static void ChallengeRoomAvatar()
+	{
+		string avatar = Host.Shell.Path(Find<ANIMAL_DungeonMain>().Avatars[0]);
+		Cmd("click " + avatar, "click " + avatar, "wait 1");
+	}
+	// From the enemy's profile: Sfida, then Play on the deck screen with five animals of the deck.
+	internal static void Fight()
+	{
+		Cmd("click _prefabsAvatarSkin(Clone)/Sfida");
+		Assert.True(Through(() => Active("Menu/Play") != null && GameObject.FindWithTag("Tutorial") == null, 20), "the deck screen");
+		ANIMAL_GameData data = ANIMAL_GameData.Instance;
+		data.MatchCardsId = string.Concat(data.Player.Deck.Cards().Where(c => (int)c._type < 7).Take(5).Select(c => "@" + c.ID));
+		Cmd("click Menu/Play");
 	}
 	// What a won battle does to each avatar of the room, then the room again.
 	protected void WinRoom()
@@ -170,17 +185,13 @@ public class DungeonTests : GameTest
 	{
 		EnterMission("Mission1");
 		ANIMAL_DungeonMapNode.Avatar enemy = ANIMAL_DungeonMap.GetInstance().GetCurrentRoom()._avatar[0];
-		string avatar = Host.Shell.Path(Find<ANIMAL_DungeonMain>().Avatars[0]);
-		Cmd("click " + avatar, "click " + avatar, "wait 1");
+		ChallengeRoomAvatar();
 		ANIMAL_AvatarEnemyProfileDungeon profile = Active<ANIMAL_AvatarEnemyProfileDungeon>();
 		Assert.StartsWith(enemy._isTotem ? "Totem of" : "Guardian of", profile._name.text);
 		Assert.Equal(enemy._forza.ToString(), profile._expGiocatore.text);
 		Assert.Equal(enemy.ID, ANIMAL_GameData.DungeonCurrentEnemyID);
-		Cmd("click _prefabsAvatarSkin(Clone)/Sfida");
-		Assert.True(Through(() => Active("Menu/Play") != null && GameObject.FindWithTag("Tutorial") == null, 20), "the deck screen");
+		Fight();
 		ANIMAL_GameData data = ANIMAL_GameData.Instance;
-		data.MatchCardsId = string.Concat(data.Player.Deck.Cards().Where(c => (int)c._type < 7).Take(5).Select(c => "@" + c.ID));
-		Cmd("click Menu/Play");
 		Assert.True(WaitFor(() => Runtime.ActiveScene == "Game", 10), "the battle");
 		Assert.True(Through(() => Runtime.ActiveScene == "DungeonGame", 120), "back to the room");
 		string remote = Log.First(l => l.StartsWith("Log: *** create remote cards: "));
