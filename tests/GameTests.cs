@@ -202,20 +202,19 @@ public class GameTests : GameTest, System.IDisposable
 		Assert.Contains("player2_score=\"" + local + "\"", closed);
 	}
 
-	// The Cerbero mission's battle, as the dungeon menu and the deck screen start it: the guardian's cards are Cerbero cards
-	// with the dungeon's Cerbero powers; at the end, back to the dungeon menu.
+	// The Cerbero mission's battle, from its node of the dungeon menu, a room avatar challenged and Play on the deck screen:
+	// the guardian's cards are Cerbero cards with the dungeon's Cerbero powers; at the end, back to the dungeon menu.
 	[Fact]
 	public void ACerberoMatchIsFoughtAgainstTheGuardiansCardsAndGoesBackToTheDungeonMenu()
 	{
-		ReachHall("dora");
+		DungeonTests.EnterMission("Cerbero");
+		Assert.Equal(DungeonMissionType.kCerbero, ANIMAL_DungeonMenu.CurrentMission._type);
+		DungeonTests.ChallengeRoomAvatar();
+		DungeonTests.Fight();
+		Assert.True(WaitFor(() => Runtime.ActiveScene == "GameCerbero", 10), "the Cerbero battle");
 		ANIMAL_GameData data = ANIMAL_GameData.Instance;
-		ANIMAL_GameData.DUNGEONMODE = true;
-		ANIMAL_DungeonMenu.CurrentMission = new ANIMAL_DungeonMenu.Mission { _type = DungeonMissionType.kCerbero, _name = "Tana di Cerbero" };
-		PlayerPrefs.SetString("_dungeon_player_cards", string.Concat(data.Player.Deck.Cards().Where(c => (int)c._type < 7).Take(5).Select(c => "@" + c.ID)));
-		data.MatchId = -2;
-		UnityEngine.SceneManagement.SceneManager.LoadScene("FakeGameCerbero");
 		Assert.True(Through(() => Active("_prefabsResult(Clone)") != null, 120), "the result screen");
-		Assert.Equal("Cerbero", data.PlayerRemoteName);
+		Assert.Equal("Tigre", data.PlayerRemoteName);	// the last word of the mission's name, "Rovine della Tigre"
 		ANIMAL_CardEntity[] guardian = Find<ANIMAL_GameArcade>().transform.Find("CARDS/OPPONENT").Cast<Transform>().Select(t => t.GetComponent<ANIMAL_CardEntity>()).ToArray();
 		Assert.Equal(5, guardian.Length);
 		Assert.All(guardian, c => Assert.True(c._isCerbero));
