@@ -22,16 +22,9 @@ public class DungeonTests : GameTest
 		Cmd("click " + node, "wait 3");
 		Assert.True(Through(() => Find<ANIMAL_DungeonMain>().Enable, 20), "in the room, its tutorial tapped through");
 	}
-	// A touch on the room's first avatar shows its name, a second its profile.
-	internal static void ChallengeRoomAvatar()
+	// On the deck screen: Play with five animals of the deck.
+	internal static void Play()
 	{
-		string avatar = Host.Shell.Path(Find<ANIMAL_DungeonMain>().Avatars[0]);
-		Cmd("click " + avatar, "click " + avatar, "wait 1");
-	}
-	// From the enemy's profile: Sfida, then Play on the deck screen with five animals of the deck.
-	internal static void Fight()
-	{
-		Cmd("click _prefabsAvatarSkin(Clone)/Sfida");
 		Assert.True(Through(() => Active("Menu/Play") != null && GameObject.FindWithTag("Tutorial") == null, 20), "the deck screen");
 		ANIMAL_GameData data = ANIMAL_GameData.Instance;
 		data.MatchCardsId = string.Concat(data.Player.Deck.Cards().Where(c => (int)c._type < 7).Take(5).Select(c => "@" + c.ID));
@@ -185,12 +178,14 @@ public class DungeonTests : GameTest
 	{
 		EnterMission("Mission1");
 		ANIMAL_DungeonMapNode.Avatar enemy = ANIMAL_DungeonMap.GetInstance().GetCurrentRoom()._avatar[0];
-		ChallengeRoomAvatar();
+		string avatar = Host.Shell.Path(Find<ANIMAL_DungeonMain>().Avatars[0]);
+		Cmd("click " + avatar, "click " + avatar, "wait 1");	// a touch shows its name, a second its profile
 		ANIMAL_AvatarEnemyProfileDungeon profile = Active<ANIMAL_AvatarEnemyProfileDungeon>();
 		Assert.StartsWith(enemy._isTotem ? "Totem of" : "Guardian of", profile._name.text);
 		Assert.Equal(enemy._forza.ToString(), profile._expGiocatore.text);
 		Assert.Equal(enemy.ID, ANIMAL_GameData.DungeonCurrentEnemyID);
-		Fight();
+		Cmd("click _prefabsAvatarSkin(Clone)/Sfida");
+		Play();
 		ANIMAL_GameData data = ANIMAL_GameData.Instance;
 		Assert.True(WaitFor(() => Runtime.ActiveScene == "Game", 10), "the battle");
 		Assert.True(Through(() => Runtime.ActiveScene == "DungeonGame", 120), "back to the room");

@@ -202,15 +202,15 @@ public class GameTests : GameTest, System.IDisposable
 		Assert.Contains("player2_score=\"" + local + "\"", closed);
 	}
 
-	// The Cerbero mission's battle, from its node of the dungeon menu, a room avatar challenged and Play on the deck screen:
+	// The Cerbero mission's battle, from its node of the dungeon menu straight to the deck screen (no rooms) and Play:
 	// the guardian's cards are Cerbero cards with the dungeon's Cerbero powers; at the end, back to the dungeon menu.
 	[Fact]
 	public void ACerberoMatchIsFoughtAgainstTheGuardiansCardsAndGoesBackToTheDungeonMenu()
 	{
-		DungeonTests.EnterMission("Cerbero");
+		DungeonTests.ToDungeonMenu();
+		Cmd("click Cerbero", "wait 3");
 		Assert.Equal(DungeonMissionType.kCerbero, ANIMAL_DungeonMenu.CurrentMission._type);
-		DungeonTests.ChallengeRoomAvatar();
-		DungeonTests.Fight();
+		DungeonTests.Play();
 		Assert.True(WaitFor(() => Runtime.ActiveScene == "GameCerbero", 10), "the Cerbero battle");
 		ANIMAL_GameData data = ANIMAL_GameData.Instance;
 		Assert.True(Through(() => Active("_prefabsResult(Clone)") != null, 120), "the result screen");

@@ -173,6 +173,14 @@ public class ANIMAL_DungeonMenu : MonoBehaviour {
 			mission.Save(handle);
 			handle.Close(true, false);
 			_toScene = ANIMAL_ITALIAN.IsItalian ? "FakeDungeonArena.IT" : "FakeDungeonArena";
+		} else if (node._type == DungeonMissionType.kCerbero) {
+			// il guardiano si sfida subito dal deck, senza stanze (ANIMAL_DungeonMapNode: nelle stanze si entra solo con i dungeon)
+			mission._name = dungeons[_missions.IndexOf(node) % dungeons.Count].Name;
+			if (ANIMAL_GameData.Instance != null) {
+				mission._masterExp = ANIMAL_GameData.Instance.Player.Deck.ExpFromCardsPower();
+			}
+			ANIMAL_GameData.DUNGEONMODE = true;
+			_toScene = "FakeMainMenuDeck";
 		} else {
 			ANIMAL_DungeonGameData.Dungeon d = dungeons[_missions.IndexOf(node) % dungeons.Count];
 			mission._name = d.Name;
