@@ -913,6 +913,12 @@ public class ANIMAL_CardEntity : MonoBehaviour
 		_properties.OnEndAddedExpPoints += HandleProperties_OnEndAddedExpPoints;
 	}
 
+	// la carta distrutta (cambio scena) non ascolta piu' le proprieta', che vivono nel deck del giocatore
+	private void OnDestroy()
+	{
+		RemoveDelegateFromProperties();
+	}
+
 	public void RemoveDelegateFromProperties()
 	{
 		if (_properties == null)
