@@ -48,7 +48,7 @@ public class DungeonTests : GameTest
 		Assert.True(ANIMAL_DungeonGameData.Done);
 		Assert.Contains("Log: *** Downloaded dungeon from WWW", Log);
 		var dungeons = ANIMAL_DungeonGameData.GetInstance().GetDungeons();
-		Assert.Equal(new[] { "Rovine della Tigre", "Tempio del Serpente" }, dungeons.Select(d => d.Name));
+		Assert.Equal(new[] { "Rovine della Tigre", "Tempio del Serpente", "Torre del Drago" }, dungeons.Select(d => d.Name));
 		Assert.Equal(ANIMAL_DungeonGameData.Dungeon.MissionType.kFindObjects, dungeons[1].GetMissionType());
 		Assert.Equal(2, dungeons[1].GetMissionObjectCount());
 		Assert.Equal("pack0", ANIMAL_DungeonGameData.GetInstance().GetParameters().Values["cardpack_easy"]._string);
@@ -57,7 +57,7 @@ public class DungeonTests : GameTest
 		ANIMAL_DungeonGameData.GetInstance().Load();
 		Wait(0.5f);
 		Assert.Contains("Log: *** Downloaded dungeon from LOCAL parameters", Log);
-		Assert.Equal(2, ANIMAL_DungeonGameData.GetInstance().GetDungeons().Count);
+		Assert.Equal(3, ANIMAL_DungeonGameData.GetInstance().GetDungeons().Count);
 		Assert.Equal(16, ANIMAL_DungeonGameData.GetInstance().GetCardPackByName("pack0")._data.Count);
 	}
 

@@ -214,7 +214,7 @@ public class GameTests : GameTest, System.IDisposable
 		Assert.True(WaitFor(() => Runtime.ActiveScene == "GameCerbero", 10), "the Cerbero battle");
 		ANIMAL_GameData data = ANIMAL_GameData.Instance;
 		Assert.True(Through(() => Active("_prefabsResult(Clone)") != null, 120), "the result screen");
-		Assert.Equal("Tigre", data.PlayerRemoteName);	// the last word of the mission's name, "Rovine della Tigre"
+		Assert.Equal("Serpente", data.PlayerRemoteName);	// the last word of the mission's name, "Tempio del Serpente" (the node's dungeon, 4 % 3)
 		ANIMAL_CardEntity[] guardian = Find<ANIMAL_GameArcade>().transform.Find("CARDS/OPPONENT").Cast<Transform>().Select(t => t.GetComponent<ANIMAL_CardEntity>()).ToArray();
 		Assert.Equal(5, guardian.Length);
 		Assert.All(guardian, c => Assert.True(c._isCerbero));
