@@ -114,7 +114,7 @@ namespace Host
 				d._loadingClosed = loading;
 				loading.GetComponent<ANIMAL_GameLoading>()._finishedEvent.AddListener(d.Handle_LoadingOpened);
 				d._scrollableArea.scrollAxes = tk2dUIScrollableArea.Axes.XAxis;
-				d._scrollableArea.VisibleAreaLength = 8;
+				d._scrollableArea.VisibleAreaLength = 7.9f;	// not a whole number of card strides (1.6, 2.6): the list code divides by ContentLength - VisibleAreaLength
 				d._scrollableArea.transform.position = new Vector3(-4, -2, 0);
 				Add<BoxCollider>(d._scrollableArea.gameObject);
 				d._prefabItem.SetBounds(new Vector3(0, -2, 0), new Vector3(management ? 2.6f : 1.6f, 0, 0));

@@ -64,6 +64,7 @@ public class DeckTests : GameTest
 	[Fact]
 	public void FiveAnimalsDraggedIntoTheSlotsCreateTheMatchFewerAreRefusedAndASpecialLeavesWithItsSlot()
 	{
+		Loaded = deck => deck.CardsAnimals().Skip(5).ToList().ForEach(c => deck.RemoveCardFromDeck(c.ID));	// the fewest animals a player keeps: they fill the list
 		OpenDeck(false, Special);
 		for (int i = 1; i <= 4; i++)
 			Cmd("drag " + kCard + "#" + i + " Animal" + i);
