@@ -134,9 +134,7 @@ namespace Host
 				Button(panel, "OK", daily, "DeatroyAll");
 			});
 
-			// the black card won when the bar is full: it turns over in the child "Card"
-			Child(c._blackCardsWin, "Card");
-			Add<ANIMAL_WinBlackCard>(c._blackCardsWin);
+			WinBlackCard(c._blackCardsWin);
 
 			Add<ANIMAL_CheckNewChallenge>(c._newChallengeController);
 			Add<ANIMAL_MenuUpdateWifi>(Child(c.gameObject, "Wifi"));
@@ -150,6 +148,16 @@ namespace Host
 			Loading(c._loadingToShop, c.OnLoadShop);
 			Loading(c._loadingToDeckGame, c.OnLoadDeckGame);
 			Loading(c._loadingToDungeon, c.OnLoadDungeon);
+		}
+		// The black card won when the bar is full (hall and dungeon room): a black card prefab turns over in the child "Card", on its spot.
+		static void WinBlackCard(GameObject popup)
+		{
+			Child(popup, "Card");
+			Add<ANIMAL_WinBlackCard>(popup, w =>
+			{
+				CardPrefab<ANIMAL_CardBlackEntity, ANIMAL_CardBlackLoadAsync>(w._prefabsTemplateCard);
+				Add<tk2dSprite>(w._spot);
+			});
 		}
 		static void Loading(GameObject go, UnityEngine.Events.UnityAction loaded)
 		{
