@@ -32,13 +32,6 @@ public class DeckTests : GameTest
 		return Runtime.AllObjects().Where(g => g.activeInHierarchy && g.GetComponents<ANIMAL_CardEntity>().Length > 0 && g.transform.parent != null && g.transform.parent.name == "contentContainer")
 			.OrderBy(g => g.transform.position.x).Select(g => g.transform.Find("skin/" + part).GetComponent<tk2dTextMesh>().text).ToArray();
 	}
-	// A request to the server, as the game makes it.
-	static string Post(string url, params string[] fields)
-	{
-		WWWForm form = new WWWForm();
-		for (int i = 0; i < fields.Length; i += 2) form.AddField(fields[i], fields[i + 1]);
-		return new WWW(url, form).text;
-	}
 	static string MessageText(string box) { return Active(box).GetComponent<ANIMAL_FormMessageBox>()._text.text; }
 
 	[Fact]

@@ -65,6 +65,13 @@ public abstract class GameTest : IDisposable
 		System.Environment.SetEnvironmentVariable("ANIMAL_RESOURCES", null);
 	}
 
+	// What the server answers to a form (the game's own address of the endpoint).
+	protected static string Post(string url, params string[] fields)
+	{
+		WWWForm form = new WWWForm();
+		for (int i = 0; i < fields.Length; i += 2) form.AddField(fields[i], fields[i + 1]);
+		return new WWW(url, form).text;
+	}
 	protected static void Wait(float seconds) { Host.Shell.Frames((int)Math.Ceiling(seconds / UnityEngine.Time.Step)); }
 	protected static T Find<T>() where T : Component { return Runtime.AllObjects().SelectMany(g => g.GetComponents<T>()).FirstOrDefault(); }
 	// Game time runs until the condition holds (at most the given seconds); whether it holds.

@@ -101,14 +101,6 @@ public class GameTests : GameTest, System.IDisposable
 		Assert.Equal(new[] { "Game", "FakeMainMenuChartboost", "MainMenu" }, ScenesLoaded.Skip(2));
 	}
 
-	// What the server answers to a form (the game's own address of the endpoint).
-	static string Post(string url, params string[] fields)
-	{
-		WWWForm form = new WWWForm();
-		for (int i = 0; i < fields.Length; i += 2) form.AddField(fields[i], fields[i + 1]);
-		return new WWW(url, form).text;
-	}
-
 	// A card's experience in the player's deck on the server.
 	static float Exp(int user, int card)
 	{

@@ -133,6 +133,22 @@ public class HallTests : GameTest
 	}
 
 	[Fact]
+	public void AFullBlackCardBarGivesABlackCardWhenTheHallLoads()
+	{
+		ReachHall("rosa", rememberMe: true);
+		string id = ANIMAL_GameData.Instance.Player.GetID().ToString();
+		for (int i = 0; i < 100; i++) Post(ANIMAL_Urls.kBlackCardCounterAdd, "user_id", id);	// a hundred matches' ends
+		Runtime.ApplicationQuit();
+		Runtime.Reset();
+		Log.Clear();
+		StartAgainToTheHall();
+		Assert.True(Through(() => ANIMAL_GameData.Instance.Player.Deck.Cards().Any(c => (int)c._type > 41) && Active("_blackCardsWin") == null
+			&& Find<ANIMAL_MainMenuButtons>().Enable, 30), "the black card in the deck, the popup closed, the hall enabled");
+		Assert.Equal("0", Post(ANIMAL_Urls.kBlackCardCounterGet, "user_id", id));
+		Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
+	}
+
+	[Fact]
 	public void WhenTheServerIsLostTheHallGoesBackToTheStartAndWhenFoundTheUserLogsInAgain()
 	{
 		ReachHall("roamer");
