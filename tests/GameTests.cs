@@ -56,15 +56,18 @@ public class GameTests : GameTest, System.IDisposable
 		Assert.Equal("4 - 2", Active("_prefabsResult(Clone)").GetComponent<ANIMAL_GameResult>()._textPoints.text);
 	}
 
-	// Forza gives the strongest card the black card's power; a water special gives its power to the water card.
+	// Forza gives the strongest card the black card's power; the catalogue's "Water power +2" gives the water card 2,
+	// enough to draw its round (13 + 2 - 5 = 10), and its label reads the amount of its name.
 	[Fact]
 	public void ABlackForzaAndASpecialCardTurnLostRoundsIntoWins()
 	{
-		Practice("0@1@2@3@4@5@6", new[] { Card(1, "l", 9), Card(2, "a", 1), Card(3, "w", 8), Card(4, "f", 1), Card(5, "i", 8),
-			Card(6, "w2", 20, "s"), Card(7, "bkfz", 20, "b") }, Card(9, "p", 10));
-		Assert.Equal(new[] { W, L, W, L, L }, Rounds());
+		string special = Host.Scenes.Data("_cards").text.Split('\n').First(l => l.StartsWith("@2002@")).Trim();
+		Practice("0@1@2@3@4@5@6", new[] { Card(1, "l", 14), Card(2, "a", 1), Card(3, "i", 8), Card(4, "f", 1), Card(5, "w", 13),
+			special, Card(7, "bkfz", 20, "b") }, Card(9, "p", 10));
+		Assert.Equal(new[] { W, L, L, L, W }, Rounds());
 		Assert.Equal(2, ANIMAL_GameData.Instance.PointsLocal);
-		Assert.Equal(3, ANIMAL_GameData.Instance.PointsRemote);
+		Assert.Equal(4, ANIMAL_GameData.Instance.PointsRemote);
+		Assert.EndsWith(" " + Find<ANIMAL_GameArcade>().transform.Find("CARDS/PLAYER").GetChild(5).Find("skin/power/Value").GetComponent<tk2dTextMesh>().text, Util_Texts.getText(2002));
 	}
 
 	// Every fifth match, a win by four points or more is offered for sharing when the player is signed in to Facebook.
