@@ -125,9 +125,10 @@ public class DeckTests : GameTest
 	[Fact]
 	public void InfoOnABlackCardShowsItsTextAndBackGoesToTheHall()
 	{
-		Loaded = deck => deck.CardsBlack().ForEach(c => c._feeding_count_bread = 3);	// uses left
 		OpenDeck(true, Black);
-		Cmd("click Blacks", "wait 1.5", "click _prefabBlackCard(Clone)/skin/info");
+		Cmd("click Blacks", "wait 1.5");
+		Assert.Equal(new[] { "0/3" }, Listed("counter"));	// listed with the catalogue's uses: none used of three
+		Cmd("click _prefabBlackCard(Clone)/skin/info");
 		Assert.Equal(Util_Texts.getText(Active("_prefabBlackCard(Clone)").GetComponent<ANIMAL_CardBlackEntity>().Properties.Type == ANIMAL_CardProperties.AAcard_Type.kBlack_Double ? 2137 : 2135), MessageText("_prefabsDialogMessageBox(Clone)"));
 		Cmd("click _prefabsDialogMessageBox(Clone)/_button", "click Back");
 		Assert.True(WaitFor(() => ScenesLoaded.Count(n => n == "MainMenu") == 2, 10));

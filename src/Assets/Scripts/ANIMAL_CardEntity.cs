@@ -472,9 +472,10 @@ public class ANIMAL_CardEntity : MonoBehaviour
 			animal.sprite = sprite;
 	}
 
+	// una carta la cui skin carica ancora le sue parti ha l'animale dal suo Create, a parti caricate
 	public void RestoreAnimal()
 	{
-		if (_properties != null && _objectSkin != null)
+		if (_properties != null && _objectAnimal != null)
 			SetAnimal(_properties, false);
 	}
 
