@@ -82,6 +82,7 @@ namespace Host
 			if (ANIMAL_ITALIAN.IsItalian)
 				Add<ANIMAL_FormDoubleMessageBox>(go, m =>
 				{
+					MessageBox(m._prefabsMessageBox, true);
 					Wire(m._buttonYes.gameObject, go, "OK");
 					Wire(m._buttonNo.gameObject, go, "NO");
 				});

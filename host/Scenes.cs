@@ -87,7 +87,7 @@ namespace Host
 			Build("GameData", null, Add<ANIMAL_GameData>);
 			Build("GameProperties", null, go => Add<ANIMAL_GameProperties>(go, p => { p._downloadConfig = true; p._fileINI = Data("ANIMAL_Config"); }));
 			Build("GameVersion", null, go => Add<ANIMAL_GameVersion>(go, v => v._version = 1.5f));
-			Build("Italian", null, Add<ANIMAL_ITALIAN>);
+			Build("Italian", null, go => Add<ANIMAL_ITALIAN>(go, i => i._isItalian = Environment.GetEnvironmentVariable("ANIMAL_ITALIAN") == "1"));
 			Build("ServerPing", null, Add<ANIMAL_ServerPingWWW>);
 			Build("AdministratorMessage", null, Add<ANIMAL_AdministratorMessage>);
 			Build("UpdateMessage", null, Add<ANIMAL_UpdateMessage>);

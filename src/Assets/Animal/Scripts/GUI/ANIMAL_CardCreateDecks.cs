@@ -3182,6 +3182,7 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		GameObject.Destroy(_messageBox);
 		_messageBox = null;
 
+		ANIMAL_Gui.Instance.AddCoins(_monayToAdd);
 		ANIMAL_GameData.Instance.Player.Deck.RemoveCardFromDeck(_cardToDestroy.ID);
 		var card = _cardToDestroy;
 		StartCoroutine(__destroyCard(card));
