@@ -95,7 +95,7 @@ namespace Host
 			Child(skin, "cover").AddComponent<tk2dSprite>().gameObject.AddComponent<MeshRenderer>();
 			foreach (string button in new[] { "destroy", "info" })
 				Child(Child(skin, button), "Icon").AddComponent<MeshRenderer>();
-			card.AddComponent<T>();
+			CardArt(card.AddComponent<T>());
 		}
 
 		// The pack reveal: its intro animation's end asks for the cards; its start and end lock and free the shop.

@@ -58,8 +58,7 @@ namespace Host
 		{
 			Child(card, "CardLoading");
 			T entity = card.AddComponent<T>();
-			entity._backgrounds = CardArt(6);
-			entity._spritesAnimal = CardArt(5);
+			CardArt(entity);
 			Add<ANIMAL_CardCreateSkin>(card, s => CardSkin<TLoad>(s._prefabsSkin));
 			Add<ANIMAL_CardWrapperEntity>(card);
 			Add<ANIMAL_CardAnimations>(card);

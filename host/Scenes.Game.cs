@@ -130,7 +130,7 @@ namespace Host
 				skin.AddComponent<tk2dSprite>();
 				foreach (string button in new[] { "info", "destroy" })
 					Child(Child(skin, button), "icon").AddComponent<MeshRenderer>();
-				Add<ANIMAL_CardSpecialEntity>(w._prefabsTemplateCard);
+				CardArt(w._prefabsTemplateCard.AddComponent<ANIMAL_CardSpecialEntity>());
 			});
 		}
 
@@ -139,6 +139,12 @@ namespace Host
 		{
 			return (Data("_cards").text + "\n" + Data("_cardsOffline").text).Split('\n').Select(l => l.Trim().Split('@')).Where(f => f.Length > field && f[0] == "")
 				.Select(f => f[field]).Distinct().Select(n => { Sprite s = Sprite.Create(new Texture2D(), new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f)); s.name = n; return s; }).ToArray();
+		}
+		// A card prefab's art: its backgrounds and its animals.
+		static void CardArt(ANIMAL_CardEntity card)
+		{
+			card._backgrounds = CardArt(6);
+			card._spritesAnimal = CardArt(5);
 		}
 
 		// Nine card places in a row (five fighters, then the special and black cards) on one side of the table.
