@@ -89,6 +89,7 @@ namespace Host
 			Build("GameVersion", null, go => Add<ANIMAL_GameVersion>(go, v => v._version = 1.5f));
 			Build("Italian", null, go => Add<ANIMAL_ITALIAN>(go, i => i._isItalian = Environment.GetEnvironmentVariable("ANIMAL_ITALIAN") == "1"));
 			Build("ServerPing", null, Add<ANIMAL_ServerPingWWW>);
+			Build("GameCenter", null, Add<GameCenter>);
 			Build("AdministratorMessage", null, Add<ANIMAL_AdministratorMessage>);
 			Build("UpdateMessage", null, Add<ANIMAL_UpdateMessage>);
 			Build("Notifications", null, Add<ANIMAL_UTNotifications>);

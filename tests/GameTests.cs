@@ -158,6 +158,7 @@ public class GameTests : GameTest, System.IDisposable
 		Assert.True(Through(() => Active("_prefabsWinSpecialCard(Clone)") != null, 60), "the special card won");
 		Assert.True(WaitFor(() => data.Player.Deck.Count == deckSize + 1, 5), "the special card joins the deck");
 		Assert.True(Through(() => Active("_avatarsLocators") != null, 90), "back to the hall");
+		Assert.Equal(new System.Collections.Generic.KeyValuePair<string, long>("LEADERBOARD_ID_PLACEHOLDER", 1), Social.ReportedScores.Last());	// the first win, on Game Center
 		string closed = Post(ANIMAL_Urls.kMatchFilter, "user_id", me.ToString(), "filter", "-2", "count", "10");
 		Assert.Contains("match_id=\"" + match + "\"", closed);
 		Assert.Contains("player1_score=\"" + local + "\" ", closed);
