@@ -209,7 +209,8 @@ namespace Host
 		static void VirtualKeyboard(GameObject go)
 		{
 			Add<ANIMAL_VirtualKeyboard>(go);
-			Key(go, "A", KeyCode.A);
+			foreach (char k in "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789")
+				Key(go, k.ToString(), char.IsDigit(k) ? KeyCode.Alpha0 + (k - '0') : KeyCode.A + (k - 'A'));
 			Key(go, "Canc", KeyCode.Backspace);
 			Key(go, "Return", KeyCode.Return);
 		}
