@@ -58,8 +58,7 @@ namespace Host
 		{
 			Child(card, "CardLoading");
 			T entity = card.AddComponent<T>();
-			entity._backgrounds = CardArt(6);
-			entity._spritesAnimal = CardArt(5);
+			CardArt(entity);
 			Add<ANIMAL_CardCreateSkin>(card, s => CardSkin<TLoad>(s._prefabsSkin));
 			Add<ANIMAL_CardWrapperEntity>(card);
 			Add<ANIMAL_CardAnimations>(card);
@@ -82,6 +81,7 @@ namespace Host
 			if (ANIMAL_ITALIAN.IsItalian)
 				Add<ANIMAL_FormDoubleMessageBox>(go, m =>
 				{
+					MessageBox(m._prefabsMessageBox, true);
 					Wire(m._buttonYes.gameObject, go, "OK");
 					Wire(m._buttonNo.gameObject, go, "NO");
 				});
