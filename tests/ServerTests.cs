@@ -104,16 +104,21 @@ public class ServerTests : GameTest
 		string match = Heard.Last().Substring("invite ".Length);
 		Join("peach");
 		Data.MatchId = int.Parse(match);	// peach accepts the challenge
-		Control.Game_CreateMatch(match, "", "", FiveCards());
+		string cards = FiveCards();
+		Control.Game_CreateMatch(match, "", "", cards);
 		Control.Game_GetInfoBattle(match);
 		Control.Game_GetCardsForBattlePlayer(match, peach.ToString());
 		Control.Game_GetCardsForBattleOpponent(match, mario.ToString());
 		Wait(0.3f);
+		Control.Game_CreateMatch("-1", peach.ToString(), mario.ToString(), cards);	// a second match while the first has no result
+		Wait(0.3f);
 		Control.Game_SaveResultMatch(match, peach.ToString(), mario.ToString(), "30", "10");
 		Control.Game_CloseMatch(match, peach.ToString());
 		Wait(0.3f);
-		Assert.Equal(new[] { "start " + match, "info mario peach", "my cards 5", "his cards 5", "result saved", "closed" },
-			Heard.SkipWhile(h => !h.StartsWith("start")));
+		Control.Game_CreateMatch("-1", peach.ToString(), mario.ToString(), cards);	// and once it has one
+		Wait(0.3f);
+		Assert.Equal(new[] { "start " + match, "info mario peach", "my cards 5", "his cards 5", "match error: This match already exists.", "result saved", "closed",
+			"start " + (int.Parse(match) + 1) }, Heard.SkipWhile(h => !h.StartsWith("start")));
 	}
 
 	[Fact]

@@ -50,7 +50,7 @@ namespace GameServer
 			Account remote = p.Length == 4 ? AccountById(p[2]) : null;
 			if (local == null || remote == null || local == remote || !InDeck(local, p[3]))
 				return Error(-9);
-			if (_matches.Any(m => !(m.Closed1 && m.Closed2) && (m.User1 == local.Id && m.User2 == remote.Id || m.User1 == remote.Id && m.User2 == local.Id)))
+			if (_matches.Any(m => m.Score1 == "" && (m.User1 == local.Id && m.User2 == remote.Id || m.User1 == remote.Id && m.User2 == local.Id)))
 				return Error(-8);
 			Match match = new Match { Id = _nextMatch++, User1 = local.Id, User2 = remote.Id, Cards1 = p[3] };
 			if (remote.Bot)
