@@ -116,9 +116,15 @@ public class ServerTests : GameTest
 		Control.Game_CloseMatch(match, peach.ToString());
 		Wait(0.3f);
 		Control.Game_CreateMatch("-1", peach.ToString(), mario.ToString(), cards);	// and once it has one
+		Control.Game_GetSpecialCard(peach.ToString());
 		Wait(0.3f);
+		Control.Game_CreateMatch("-1", peach.ToString(), "1", FiveCards() + "@" + Data.Player.Deck[12].ID);	// the bot Luigi challenged with a special card
+		Wait(0.3f);
+		Control.Game_GetCardsForBattleOpponent(Heard.Last().Substring("start ".Length), "1");
+		Wait(0.3f);
+		int n = int.Parse(match);
 		Assert.Equal(new[] { "start " + match, "info mario peach", "my cards 5", "his cards 5", "match error: This match already exists.", "result saved", "closed",
-			"start " + (int.Parse(match) + 1) }, Heard.SkipWhile(h => !h.StartsWith("start")));
+			"start " + (n + 1), "deck " + peach, "start " + (n + 2), "his cards 5" }, Heard.SkipWhile(h => !h.StartsWith("start")));
 	}
 
 	[Fact]

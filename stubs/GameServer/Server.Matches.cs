@@ -53,8 +53,11 @@ namespace GameServer
 			if (_matches.Any(m => m.Score1 == "" && (m.User1 == local.Id && m.User2 == remote.Id || m.User1 == remote.Id && m.User2 == local.Id)))
 				return Error(-8);
 			Match match = new Match { Id = _nextMatch++, User1 = local.Id, User2 = remote.Id, Cards1 = p[3] };
-			if (remote.Bot)
-				match.Cards2 = string.Concat(remote.Deck.OrderBy(c => _random.Next()).Take(match.Cards1.Split('@').Length - 1).Select(c => "@" + Field(c, 1)));
+			if (remote.Bot)	// five animal cards of its deck, then as many of its special or black cards as the challenger has past five: the arcade reads them so
+			{
+				ILookup<bool, string> deck = remote.Deck.OrderBy(c => _random.Next()).ToLookup(c => Field(c, 2) == "m" || Field(c, 2) == "f");
+				match.Cards2 = string.Concat(deck[true].Take(5).Concat(deck[false].Take(match.Cards1.Split('@').Length - 6)).Select(c => "@" + Field(c, 1)));
+			}
 			_matches.Add(match);
 			return Result("<match id=\"" + match.Id + "\"/>");
 		}
