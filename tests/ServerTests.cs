@@ -104,16 +104,27 @@ public class ServerTests : GameTest
 		string match = Heard.Last().Substring("invite ".Length);
 		Join("peach");
 		Data.MatchId = int.Parse(match);	// peach accepts the challenge
-		Control.Game_CreateMatch(match, "", "", FiveCards());
+		string cards = FiveCards();
+		Control.Game_CreateMatch(match, "", "", cards);
 		Control.Game_GetInfoBattle(match);
 		Control.Game_GetCardsForBattlePlayer(match, peach.ToString());
 		Control.Game_GetCardsForBattleOpponent(match, mario.ToString());
 		Wait(0.3f);
+		Control.Game_CreateMatch("-1", peach.ToString(), mario.ToString(), cards);	// a second match while the first has no result
+		Wait(0.3f);
 		Control.Game_SaveResultMatch(match, peach.ToString(), mario.ToString(), "30", "10");
 		Control.Game_CloseMatch(match, peach.ToString());
 		Wait(0.3f);
-		Assert.Equal(new[] { "start " + match, "info mario peach", "my cards 5", "his cards 5", "result saved", "closed" },
-			Heard.SkipWhile(h => !h.StartsWith("start")));
+		Control.Game_CreateMatch("-1", peach.ToString(), mario.ToString(), cards);	// and once it has one
+		Control.Game_GetSpecialCard(peach.ToString());
+		Wait(0.3f);
+		Control.Game_CreateMatch("-1", peach.ToString(), "1", FiveCards() + "@" + Data.Player.Deck[12].ID);	// the bot Luigi challenged with a special card
+		Wait(0.3f);
+		Control.Game_GetCardsForBattleOpponent(Heard.Last().Substring("start ".Length), "1");
+		Wait(0.3f);
+		int n = int.Parse(match);
+		Assert.Equal(new[] { "start " + match, "info mario peach", "my cards 5", "his cards 5", "match error: This match already exists.", "result saved", "closed",
+			"start " + (n + 1), "deck " + peach, "start " + (n + 2), "his cards 5" }, Heard.SkipWhile(h => !h.StartsWith("start")));
 	}
 
 	[Fact]
