@@ -13,12 +13,12 @@ namespace Host
 			Build("VirtualKeyboard", null, VirtualKeyboard);
 			Build("Facebook", null, Add<ANIMAL_Facebook>);
 
-			// message boxes (tagged, so that the hall's buttons stay off while one is open) and the wait overlay
+			// message boxes (tagged, so that the hall's buttons stay off while one is open); the wait overlay is not: CreateAvatars
+			// turns the buttons on in the frame it destroys the overlay (a hall refill, the Reload button)
 			foreach (GameObject box in new[] { c._prefabsDialogMessageBox, c._prefabsDialogMessageBoxBig })
 				MessageBox(box, false);
 			foreach (GameObject box in new[] { c._prefabsDialogMessageQuestion, c._prefabsDialogMessageBoxExit })
 				MessageBox(box, true);
-			c._prefabsAttendere.tag = "MessageBox";
 
 			// tutorials: child 0 is the balloon, holding the text and the hand
 			foreach (GameObject t in new[] { c._prefabsTutorialLeft, c._prefabsTutorialRight, c._prefabsTutorialDungeon, c._prefabsTutorialMission, c._prefabsTutorialNotice })
