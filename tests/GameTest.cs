@@ -123,13 +123,15 @@ public abstract class GameTest : IDisposable
 		HallFilled();
 	}
 	// Waits until the hall is filled (its avatars placed, the wait overlay gone), then answers no to the Facebook question
-	// that follows the new-challenge check the first time.
+	// that follows the new-challenge check the first time; then the card pictures' download, whose update fills the hall again.
 	protected static void HallFilled()
 	{
-		Assert.True(Through(() => Active("_avatarsLocators/Locator0") != null && Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>().Length > 0
-			&& Active("_prefabsAttendere(Clone)") == null && Active("_prefabsDialogDownload(Clone)") == null && Active("_prefabsDialogUpdate(Clone)") == null, 20), "the hall filled");
+		Func<bool> filled = () => Active("_avatarsLocators/Locator0") != null && Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>().Length > 0
+			&& Active("_prefabsAttendere(Clone)") == null && Active("_prefabsDialogDownload(Clone)") == null && Active("_prefabsDialogUpdate(Clone)") == null;
+		Assert.True(Through(filled, 20), "the hall filled");
 		if (Through(() => Active("_prefabsDialogMessageBoxFacebook(Clone)") != null, 2))
 			Cmd("send _prefabsDialogMessageBoxFacebook(Clone) NO");
+		Assert.True(Through(() => File.Exists(Path.Combine(Application.persistentDataPath, "download.bin")) && filled(), 20), "the pictures downloaded, the hall filled again");
 		Cmd("wait 1");
 	}
 	// Game time runs, tutorials are tapped through and the daily reward is closed once given, until the condition holds.

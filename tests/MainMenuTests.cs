@@ -27,6 +27,8 @@ public class HallTests : GameTest
 	public void ANewUserRegistersLogsInAndSeesTheHallFilledFromTheServer()
 	{
 		ReachHall("newuser");
+		Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
+		Assert.True(ANIMAL_ServerControl.Instance.IsDeckLoaded);
 		Assert.Equal("newuser", ANIMAL_GameData.Instance.Player.GetName());
 		Assert.Equal(ANIMAL_GameVersion.Version, ANIMAL_GameData.Instance.Player.Properties._avatar._version);	// own avatar, from get_avatar
 		ANIMAL_Avatar[] hall = Active("_avatarsLocators").GetComponentsInChildren<ANIMAL_Avatar>();

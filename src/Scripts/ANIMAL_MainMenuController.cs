@@ -607,6 +607,7 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
         _state = State.kWaitDownloadCards;
 
         StartCoroutine(__getAvatar());
+        StartCoroutine(__downloadCards());
 
         _buttonLogout.SetActive(true);
 
@@ -631,9 +632,28 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
         ContinueLogon();
     }
 
+    private IEnumerator __downloadCards()
+    {
+        // at the end of the download ANIMAL_GameManager loads the deck again and the update refills the hall:
+        // the dialog opens after the logon's own deck has been checked for new challenges and its question answered
+        bool _checked = false;
+        ANIMAL_CheckNewChallenge.DelegatePlayerHaveChallenge have = () => { _checked = true; return; };
+        ANIMAL_CheckNewChallenge.DelegatePlayerNoChallenge no = () => { _checked = true; return; };
+
+        ANIMAL_CheckNewChallenge.OnPlayerHaveChallenge += have;
+        ANIMAL_CheckNewChallenge.OnPlayerNoChallenge += no;
+
+        while (!_checked || _messageBox != null)
+            yield return new WaitForEndOfFrame();
+
+        ANIMAL_CheckNewChallenge.OnPlayerHaveChallenge -= have;
+        ANIMAL_CheckNewChallenge.OnPlayerNoChallenge -= no;
+
+        Instantiate(_prefabsDialogDownload);
+    }
+
     private void HandleServer_OnAvatarUpdated()
     {
-        Instantiate(_prefabsDialogDownload);
         return;
     }
 
