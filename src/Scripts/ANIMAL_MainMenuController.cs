@@ -637,8 +637,8 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
         // at the end of the download ANIMAL_GameManager loads the deck again and the update refills the hall:
         // the dialog opens after the logon's own deck has been checked for new challenges and its question answered
         bool _checked = false;
-        ANIMAL_CheckNewChallenge.DelegatePlayerHaveChallenge have = () => { _checked = true; return; };
-        ANIMAL_CheckNewChallenge.DelegatePlayerNoChallenge no = () => { _checked = true; return; };
+        ANIMAL_CheckNewChallenge.DelegatePlayerHaveChallenge have = () => _checked = true;
+        ANIMAL_CheckNewChallenge.DelegatePlayerNoChallenge no = () => _checked = true;
 
         ANIMAL_CheckNewChallenge.OnPlayerHaveChallenge += have;
         ANIMAL_CheckNewChallenge.OnPlayerNoChallenge += no;
