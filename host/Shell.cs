@@ -38,6 +38,7 @@ namespace Host
 				}
 			}
 			catch (HostException e) { _out.WriteLine(e.Message); return true; }
+			catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is OverflowException) { _out.WriteLine(a[0] + ": " + e.Message); return true; }
 			Frames(1);
 			return true;
 		}
