@@ -61,7 +61,7 @@ public class ANIMAL_CardAnimations : MonoBehaviour {
 		
 		//	---------------------------
 		//	open card
-		while( count > 0 ){
+		while( count > 0 || _state != State.kAnimationAttack ){
 			
 			switch( _state ){
 				
