@@ -64,6 +64,8 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 
 	bool _dungeonFinished = false;
 
+	int _pendingDungeonLoads = 0;
+
 	int _specialGiftFrequency_SpecialCard = 60;
 	int _specialGiftFrequency_Exp250M 	  = 10;
 	int _specialGiftFrequency_Exp500M 	  = 10;
@@ -255,6 +257,7 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 			catch (System.Xml.XmlException e) 
 			{
 				Debug.LogError(e.Message + "\n" + www.text);
+				doc = XDocument.Parse(_dungeonXML.text);
 			}
 			Debug.Log("*** Downloaded dungeon from WWW");
 		}
@@ -308,6 +311,9 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 
 			_parameters = new Paramaters(doc.Root);
 		}
+
+		while (_pendingDungeonLoads > 0)
+			yield return null;
 
 		Done = true;
 	}
@@ -575,6 +581,7 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 			case "kPrehistoric":_type = ANIMAL_DungeonMapNode.TotemType.kPrehistoric; break;
 			}
 
+			ANIMAL_DungeonGameData._instance._pendingDungeonLoads++;
 			ANIMAL_DungeonGameData._instance.StartCoroutine ( __load (e));
 		}
 
@@ -908,6 +915,8 @@ public class ANIMAL_DungeonGameData : MonoBehaviour {
 
 				}
             }
+
+			ANIMAL_DungeonGameData._instance._pendingDungeonLoads--;
 
 			yield return new WaitForEndOfFrame();
         }

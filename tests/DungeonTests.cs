@@ -59,6 +59,12 @@ public class DungeonTests : GameTest
 		Assert.Contains("Log: *** Downloaded dungeon from LOCAL parameters", Log);
 		Assert.Equal(3, ANIMAL_DungeonGameData.GetInstance().GetDungeons().Count);
 		Assert.Equal(16, ANIMAL_DungeonGameData.GetInstance().GetCardPackByName("pack0")._data.Count);
+
+		Runtime.Reset();
+		Serve("dungeon.xml", "</dungeons>", "");	// a cut answer: the local file again
+		Host.Scenes.Start();
+		Wait(0.5f);
+		Assert.Equal(3, ANIMAL_DungeonGameData.GetInstance().GetDungeons().Count);
 	}
 
 	[Fact]
