@@ -4,6 +4,10 @@ public class ANIMAL_DungeonLoadAvatar : MonoBehaviour {
 
 	public string _fileName;
 
+	void OnEnable(){
+		GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(_fileName);
+	}
+
 	void OnDisable(){
 		GetComponent<SpriteRenderer>().sprite = null;
 
