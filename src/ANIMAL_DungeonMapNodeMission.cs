@@ -60,7 +60,7 @@ public class ANIMAL_DungeonMapNodeMission : MonoBehaviour
         }
         
         List<Util_iTweenMoveY.Node> _nodes = new List<Util_iTweenMoveY.Node>();
-        Vector3 _vec = this.transform.localPosition;
+        Vector3 _vec = this.transform.FindChild("Sprite").localPosition;
 
         Util_iTweenMoveY.Node _node1 = new Util_iTweenMoveY.Node();
         _node1._start = _vec.y; _node1._end = _vec.y + 0.1f; _node1._timeTo = 1.6f;
