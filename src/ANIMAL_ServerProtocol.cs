@@ -383,7 +383,7 @@ public class ANIMAL_ServerProtocol
 					}
 					
 					result._register = new ANIMAL_ServerProtocol.REGISTER();
-					if (result._error._id >= 0) { result._register._done  = true; }
+					if (result._error != null && result._error._id >= 0) { result._register._done  = true; }
 					return result;
 				}
 			}
