@@ -9,7 +9,7 @@ public class ANIMAL_PlayerTimerToAlimentationMangiare : MonoBehaviour
 
     public bool isEnableAlimentation
     {
-        get { return _counterToAlimentation < 0f; }
+        get { return _counterToAlimentation >= _maxTimerToAlimentation; }
     }
 
     public static void ResetTimers()
