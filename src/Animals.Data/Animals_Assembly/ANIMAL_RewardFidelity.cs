@@ -241,7 +241,7 @@ public class ANIMAL_RewardFidelity : MonoBehaviour
         _currentDate = string.Format("{0}/{1}/{2} {3}:{4}:{5}",
             y.ToString(), mese, giorno, DateTime.Now.Hour.ToString(), DateTime.Now.Minute.ToString(), DateTime.Now.Second.ToString());
 
-        TimeSpan diff = DateTime.Parse(_currentDate) - serverData;
+        TimeSpan diff = DateTime.Parse(_currentDate).Date - serverData.Date;
         int day = diff.Days;
         Debug.Log(_currentDate);
 
