@@ -132,12 +132,13 @@ public class ANIMAL_WinBlackCard : MonoBehaviour
         }
 
         yield return new WaitForSeconds(2f);
-        while (_currentBlackCard.IsAction)
+        while (_currentBlackCard != null && _currentBlackCard.IsAction)
             break;
         yield return new WaitForSeconds(2f);
         if (_finishedEvent != null)
             _finishedEvent.Invoke();
-        Destroy(_currentBlackCard);
+        if (_templateCard != null)
+            Destroy(_templateCard);
         gameObject.SetActive(false);
     }
 
