@@ -9,11 +9,11 @@ public class ConnectionCheckTests : GameTest
 	public void TheInternetCheckAsksTheServerOfTheSettingAndSeesItGo()
 	{
 		var check = Host.Scenes.Build("InternetCheck", null, Host.Scenes.Add<ANIMAL_ServerCheckInternetConnection>).GetComponent<ANIMAL_ServerCheckInternetConnection>();
-		Host.Shell.Frames(1);
-		Assert.Equal(ANIMAL_ServerCheckInternetConnection.StateConnection.kOnLine, check._state);
+		// the check runs beside the game's frames: real time passes between them until it answers
+		System.Func<ANIMAL_ServerCheckInternetConnection.StateConnection, bool> seen = state => WaitFor(() => { System.Threading.Thread.Sleep(20); return check._state == state; }, 5);
+		Assert.True(seen(ANIMAL_ServerCheckInternetConnection.StateConnection.kOnLine));
 		Server.Stop();
-		Wait(1.6f);
-		Assert.Equal(ANIMAL_ServerCheckInternetConnection.StateConnection.kOffLine, check._state);
+		Assert.True(seen(ANIMAL_ServerCheckInternetConnection.StateConnection.kOffLine));
 		Assert.False(check._connect);
 	}
 }

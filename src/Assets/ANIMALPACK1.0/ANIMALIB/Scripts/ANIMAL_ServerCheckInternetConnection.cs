@@ -83,7 +83,12 @@ public class ANIMAL_ServerCheckInternetConnection : MonoBehaviour
 	IEnumerator __checkInternetConnection()
 	{
 		while (true) {
-			bool connected = IsConnected();
+			bool connected = false;
+			bool checkDone = false;
+			System.Threading.ThreadPool.QueueUserWorkItem(_ => { connected = IsConnected(); checkDone = true; });
+			while (!checkDone) {
+				yield return null;
+			}
 
 			if ((connected && _state == StateConnection.kOffLine)
 			     || (!connected && _state == StateConnection.kOnLine) || _state == StateConnection.kUnkown) {
