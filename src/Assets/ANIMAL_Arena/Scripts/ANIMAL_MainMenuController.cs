@@ -606,6 +606,7 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
             _classificaForm.GetComponent<ANIMAL_Classifica>().OnLoadClassifica -= HandleClassifica_OnLoadClassifica;
             _classificaForm.GetComponent<ANIMAL_Classifica>().OnExit -= HandleClassifica_OnExit;
             Destroy(_classificaForm);
+            _classificaForm = null;
         }
         _buttonsScripts.Enable = true;
         _hallScroll.Enabled = true;
@@ -641,6 +642,11 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
         WWW www = new WWW(url, form);
         float _tmpTime = Time.time;
         yield return www;
+        if (_classificaForm == null)
+        {
+            _busy = false;
+            yield break;
+        }
         Debug.LogWarning("*** query time: " + (Time.time - _tmpTime).ToString() + "sec");
         if (!string.IsNullOrEmpty(www.error))
         {
