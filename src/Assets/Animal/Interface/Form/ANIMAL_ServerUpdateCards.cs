@@ -216,7 +216,11 @@ public class ANIMAL_ServerUpdateCards : MonoBehaviour {
 		yield return www;
 		
 		if (string.IsNullOrEmpty(www.error)) {
-			Parse(www.text);
+			try {
+				Parse(www.text);
+			} catch (System.Exception) {
+				_state = State.kError;
+			}
 		} else {
 			_state = State.kError;
 		}
