@@ -209,7 +209,7 @@ public class ANIMAL_Avatar : MonoBehaviour {
 		}
 
 	    for (int i = 0; i < Input.touchCount; ++i) {
-	        if (Input.GetTouch(i).phase == TouchPhase.Ended && !_touched) {
+	        if (Input.GetTouch(i).phase == TouchPhase.Began && !_touched) {
 
 #region raycast
                 DebugConsole.LogWarning(Input.GetTouch(i).position.ToString());
