@@ -101,6 +101,19 @@ public class DeckTests : GameTest
 	}
 
 	[Fact]
+	public void ACardWhosePriceIsNotHadIsNotOfferedForSale()
+	{
+		OpenDeck(true);
+		ANIMAL_CardProperties card = Active(kCard).GetComponentInParent<ANIMAL_CardEntity>().Properties;
+		Server.Stop();
+		Cmd("click " + kCard + "/destroy", "frames 2");
+		Server.Start(Server.Port);
+		Assert.Null(Active("_prefabsDialogDoubleMessageBox(Clone)"));
+		Assert.Equal("Cannot connect to destination host", MessageText("_prefabsMessageBox(Clone)"));
+		Assert.NotNull(ANIMAL_GameData.Instance.Player.Deck.GetCardByID(card.ID));
+	}
+
+	[Fact]
 	public void FeedingSpendsBreadAndWaterAndGivesExperience()
 	{
 		OpenDeck(true);

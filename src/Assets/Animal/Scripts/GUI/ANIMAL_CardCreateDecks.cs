@@ -998,9 +998,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._new && !y._new)
                 {
@@ -1025,9 +1029,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1086,9 +1094,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1152,9 +1164,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1222,9 +1238,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1286,9 +1306,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1354,9 +1378,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1419,9 +1447,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1487,9 +1519,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1552,9 +1588,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1694,9 +1734,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1773,9 +1817,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1856,9 +1904,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1919,9 +1971,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
 				{
 					return -1;
+				}
+				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				{
+					return 1;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -1987,9 +2043,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -2049,9 +2109,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
 				{
 					return -1;
+				}
+				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				{
+					return 1;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -2117,9 +2181,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -2178,9 +2246,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
 				{
 					return -1;
+				}
+				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				{
+					return 1;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -2244,9 +2316,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -2305,9 +2381,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
 				{
 					return -1;
+				}
+				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				{
+					return 1;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -2371,9 +2451,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -2432,9 +2516,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
 				{
 					return -1;
+				}
+				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				{
+					return 1;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -2498,9 +2586,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
                 {
                     return -1;
+                }
+                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                {
+                    return 1;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -2559,9 +2651,13 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
 				{
 					return -1;
+				}
+				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				{
+					return 1;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -2613,12 +2709,16 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		_touch = false;
 		if (card._card)
 		{
-			_allItems[card._indexItem]._dontDestroyIt = false;
-			_allItems[card._indexItem]._used = false;
-			if (_allItems[card._indexItem]._card != null)
+			int itemIndex = _allItems.FindIndex(item => item._properties == card._properties);
+			if (itemIndex >= 0)
 			{
-				_allItems[card._indexItem]._card.GetComponent<ANIMAL_CardEntity>().HideCover();
-				_allItems[card._indexItem]._card.GetComponent<ANIMAL_CardEntity>().AddDelegateFromProperties();
+				_allItems[itemIndex]._dontDestroyIt = false;
+				_allItems[itemIndex]._used = false;
+				if (_allItems[itemIndex]._card != null)
+				{
+					_allItems[itemIndex]._card.GetComponent<ANIMAL_CardEntity>().HideCover();
+					_allItems[itemIndex]._card.GetComponent<ANIMAL_CardEntity>().AddDelegateFromProperties();
+				}
 			}
 
 			if(card._sourcecard)
@@ -2934,6 +3034,8 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			DebugConsole.LogError(www.error);
 			ANIMAL_ServerCallback.CallCreateMatchError(www.error);
+			Enable();
+			yield break;
 		}
 		else
 		{
@@ -3273,7 +3375,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 			_messageBox = null;
 		}
 
-		StartCoroutine(__resetNewCards());
+		if (gameObject.activeInHierarchy)
+			StartCoroutine(__resetNewCards());
+		else
+			__resetNewCards().MoveNext();
 	}
 
 	private ANIMAL_CardProperties _cardToDestroy;
