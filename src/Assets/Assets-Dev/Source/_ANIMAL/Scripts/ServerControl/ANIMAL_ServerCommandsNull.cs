@@ -157,7 +157,7 @@ public class ANIMAL_ServerCommandsNull: MonoBehaviour
 		int i = 0;
 		while( i < 5 )
 		{
-			args += cards[Random.Range(0,cards.Count-1)] + "\n";	
+			args += cards[Random.Range(0,cards.Count)] + "\n";	
 			i++;
 		}
 
@@ -175,8 +175,8 @@ public class ANIMAL_ServerCommandsNull: MonoBehaviour
 			specials.Add( s );	
 		}
 
-		args += specials[Random.Range(0,specials.Count-1)] + "\n";	
-		args += specials[Random.Range(0,specials.Count-1)] + "\n";	
+		args += specials[Random.Range(0,specials.Count)] + "\n";	
+		args += specials[Random.Range(0,specials.Count)] + "\n";	
 		
 		ANIMAL_ServerCallback.CallGameBattleDownloadedLocalCards( args );	
 		yield return null;
@@ -201,7 +201,7 @@ public class ANIMAL_ServerCommandsNull: MonoBehaviour
 		int i = 0;
 		while( i < 5 )
 		{
-			args += cards[Random.Range(0,cards.Count-1)] + "\n";	
+			args += cards[Random.Range(0,cards.Count)] + "\n";	
 			i++;
 		}
 
@@ -219,8 +219,8 @@ public class ANIMAL_ServerCommandsNull: MonoBehaviour
 			specials.Add( s );	
 		}
 
-		args += specials[Random.Range(0,specials.Count-1)] + "\n";	
-		args += specials[Random.Range(0,specials.Count-1)] + "\n";	
+		args += specials[Random.Range(0,specials.Count)] + "\n";	
+		args += specials[Random.Range(0,specials.Count)] + "\n";	
 		
 		ANIMAL_ServerCallback.CallGameBattleDownloadedRemoteCards( args );	
 		yield return null;
@@ -241,7 +241,7 @@ public class ANIMAL_ServerCommandsNull: MonoBehaviour
 			specials.Add( s );	
 		}
 
-		int index = Random.Range(0,specials.Count-1);
+		int index = Random.Range(0,specials.Count);
 		
 		ANIMAL_ServerCallback.CallGameGetSpecialCard( specials[index] );
 		yield return null;
