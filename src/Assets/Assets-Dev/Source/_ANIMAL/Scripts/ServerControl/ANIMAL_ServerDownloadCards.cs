@@ -189,6 +189,7 @@ public class ANIMAL_ServerDownloadCards: MonoBehaviour
 			if( _downloadFromLocal != null )
 			{
 				_tempArgs = _downloadFromLocal.text;
+				_images = getListImagesFromString(_tempArgs);
 				EnumState = (int)State.kCheckedServer;
 			}
 			else
@@ -242,6 +243,7 @@ public class ANIMAL_ServerDownloadCards: MonoBehaviour
 				else
 				{
 					_timeout = TIMEOUT;
+					_lastProgress = progress;
 				}
 				
 				if( _timeout < 0 )
