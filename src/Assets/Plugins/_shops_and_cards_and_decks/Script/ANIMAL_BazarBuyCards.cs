@@ -449,6 +449,7 @@ public class ANIMAL_BazarBuyCards : MonoBehaviour {
 		
 		// finished
 		yield return new WaitForSeconds( 1.0f );
+		_isfinished = true;
 		if( _finishedEvent != null ){
 			_finishedEvent.Invoke();
 		}
@@ -466,6 +467,7 @@ public class ANIMAL_BazarBuyCards : MonoBehaviour {
 	public void OnIntroFinished(){
 		if( _cardsToRelease == null ){
 			Debug.LogError( "Errore non so che carte tornare" );
+			_isfinished = true;
 
 			if( _finishedEvent != null ){
 				_finishedEvent.Invoke();
