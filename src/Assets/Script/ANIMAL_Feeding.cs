@@ -138,7 +138,8 @@ public class ANIMAL_Feeding : MonoBehaviour {
     void OnDestroy()
     {
         // al caricamento nuovo, sovrascrivo a quello precedente
-        Save();
+        if (_instance == this)
+            Save();
     }
 
     // Use this for initialization
