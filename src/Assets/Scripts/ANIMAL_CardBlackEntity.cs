@@ -396,7 +396,7 @@ public class ANIMAL_CardBlackEntity : ANIMAL_CardEntity
         {
             ShowCover();
         }
-        else
+        else if (!_turned)
         {
             HideCover();
         }

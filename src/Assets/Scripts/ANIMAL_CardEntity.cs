@@ -272,7 +272,7 @@ public class ANIMAL_CardEntity : MonoBehaviour
 
 		if (_coverShowed)
 			ShowCover();
-		else
+		else if (!_turned)
 			HideCover();
 
 		_buttonDestroy.GetComponent<tk2dUIItem>().OnClick += CallDestroyCard;

@@ -278,7 +278,7 @@ public class ANIMAL_CardSpecialEntity : ANIMAL_CardEntity
 
         if (_coverShowed)
             this.ShowCover();
-        else
+        else if (!_turned)
             this.HideCover();
 
         _buttonInfo.GetComponent<tk2dUIItem>().OnClick += this.CallInfoCard;
@@ -420,7 +420,7 @@ public class ANIMAL_CardSpecialEntity : ANIMAL_CardEntity
 
             if (_coverShowed)
                 this.ShowCover();
-            else
+            else if (!_turned)
                 this.HideCover();
 
             if (_buttonInfo)

@@ -456,7 +456,7 @@ public class ANIMAL_CardBustinaEntity : ANIMAL_CardEntity
 
 		if (_coverShowed)
 			ShowCover();
-		else
+		else if (!_turned)
 			HideCover();
         _buttonDestroy.GetComponent<tk2dUIItem>().OnClick += CallDestroyCard;
         if (_buttonInfo!=null)
