@@ -12,7 +12,7 @@ public class ANIMAL_CardCreateSkin : MonoBehaviour {
 			_prevParent = _skin.transform.parent;
 			_skin.transform.parent = transform;
 			_skin.transform.localPosition = Vector3.zero;
-			_skin.transform.position = Vector3.zero;
+			_skin.transform.position = transform.position;
 			_skin.transform.localScale = Vector3.one;
 			_skin.name = "skin";
 			_skin.SetActive(true);
