@@ -281,8 +281,10 @@ public class ANIMAL_CardSpecialEntity : ANIMAL_CardEntity
         else if (!_turned)
             this.HideCover();
 
-        _buttonInfo.GetComponent<tk2dUIItem>().OnClick += this.CallInfoCard;
-        _buttonDestroy.GetComponent<tk2dUIItem>().OnClick += this.CallDestroyCard;
+        if (_buttonInfo)
+            _buttonInfo.GetComponent<tk2dUIItem>().OnClick += this.CallInfoCard;
+        if (_buttonDestroy)
+            _buttonDestroy.GetComponent<tk2dUIItem>().OnClick += this.CallDestroyCard;
 
         if (transform.GetChild(0).name == "CardLoading")
         {
