@@ -240,7 +240,10 @@ public class MainMenuListsHallTests : GameTest
 	public void TheAvatarEditorSavesToTheServerAndTheChangeIsSeenAfterANewLogin()
 	{
 		ReachHall();
+		ANIMAL_Deck deck = ANIMAL_GameData.Instance.Player.Deck;
+		foreach (ANIMAL_CardProperties card in deck.CardsAnimals().Skip(3).ToList()) deck.RemoveCardFromDeck(card.ID);	// the experience of a deck of three animals
 		Cmd("click _buttons/Profile");
+		Assert.Equal(((int)deck.CardsAnimals().Average(c => c.Exp)).ToString(), Shown("_prefabsAvatarProfile(Clone)/_expGiocatore"));
 		Assert.Equal("tester", Shown("_prefabsAvatarProfile(Clone)/_name"));
 		Assert.Equal(Me.ToString(), Shown("_prefabsAvatarProfile(Clone)/ID"));
 		foreach (string b in new[] { "Capelli", "Volto", "Corpo", "Gambe", "Extra", "Colore", "Femmina", "Save" })

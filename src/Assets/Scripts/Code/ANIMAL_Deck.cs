@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using System.Linq;
 
 /// <summary>
 /// ANIMAL_Deck:
@@ -86,10 +87,14 @@ public class ANIMAL_Deck
 			    return -1;
 		});
 		
-		for (int i = 0; i!=5; ++i)
+		int best_count													= Mathf.Min(5, exp_list.Count);
+		if (best_count == 0)
+			return -1;
+		
+		for (int i = 0; i!=best_count; ++i)
 			value += exp_list[i];
 		
-		return value / 5;
+		return value / best_count;
 	}
 	
 	//------------------------------
@@ -134,7 +139,7 @@ public class ANIMAL_Deck
 		//Check for ERROR
 		if (xdoc != null)
 		{
-			XElement err_row											= xdoc.Element("error");
+			XElement err_row											= xdoc.Descendants("error").FirstOrDefault();
 			if (err_row != null)    
 			{
 				string err_id 											= err_row.Attribute("id").Value;
@@ -144,7 +149,7 @@ public class ANIMAL_Deck
 				}
 			}
 			
-			IEnumerable<XElement> deck 									= xdoc.Elements("card");
+			IEnumerable<XElement> deck 									= xdoc.Descendants("card");
             
 			if (deck != null)
 			{
