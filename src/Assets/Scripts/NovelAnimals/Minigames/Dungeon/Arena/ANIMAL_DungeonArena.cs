@@ -426,6 +426,10 @@ public class ANIMAL_DungeonArena : MonoBehaviour
                     avatarExp.Add(30);
                 }
             }
+            while (avatarPower.Count < 5)
+                avatarPower.Add(20);
+            while (avatarExp.Count < 5)
+                avatarExp.Add(30);
             avatarPower.Sort((x, y) =>
             {
                 if (x < y) return 1;
