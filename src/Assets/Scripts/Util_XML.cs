@@ -225,7 +225,7 @@ public class Util_XML
 
 	public static float ParseMathExpression(string buffer, float default_value = 1.0f)
 	{
-		OperatorsVariables.Clear();
+		Dictionary<string, float> OperatorsVariables = new Dictionary<string, float>(Util_XML.OperatorsVariables);
 
 		if (_operators.Count == 0)
 		{
