@@ -706,6 +706,7 @@ public class ANIMAL_BazarController : tk2dUIBaseDemoController
         if (!string.IsNullOrEmpty(www.error))
         {
             Debug.LogError(www.error);
+            ShowMessageBox(39, 100, HandleErrorCreationCards_OK);
             yield break;
         }
         
@@ -720,7 +721,7 @@ public class ANIMAL_BazarController : tk2dUIBaseDemoController
             error = result;
         });
         
-        if (error < 0) 
+        if (error < 0 || _cards == null) 
         {
             ShowMessageBox(39, 100, HandleErrorCreationCards_OK);
             yield break;
