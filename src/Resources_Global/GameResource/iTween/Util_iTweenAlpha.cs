@@ -258,6 +258,7 @@ public class Util_iTweenAlpha : MonoBehaviour
 		{
 			_currentNodeIndex = 0;
 			_currentNode = _nodes[_currentNodeIndex];
+			StopAllCoroutines();
 			StartCoroutine( _update() );
 		}
 
@@ -301,6 +302,7 @@ public class Util_iTweenAlpha : MonoBehaviour
 		_tk2dSprite = GetComponent<tk2dSprite>();
 		_tk2dTextMesh = GetComponent<tk2dTextMesh>();
 
+		StopAllCoroutines();
 		_counter = 0;
 		_nodes = new List<Node>( list );
 		if( _nodes.Count > 0 )
