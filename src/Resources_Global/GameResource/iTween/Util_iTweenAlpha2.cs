@@ -39,6 +39,7 @@ public class Util_iTweenAlpha2 : MonoBehaviour
 		{
 			_currentNodeIndex = 0;
 			_currentNode = _nodes[_currentNodeIndex];
+			StopAllCoroutines();
 			StartCoroutine( _update() );
 		}
 		
@@ -98,8 +99,10 @@ public class Util_iTweenAlpha2 : MonoBehaviour
 		_nodes = new List<Node>( list );
 		if( _nodes.Count > 0 )
 		{
+			_counter = 0;
 			_currentNodeIndex = 0;
 			_currentNode = _nodes[_currentNodeIndex];
+			StopAllCoroutines();
 			StartCoroutine( _update() );
 		}
 
