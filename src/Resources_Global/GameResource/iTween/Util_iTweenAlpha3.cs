@@ -179,6 +179,7 @@ public class Util_iTweenAlpha3 : MonoBehaviour
 		{
 			_currentNodeIndex = 0;
 			_currentNode = _nodes[_currentNodeIndex];
+			StopAllCoroutines();
 			StartCoroutine( _update() );
 		}
 		
@@ -221,6 +222,8 @@ public class Util_iTweenAlpha3 : MonoBehaviour
 		_nodes = new List<Node>( list );
 		if( _nodes.Count > 0 )
 		{
+			StopAllCoroutines();
+			_counter = 0;
 			_currentNodeIndex = 0;
 			_currentNode = _nodes[_currentNodeIndex];
 			StartCoroutine( _update() );
