@@ -28,6 +28,7 @@ public class Util_iTweenColor : MonoBehaviour
 	}
 		
 	public List<Node> _nodes;
+	Coroutine _routine;
 	int _currentNodeIndex;
 	Node _currentNode;
 	float _counter;
@@ -54,22 +55,21 @@ public class Util_iTweenColor : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		_counter = 0;
-		if( _nodes.Count > 0 )
+		if( _routine == null )
 		{
-			_currentNodeIndex = 0;
-			_currentNode = _nodes[_currentNodeIndex];
-			StartCoroutine( _update() );
+			Play( _nodes );
 		}
-		
-		_uSprite = gameObject.GetComponent<SpriteRenderer>();
-		_tk2dSprite = gameObject.GetComponent<tk2dSprite>();
-		_tk2dTextMesh = gameObject.GetComponent<tk2dTextMesh>();
 	}
 	
 	
 	public void Play( List<Node> list )
 	{
+		if( _routine != null )
+		{
+			StopCoroutine( _routine );
+			_routine = null;
+		}
+
 		_uSprite = GetComponent<SpriteRenderer>();
 		_tk2dSprite = GetComponent<tk2dSprite>();
 		_tk2dTextMesh = GetComponent<tk2dTextMesh>();
@@ -95,7 +95,7 @@ public class Util_iTweenColor : MonoBehaviour
 				_tk2dTextMesh.color = c;
 			}
 
-			StartCoroutine( _update() );
+			_routine = StartCoroutine( _update() );
 
 			if( _startEvent != null )
 			{
