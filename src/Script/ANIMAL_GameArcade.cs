@@ -993,6 +993,8 @@ public class ANIMAL_GameArcade : MonoBehaviour {
                 _state = State.kActionEndMatchExit;
             }
         }
+
+        _state = State.kActionEndMatchExit;
     }
 
     void HandleServer_OnPingError()
