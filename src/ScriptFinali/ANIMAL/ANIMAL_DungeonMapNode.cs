@@ -920,11 +920,11 @@ public class ANIMAL_DungeonMapNode
                     });
 
                     exp = 0;
-                    for (int i1 = 0; i1 < 5; i1++)
+                    for (int i1 = 0; i1 < 5 && i1 < expList.Count; i1++)
                     {
                         exp += expList[i1];
                     }
-                    exp /= 5;
+                    exp /= Math.Max(1, Math.Min(5, expList.Count));
                     break;
             }
 
@@ -999,11 +999,11 @@ public class ANIMAL_DungeonMapNode
                     return 0;
                 });
 
-                for (int j = 0; j < 5; j++)
+                for (int j = 0; j < 5 && j < expList.Count; j++)
                 {
                     basePower += expList[j];
                 }
-                basePower /= 5;
+                basePower /= Math.Max(1, Math.Min(5, expList.Count));
             }
             else
             {
