@@ -205,6 +205,7 @@ public class ANIMAL_DungeonMap {
                 }
             }
 
+            objectToFind = Mathf.Min(objectToFind, CountRooms);
             while (objectToFind > 0)
             {
                 int rnd = UnityEngine.Random.Range(0, (CountRooms * 1000) - 1) / 1000;
@@ -220,7 +221,7 @@ public class ANIMAL_DungeonMap {
                         {
                             --rnd;
                             if (_data._rooms[x, y]._bonus != ANIMAL_TypeBonus.kBonusNo)
-                                break;
+                                continue;
 
                             if (rnd < 0)
                             {
