@@ -553,7 +553,17 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
         {
             Debug.Log(www.text);
 
-            XDocument xml = XDocument.Parse(www.text);
+            bool handled = false;
+
+            XDocument xml = null;
+            try
+            {
+                xml = XDocument.Parse(www.text);
+            }
+            catch (Exception e)
+            {
+                DebugConsole.LogError(e.Message);
+            }
             if (xml != null)
             {
                 XElement nodesResult = xml.Element("result");
@@ -591,14 +601,21 @@ public partial class ANIMAL_MainMenuController : MonoBehaviour
                                 _messageBox = Instantiate(_prefabsDialogMessageAlertChangedVersion) as GameObject;
                                 _messageBox.GetComponent<ANIMAL_MessageAlertChangedVersion>().OnExit += HandleAlertMessageChangedVersione_OnExit;
                                 Disable();
+                                handled = true;
                             }
                             else
                             {
+                                handled = true;
                                 ContinueLogon();
                             }
                         }
                     }
                 }
+            }
+
+            if (!handled)
+            {
+                ContinueLogon();
             }
         }
     }
