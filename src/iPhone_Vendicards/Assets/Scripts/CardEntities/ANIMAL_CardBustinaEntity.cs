@@ -415,7 +415,7 @@ public class ANIMAL_CardBustinaEntity : ANIMAL_CardEntity
 		////////////////////
 		// Usata il
 		_utilizzata = _objectSkin.transform.FindChild("utilizzata").GetComponent<tk2dTextMesh>();
-		if( _utilizzata != null )
+		if( _utilizzata != null && _properties._name != null )
 			_utilizzata.text = Util_Texts.getText( int.Parse( _properties._name ) );
 		////////////////////
 
