@@ -29,7 +29,11 @@ public class Util_iTweenMove : MonoBehaviour {
 		{
 			_currentNodeIndex = 0;
 			_currentNode = _nodes[_currentNodeIndex];
-			StartCoroutine(_update());
+			if(_routine != null)
+			{
+				StopCoroutine(_routine);
+			}
+			_routine = StartCoroutine(_update());
 		}
 	}
 
@@ -46,7 +50,11 @@ public class Util_iTweenMove : MonoBehaviour {
 			p = _currentNode._start;
 			gameObject.transform.localPosition = p;
 
-			StartCoroutine(_update());
+			if(_routine != null)
+			{
+				StopCoroutine(_routine);
+			}
+			_routine = StartCoroutine(_update());
 		}
 
 		_done = false;
@@ -129,6 +137,7 @@ public class Util_iTweenMove : MonoBehaviour {
 	}
 
 	private bool _done;
+	private Coroutine _routine;
 
 	void Update()
 	{
