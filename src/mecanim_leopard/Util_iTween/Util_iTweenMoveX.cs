@@ -32,6 +32,7 @@ public class Util_iTweenMoveX : MonoBehaviour {
 		{
 			_currentNodeIndex = 0;
 			_currentNode = _nodes[_currentNodeIndex];
+			StopAllCoroutines();
 			StartCoroutine(_update());
 		}
 		
@@ -78,6 +79,7 @@ public class Util_iTweenMoveX : MonoBehaviour {
 			p.x = _currentNode._start;
 			gameObject.transform.localPosition = p;
 
+			StopAllCoroutines();
 			StartCoroutine(_update());
 		}
 		
