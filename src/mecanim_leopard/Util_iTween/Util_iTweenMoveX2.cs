@@ -27,6 +27,7 @@ public class Util_iTweenMoveX2 : MonoBehaviour {
 
 	void Start()
 	{
+		StopAllCoroutines();
 		_counter = 0.0f;
 		if(_nodes.Count > 0)
 		{
@@ -67,6 +68,7 @@ public class Util_iTweenMoveX2 : MonoBehaviour {
 	public void Play(List<Node> list)
 	{
 		_nodes = new List<Node>(list);
+		StopAllCoroutines();
 		
 		if(_nodes.Count > 0)
 		{
