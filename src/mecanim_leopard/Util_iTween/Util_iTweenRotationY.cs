@@ -61,11 +61,10 @@ public class Util_iTweenRotationY : MonoBehaviour {
 					{
 						_currentNode = _nodes[_currentNodeIndex];
 						_counter = 0.0f;
-
-						if(_removeScriptWhenFinished)
-						{
-							Destroy(this);
-						}
+					}
+					else if(_removeScriptWhenFinished)
+					{
+						Destroy(this);
 					}
 				}
 				
