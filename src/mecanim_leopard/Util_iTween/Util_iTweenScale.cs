@@ -72,6 +72,7 @@ public class Util_iTweenScale : MonoBehaviour {
 
 			SetScale(gameObject, _currentNode._start);
 
+			StopAllCoroutines();
 			StartCoroutine(_update());
 		}
 	}
@@ -80,6 +81,7 @@ public class Util_iTweenScale : MonoBehaviour {
 	public void Play(List<Node> list)
 	{
 		_nodes = new List<Node>(list);
+		_nodesCloned = new List<Node>(list);
 
 		if(_nodes.Count > 0)
 		{
@@ -88,6 +90,7 @@ public class Util_iTweenScale : MonoBehaviour {
 
 			SetScale(gameObject, _currentNode._start);
 
+			StopAllCoroutines();
 			StartCoroutine(_update());
 		}
 
