@@ -75,6 +75,7 @@ public class ANIMAL_FormLogin : MonoBehaviour {
 	private int _rememberMe = 1;
 
 	void OnEnable () {
+		_rememberMe = PlayerPrefs.GetInt("_rememberme", 1);
 		if (_rememberMe>0) {
 			_textUser = PlayerPrefs.GetString("_user");
 			_textPassword = PlayerPrefs.GetString("_pass");
@@ -138,6 +139,9 @@ public class ANIMAL_FormLogin : MonoBehaviour {
 		if (_rememberMe>0) {
 			PlayerPrefs.SetString("_user", _textUser);
 			PlayerPrefs.SetString("_pass", _textPassword);
+		} else {
+			PlayerPrefs.DeleteKey("_user");
+			PlayerPrefs.DeleteKey("_pass");
 		}
 		PlayerPrefs.Save();
 		
