@@ -1,4 +1,4 @@
-// The bazar (issue 10): the catalogue and coins, filters, card info, buying a card or a pack with coins, coin bags, videos, leaving.
+// The bazar: the catalogue and coins, filters, card info, buying a card or a pack with coins, coin bags, videos, leaving.
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;

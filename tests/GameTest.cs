@@ -88,7 +88,7 @@ public abstract class GameTest : IDisposable
 		foreach (string line in lines) shell.Run(line);
 		return output.ToString();
 	}
-	// Shared helper (issue 6): starts the program and, as a player does, registers a new user through the start dialog and
+	// Shared helper: starts the program and, as a player does, registers a new user through the start dialog and
 	// the register form, logs in (remember me on, if asked) and waits until the hall is filled: the hall avatars from the
 	// server, the deck loaded, the black-card bar; the daily reward (shown once per run) is closed and so is the Facebook
 	// question that ends the new-challenge check, so the hall's buttons are on. Tutorials are tapped through.

@@ -1,4 +1,4 @@
-// The main menu's lists and forms (issue 7): More menu, credits, Facebook, challenges, leaderboard, favourites, search, profile, news.
+// The main menu's lists and forms: More menu, credits, Facebook, challenges, leaderboard, favourites, search, profile, news.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// The main menu's start dialog, account forms and hall (issue 6).
+// The main menu's start dialog, account forms and hall.
 using System.Linq;
 using UnityEngine;
 using Xunit;
