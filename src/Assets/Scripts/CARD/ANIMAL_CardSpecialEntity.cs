@@ -278,11 +278,13 @@ public class ANIMAL_CardSpecialEntity : ANIMAL_CardEntity
 
         if (_coverShowed)
             this.ShowCover();
-        else
+        else if (!_turned)
             this.HideCover();
 
-        _buttonInfo.GetComponent<tk2dUIItem>().OnClick += this.CallInfoCard;
-        _buttonDestroy.GetComponent<tk2dUIItem>().OnClick += this.CallDestroyCard;
+        if (_buttonInfo)
+            _buttonInfo.GetComponent<tk2dUIItem>().OnClick += this.CallInfoCard;
+        if (_buttonDestroy)
+            _buttonDestroy.GetComponent<tk2dUIItem>().OnClick += this.CallDestroyCard;
 
         if (transform.GetChild(0).name == "CardLoading")
         {
@@ -420,7 +422,7 @@ public class ANIMAL_CardSpecialEntity : ANIMAL_CardEntity
 
             if (_coverShowed)
                 this.ShowCover();
-            else
+            else if (!_turned)
                 this.HideCover();
 
             if (_buttonInfo)
