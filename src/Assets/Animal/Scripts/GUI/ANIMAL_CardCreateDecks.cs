@@ -169,6 +169,15 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 	}
 	
 	public List< ItemDef >	_allItems = new List< ItemDef >();
+
+	// The lists' sorts put black cards first: -1 or 1 when only one of the two is black, else 0 (the sort's other rules decide).
+	static int BlacksFirst(ItemDef x, ItemDef y)
+	{
+		bool xBlack = x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack;
+		bool yBlack = y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack;
+		return xBlack == yBlack ? 0 : (xBlack ? -1 : 1);
+	}
+
 	public List< int >		_currentItems = new List< int >();
 	
 	private List< GameObject > _cardUsed = new List< GameObject >();
@@ -998,13 +1007,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._new && !y._new)
                 {
@@ -1029,13 +1035,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1094,13 +1097,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1164,13 +1164,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1238,13 +1235,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1306,13 +1300,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1378,13 +1369,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1447,13 +1435,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1519,13 +1504,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1588,13 +1570,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1734,13 +1713,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1817,13 +1793,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1904,13 +1877,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -1971,13 +1941,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				int blacks = BlacksFirst(x, y);
+				if (blacks != 0)
 				{
-					return -1;
-				}
-				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-				{
-					return 1;
+					return blacks;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -2043,13 +2010,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -2109,13 +2073,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				int blacks = BlacksFirst(x, y);
+				if (blacks != 0)
 				{
-					return -1;
-				}
-				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-				{
-					return 1;
+					return blacks;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -2181,13 +2142,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -2246,13 +2204,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				int blacks = BlacksFirst(x, y);
+				if (blacks != 0)
 				{
-					return -1;
-				}
-				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-				{
-					return 1;
+					return blacks;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -2316,13 +2271,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -2381,13 +2333,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				int blacks = BlacksFirst(x, y);
+				if (blacks != 0)
 				{
-					return -1;
-				}
-				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-				{
-					return 1;
+					return blacks;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -2451,13 +2400,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -2516,13 +2462,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				int blacks = BlacksFirst(x, y);
+				if (blacks != 0)
 				{
-					return -1;
-				}
-				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-				{
-					return 1;
+					return blacks;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
@@ -2586,13 +2529,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
         {
             _allItems.Sort((x, y) =>
             {
-                if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+                int blacks = BlacksFirst(x, y);
+                if (blacks != 0)
                 {
-                    return -1;
-                }
-                else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-                {
-                    return 1;
+                    return blacks;
                 }
                 else if (x._properties.Power == y._properties.Power)
                 {
@@ -2651,13 +2591,10 @@ public class ANIMAL_DeckController : tk2dUIBaseDemoController
 		{
 			_allItems.Sort((x, y) =>
 			               {
-				if (x._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && y._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
+				int blacks = BlacksFirst(x, y);
+				if (blacks != 0)
 				{
-					return -1;
-				}
-				else if (y._properties._grender == ANIMAL_CardProperties.AAcard_Grender.kBlack && x._properties._grender != ANIMAL_CardProperties.AAcard_Grender.kBlack)
-				{
-					return 1;
+					return blacks;
 				}
 				else if (x._properties.Power == y._properties.Power)
 				{
