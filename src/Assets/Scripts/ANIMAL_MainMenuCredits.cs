@@ -57,15 +57,15 @@ public class ANIMAL_MainMenuCredits : MonoBehaviour
 	}
 	private void Update ()
 	{
+		if (!_enable)
+			return;
+
 		_timeToNext += Time.deltaTime;
 		if (_timeToNext > _timeToNextElement)
 		{
 			_timeToNext = 0;
 			AddString();
 		}
-
-		if (!_enable)
-			return;
 		
 		if (_objects.Count > 0)
 		{
