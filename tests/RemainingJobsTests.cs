@@ -52,6 +52,7 @@ public class VirtualKeyboardTests : GameTest
 		Assert.Equal("", user.Text);
 		Cmd("click VirtualKeyboard/Return");
 		Assert.False(ANIMAL_VirtualKeyboard.Instance.visibile);
+		Assert.True(ANIMAL_VirtualKeyboard.Instance.done);
 		Assert.Equal("AA", user.Text);
 	}
 }

@@ -27,8 +27,8 @@ public class ANIMAL_VirtualKeyboard : MonoBehaviour
 
 	private void Done()
 	{
-		_done = true;
 		active = false;
+		_done = true;
 		if (_input != null)
 			_input.Text = text;
 	}
