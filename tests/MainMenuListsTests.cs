@@ -22,6 +22,10 @@ public class MainMenuListsTests : GameTest
 		Assert.Contains("MusicON/Label", screen);
 		Assert.DoesNotContain("MusicOFF/Label", screen);
 		Assert.False(Util_AudioManager.IsEnableMusic());
+		GameObject more = Active("_prefabsMore(Clone)");
+		more.SetActive(false);
+		more.SetActive(true);
+		Assert.Contains("MusicON/Label", Cmd("screen"));
 
 		Runtime.Reset();
 		StartProgram();

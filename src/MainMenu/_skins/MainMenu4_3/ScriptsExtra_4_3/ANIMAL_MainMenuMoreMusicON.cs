@@ -7,7 +7,10 @@ public class ANIMAL_MainMenuMoreMusicON : MonoBehaviour {
         ANIMAL_MainMenuMore.OnMainMenuMoreMusicON += HandleOnMainMenuMoreMusicON;
         ANIMAL_MainMenuMore.OnMainMenuMoreMusicOFF += HandleOnMainMenuMoreMusicOFF;
 
-        Disable();
+        if (Util_AudioManager.IsEnableMusic())
+            Disable();
+        else
+            Enable();
     }
 
     private void Disable()

@@ -7,7 +7,10 @@ public class ANIMAL_MainMenuMoreSoundON : MonoBehaviour {
         ANIMAL_MainMenuMore.OnMainMenuMoreSoundON += HandleOnMainMenuMoreSoundON;
         ANIMAL_MainMenuMore.OnMainMenuMoreSoundOFF += HandleOnMainMenuMoreSoundOFF;
 
-        Disable();
+        if (Util_AudioManager.IsEnableSfx())
+            Disable();
+        else
+            Enable();
     }
 
     private void Disable()
