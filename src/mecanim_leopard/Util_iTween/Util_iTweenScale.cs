@@ -54,7 +54,7 @@ public class Util_iTweenScale : MonoBehaviour {
 		{
 			for(int i=0; i<o.transform.childCount; i++)
 			{
-				SetScale(o.transform.GetChild(i).gameObject, scale);
+				SetScale(o.transform.GetChild(i).gameObject, Vector3.one);
 			}
 		}
 	}
